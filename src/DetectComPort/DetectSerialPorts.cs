@@ -1,0 +1,11 @@
+using System.IO.Ports;
+
+namespace DetectComPort
+{
+	/// <summary>
+	/// Has no members here.
+	/// </summary>
+	public class DetectSerialPorts
+	{
+	}	
+}

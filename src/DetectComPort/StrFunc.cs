@@ -1,0 +1,46 @@
+using System.Text;
+
+namespace DetectComPort
+{
+	public class StrFunc
+	{
+		public static int StrLenB(string strBuf)
+		{
+			// Length in Shift_JIS bytes, not in characters.
+			return Encoding.GetEncoding("Shift_JIS").GetByteCount(strBuf);
+		}
+		
+		public static string StrLeftB(string strSrc, int nByte)
+		{
+			string text = "";
+			for (int i = 0; i < strSrc.Length; i++)
+			{
+				string text2 = new string(strSrc[i], 1);
+				if (nByte < 0)
+				{
+					break;
+				}
+				// A character taking more than one Shift_JIS byte counts as two. If fewer than two
+				// remain, a space takes its place.
+				if (Encoding.GetEncoding("Shift_JIS").GetByteCount(text2) > 1)
+				{
+					if (nByte >= 2)
+					{
+						text += text2;
+					}
+					else
+					{
+						text += " ";
+					}
+					nByte -= 2;
+				}
+				else
+				{
+					text += text2;
+					nByte--;
+				}
+			}
+			return text;
+		}
+	}
+}

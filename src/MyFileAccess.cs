@@ -1,0 +1,53 @@
+//=============================================================
+// myFileAccess.cs
+// 概　要：ファイルアクセス関数
+//=============================================================
+using System.IO;
+using System.Windows.Forms;
+using System.Runtime.InteropServices;
+
+//-------------------------------------------------------------
+//正常なファイルアクセスの確認クラス
+//-------------------------------------------------------------
+public class MyFileAccess
+{
+    public string m_strFilePath;
+    public StreamWriter m_swSaveCsvFile;
+    public MyFileAccess()
+    {
+        this.m_strFilePath = "";
+        this.m_swSaveCsvFile = null;
+    }
+    /// <summary>
+    /// The writer is closed only when a path is set; with an empty path it stays open.
+    /// </summary>
+    public void close()
+    {
+        if (this.m_strFilePath != "")
+        {
+            if (this.m_swSaveCsvFile != null)
+            {
+                this.m_swSaveCsvFile.Close();
+                this.m_swSaveCsvFile = null;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Does nothing when no file is open.
+    /// </summary>
+    public void write(ref string strBuffer)
+    {
+        if (this.m_swSaveCsvFile != null)
+        {
+            this.m_swSaveCsvFile.WriteLine(strBuffer);
+        }
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public bool IsOpen()
+    {
+        return (m_swSaveCsvFile != null) ? true : false;
+    }
+}
+//end class
