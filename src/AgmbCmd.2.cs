@@ -1,4 +1,5 @@
 using System;
+using Axel;
 using System.Collections.Generic;
 using System.Diagnostics;
 
@@ -52,6 +53,20 @@ public class AgmbCmd : CmdResp
 
 	// for memlr mamager
 	protected List<string> m_lstMemList;
+
+	public AgmbCmd()
+	{
+		m_RxBin = new List<byte>();
+		m_rspBinDat = new dataReceiveAgmbCmd();
+		m_rspBinDat.init();
+		m_fileAccess = new MyFileAccess();
+		m_CalMag = new CalMag();
+		m_bectl = new int[5];
+		m_mat = new double[3, 3] { { 1, 0, 0 }, { 0, 1, 0 }, { 0, 0, 1 } };
+		m_dat = new CalMag._cal_ret { bectl = m_bectl, mat = m_mat };
+		m_rspMemlrDat = new dataReceiveMemlrCmd();
+		CalbInit();
+	}
 
 	/// <summary>
 	/// A leading "+" marks the start time as relative and no prefix as absolute. The time is

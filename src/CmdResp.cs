@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Runtime.InteropServices;
 
-public delegate bool WriteCmdEvt([MarshalAs(UnmanagedType.U1)]  bool bCmdTrace, string strTxCmd);
 
 /// <summary>
 /// Recognises sensor replies at the front of a byte list and removes them when matched; OnWriteCmd
@@ -13,8 +12,30 @@ public class CmdResp
 {
     public event WriteCmdEvt     OnWriteCmd;
 
+    public enum RETRES { RETRES_OK = 0, RETRES_NG = 1, RETRES_TIMEOUT = 2 }
+
     public CmdResp()
     {
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    protected bool raise_OnWriteCmd( [MarshalAs(UnmanagedType.U1)] bool bCmdTrace, string strTxCmd )
+    {
+        return (OnWriteCmd!=null) ? OnWriteCmd(bCmdTrace, strTxCmd) : false;
+    }
+
+    /// <summary>
+    /// Clock command "sett HHmmssfff", the nine-digit time form of the other commands.
+    /// </summary>
+    protected string GetSettCmd( [MarshalAs(UnmanagedType.U1)] bool bAbsolute, ValueType dt )
+    {
+        return "sett " + ((DateTime)dt).ToString("HHmmssfff");
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public bool SetTime( [MarshalAs(UnmanagedType.U1)] bool bCmdTrace, DateTime dt )
+    {
+        return raise_OnWriteCmd(bCmdTrace, GetSettCmd(true, dt));
     }
 
     [return: MarshalAs(UnmanagedType.U1)]

@@ -1,4 +1,5 @@
 using System;
+using Axel;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -45,6 +46,18 @@ public class MbCmd : CmdResp
     protected CalMag._cal_ret m_dat  = new CalMag._cal_ret();   // 計算データ構造体
     protected int[] m_bectl    = new int[5];
     protected double[,] m_mat  = new double[3, 3];
+
+    public MbCmd()
+    {
+        m_RxBin = new List<byte>();
+        m_rspBinDat = new dataReceiveMbCmd();
+        m_rspBinDat.init();
+        m_rspMemlrDat = new dataReceiveMemlrCmd();
+        m_mat[0, 0] = m_mat[1, 1] = m_mat[2, 2] = 1.0;
+        m_dat.bectl = m_bectl;
+        m_dat.mat = m_mat;
+        CalbInit();
+    }
 
     protected double  m_iXCalMax = -999999999.0;
     protected double  m_iXCalMin =  999999999.0;
@@ -1193,20 +1206,20 @@ public class MbCmd : CmdResp
     /// <param name="strFilePath">保存するファイルのパス</param>
     /// <param name="strFileName">保存するファイル名</param>
     /// <param name="flg">ファイルを開くときのフラグ</param>
-    /// <returns>成功したときTrue、失敗したときFalse</returns>
+    /// <returns>失敗したときTrue、成功したときFalse</returns>
     [return: MarshalAs(UnmanagedType.U1)]
     public bool openCsvFile(string strFilePath, string strFileName, bool flg)
     {
         // ファイルのOpen
         if (m_fileAccess.open(strFilePath + "\\" + strFileName, flg) == true)
         {
-            // 成功
+            // 失敗
             // 書き込みフラグを変更しない
             return true;
         }
         else
         {
-            // 失敗
+            // 成功
             // 書き込みフラグをtrueにして終了
             m_flgWrite = true;
             return false;

@@ -1,4 +1,5 @@
 using System;
+using Axel;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -58,6 +59,21 @@ public class McbCmd : CmdResp
     protected CalMag._cal_ret m_dat;
     protected int[] m_bectl;
     protected double[,] m_mat;
+
+    public McbCmd()
+    {
+        m_RxBin = new List<byte>();
+        m_rspBinDat = new dataReceiveMcbCmd();
+        m_rspBinDat.init();
+        m_rspMemlrDat = new dataReceiveMemlrCmd();
+        m_fileAccess = new MyFileAccess();
+        m_CommandRsp = new _command_resp();
+        m_CalMag = new CalMag();
+        m_bectl = new int[5];
+        m_mat = new double[3, 3] { { 1, 0, 0 }, { 0, 1, 0 }, { 0, 0, 1 } };
+        m_dat = new CalMag._cal_ret { bectl = m_bectl, mat = m_mat };
+        CalbInit();
+    }
 
     protected double m_iXCalMax;
     protected double m_iXCalMin;
@@ -701,14 +717,14 @@ public class McbCmd : CmdResp
     /// </summary>
     /// <param name="strFilePath">保存するファイルパス</param>
     /// <param name="strFileName">保存するファイル名</param>
-    /// <param name="flg">出力モード（[true]:Append / [false]:Create)</param>
+    /// <param name="flg">出力モード（[true]:Create / [false]:Append)</param>
     public bool openCsvFile(string strFilePath, string strFileName, bool flg)
     {
         // The directory and file name are joined with a backslash, so strFilePath should not
         // already end with one.
         string strFileFullPath = strFilePath + "\\" + strFileName;
 
-        // m_flgWrite is set only on the failed-open branch; a successful open leaves it unchanged.
+        // open returns false when the file opened, and only then is m_flgWrite set.
         if (m_fileAccess.open(strFileFullPath, flg) == false)
         {
             m_flgWrite = true;

@@ -34,6 +34,24 @@ public class MyFileAccess
     }
 
     /// <summary>
+    /// Opens path for writing, anew when bOverWrite is true, else appending. Returns false when
+    /// the file is open and true when it could not be opened.
+    /// </summary>
+    public bool open(string path, bool bOverWrite)
+    {
+        try
+        {
+            this.m_swSaveCsvFile = new StreamWriter(path, !bOverWrite);
+        }
+        catch (System.Exception)
+        {
+            return true;
+        }
+        this.m_strFilePath = path;
+        return false;
+    }
+
+    /// <summary>
     /// Does nothing when no file is open.
     /// </summary>
     public void write(ref string strBuffer)

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using System.IO.Ports;
-using PRIVINEXTools;
 using DetectComPort;
 
 /// <summary>

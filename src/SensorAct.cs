@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Threading;
 using System.Windows.Forms;
 
 
@@ -20,10 +21,42 @@ public class dataReceiveSenbCmd
 	/// </summary>
 	public void init()
 	{
+		Monitor.Enter(this);
 		this.time = new List<int>();
 		this.X = new List<int>();
 		this.Y = new List<int>();
 		this.Z = new List<int>();
+		Monitor.Exit(this);
+	}
+
+	public void delList(int iSize)
+	{
+		Monitor.Enter(this);
+		time.RemoveRange(0, iSize);
+		X.RemoveRange(0, iSize);
+		Y.RemoveRange(0, iSize);
+		Z.RemoveRange(0, iSize);
+		Monitor.Exit(this);
+	}
+
+	public void clrList()
+	{
+		Monitor.Enter(this);
+		time.Clear();
+		X.Clear();
+		Y.Clear();
+		Z.Clear();
+		Monitor.Exit(this);
+	}
+
+	public void addData(uint time, short x, short y, short z)
+	{
+		Monitor.Enter(this);
+		this.time.Add((int)time);
+		X.Add(x);
+		Y.Add(y);
+		Z.Add(z);
+		Monitor.Exit(this);
 	}
 }
 #endregion

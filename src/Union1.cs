@@ -10,6 +10,9 @@ internal struct Union1
 	public short a;
 
 	[FieldOffset(0)]
+	public short si;
+
+	[FieldOffset(0)]
 	public byte b0;
 
 	[FieldOffset(1)]

@@ -2,7 +2,6 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 
 using System.IO.Ports;
-using PRIVINEXTools;
 using DetectComPort;
 
 /// <summary>

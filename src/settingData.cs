@@ -8,7 +8,6 @@ using System.Diagnostics;
 
 using System.IO;
 using System.IO.Ports;
-using PRIVINEXTools;
 using DetectComPort;
 
 	// ==================================================================================================

@@ -7,21 +7,6 @@ namespace AccelViewer
 {
     public partial class Form1 : Form
     {
-        private System.Windows.Forms.ToolStripMenuItem AgmibToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem MibToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem AgibToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem SebeToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem GyibToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem agmbToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem mbToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem agbToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem senbToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem gybToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem ToolStripMenuItem;
-        private System.Windows.Forms.Timer timer_memoryDrawTiming;
-        private System.Windows.Forms.Button button_run;
-        private System.Windows.Forms.Button button_memoryRun;
-        private System.Windows.Forms.Button button_stop;
 
         //-----
         // メモリ記録データの表示

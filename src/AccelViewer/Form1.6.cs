@@ -15,7 +15,7 @@ namespace AccelViewer
 		private bool fncSendMcb(Int32 iCnt, UInt32 uiTime, [MarshalAs(UnmanagedType.U1)] bool bAbsolute)
 		{
 			Int32 iRslt = 0;
-			settingData.dataSampling objSampling;
+			dataSampling objSampling;
 
 			// mcbのresp設定
 			m_arrPort[iCnt].SetCmdResp(m_arrMcbCmd[iCnt]);
@@ -61,7 +61,7 @@ namespace AccelViewer
 		private bool fncSendAgmb(Int32 iCnt, UInt32 uiTime, [MarshalAs(UnmanagedType.U1)] bool bAbsolute)
 		{
 			Int32 iRslt = 0;
-			settingData.dataSampling objSampling;
+			dataSampling objSampling;
 
 			// agmtbのresp設定
 			m_arrPort[iCnt].SetCmdResp(m_arrAgmbCmd[iCnt]);

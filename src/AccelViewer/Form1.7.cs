@@ -6,7 +6,6 @@ namespace AccelViewer
     using System.Drawing.Imaging;
     using System.Runtime.CompilerServices;
     using System.Windows.Forms;
-    using lanraVan;
 
     /// <summary>
     /// フォームクラス

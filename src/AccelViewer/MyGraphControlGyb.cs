@@ -1,4 +1,5 @@
 using System;
+using Axel;
 using System.Drawing;
 using System.Runtime;
 using System.Windows.Forms;

@@ -1,4 +1,5 @@
 using System;
+using Axel;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;

@@ -75,6 +75,15 @@ public class CalMag {
     }
     
 
+	/// <summary>
+	/// dat.mag = dat.mat times (bectl[0], bectl[1], bectl[2]).
+	/// </summary>
+	public void calCorrect( ref _cal_ret dat ) {
+		dat.mag.hx = dat.mat[0,0] * dat.bectl[0] + dat.mat[0,1] * dat.bectl[1] + dat.mat[0,2] * dat.bectl[2];
+		dat.mag.hy = dat.mat[1,0] * dat.bectl[0] + dat.mat[1,1] * dat.bectl[1] + dat.mat[1,2] * dat.bectl[2];
+		dat.mag.hz = dat.mat[2,0] * dat.bectl[0] + dat.mat[2,1] * dat.bectl[1] + dat.mat[2,2] * dat.bectl[2];
+	}
+
 	public _cal_ret getCalData() {
         return m_dat;
 	}

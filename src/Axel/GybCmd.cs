@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Axel
 {
-    public partial class GybCmd : Axel.CmdResp
+    public partial class GybCmd : global::CmdResp
     {
 
         /// <summary>
@@ -31,6 +31,16 @@ namespace Axel
         protected int           m_flgMemlrNo;
 
         protected List<String>      m_lstMemList;  // memory mode で、memlr で取得した値。
+
+        public GybCmd()
+        {
+            m_RxBin = new List<byte>();
+            m_rspBinDat = new dataReceiveGybCmd();
+            m_rspBinDat.init();
+            m_fileAccess = new MyFileAccess();
+            m_CommandRsp = new _command_resp();
+            m_rspMemlrDat = new dataReceiveMemlrCmd();
+        }
 
 		/// <summary>
 		/// Builds "gyb [+]start sampling count times". The start time is zero-padded to nine
@@ -381,7 +391,7 @@ namespace Axel
                 }
                 else if (IsNg(ref m_RxBin))
                 {
-                    m_CommandRsp.iResult = (short)Axel.CmdResp.RETRES.RETRES_NG;
+                    m_CommandRsp.iResult = (short)global::CmdResp.RETRES.RETRES_NG;
                     System.Diagnostics.Debug.WriteLine("GybCmd::RespBin() NG found");
                 }
                 else

@@ -1,0 +1,30 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+/// <summary>
+/// The program's SensorStream with only the transport replaced: bytes fed in are read back by
+/// CmdStream.DataReceived, and written commands are kept.
+/// </summary>
+public class TestStream : SensorStream
+{
+    readonly Queue<byte> m_In = new Queue<byte>();
+    public readonly List<string> Sent = new List<string>();
+
+    public override int Read(byte[] buffer, int offset, int count)
+    {
+        int n = 0;
+        while (n < count && m_In.Count > 0) buffer[offset + n++] = m_In.Dequeue();
+        return n;
+    }
+    public override void Write(string text) { Sent.Add(text); }
+    public override int BytesToRead { get { return m_In.Count; } }
+    public override int ReadBufferSize { get { return 4096; } }
+
+    public void Feed(params byte[] data)
+    {
+        foreach (byte b in data) m_In.Enqueue(b);
+        DataReceived(this, null);
+    }
+    public void Feed(string text) { Feed(Encoding.ASCII.GetBytes(text)); }
+}
