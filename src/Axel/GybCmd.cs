@@ -577,8 +577,7 @@ namespace Axel
 		// 空のファイル作成
 		public bool openCsvFile(String strFilePath, String strFileName, bool flg) {
 			
-			// When the file opens, true is returned but m_flgWrite is left unchanged. m_flgWrite
-			// is set to true only on the branch where open returns false.
+			// open returns false when the file opened, and only then is m_flgWrite set.
 			if( m_fileAccess.open(strFilePath + "\\" +strFileName, flg) ) {
 				return true;
 			} else {
