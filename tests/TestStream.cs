@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
+// Several tests read and write the settings file beside the program: run them one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// The program's SensorStream with only the transport replaced: bytes fed in are read back by
 /// CmdStream.DataReceived, and written commands are kept.

@@ -1,2 +1,0 @@
-using Xunit;
-public class SmokeTests { [Fact] public void Builds() { Assert.NotNull(new McbCmd()); } }
