@@ -1,0 +1,648 @@
+#define DEBUG
+
+using System;
+using System.Drawing;
+using System.ComponentModel;
+using System.Windows.Forms;
+using System.Threading;
+using System.Diagnostics;
+using System.Drawing.Drawing2D;
+
+namespace AccelViewer
+{
+	/// <summary>
+	/// MyGraphControlAgb の概要の説明です。
+	/// </summary>
+	public class MyGraphControlAgb : System.Windows.Forms.UserControl
+	{
+		// デフォルトは1000、（-1000～1000）
+		int m_nYMax;				// 加速度Ｙ軸最大値
+		int	m_nGYMax;				// ジャイロＹ軸最大値
+		int m_nXMax;				// Ｘ軸最大値
+		float m_fBatt;				// バッテリー電圧値
+		System.Drawing.Image	m_BattImage;		// バッテリーのキャプションのイメージ（nullも有）
+		string	m_strLabel;			// ラベル
+		System.DateTime m_baseTime;	// 基準T0時刻
+		bool	m_flgMemDisp;		// メモリ表示のフラグ
+		public System.Drawing.Point[] arrPointX;
+		public System.Drawing.Point[] arrPointY;
+		public System.Drawing.Point[] arrPointZ;
+		public System.Drawing.Point[] arrPointGX;
+		public System.Drawing.Point[] arrPointGY;
+		public System.Drawing.Point[] arrPointGZ;
+		System.Threading.Mutex mut;		// MUTEX
+		public bool	m_checkDspAccel;	// 加速度の表示・非表示フラグ
+		public bool	m_checkDspX;
+		public bool	m_checkDspY;
+		public bool	m_checkDspZ;
+		public bool	m_checkDspGyro;		// ジャイロの表示・非表示フラグ
+		public bool	m_checkDspGyroX;
+		public bool	m_checkDspGyroY;
+		public bool	m_checkDspGyroZ;
+		public System.Drawing.Pen m_PenX;
+		public System.Drawing.Pen m_PenY;
+		public System.Drawing.Pen m_PenZ;
+		public System.Drawing.Pen m_PenGX;
+		public System.Drawing.Pen m_PenGY;
+		public System.Drawing.Pen m_PenGZ;
+		public System.Drawing.Brush m_brushMask;
+
+		/// <summary> 
+		/// 必要なデザイナ変数です。
+		/// </summary>
+		private System.ComponentModel.Container components = null;
+
+		public MyGraphControlAgb()
+		{
+			/// デザイナ サポートに必要なコールです。
+			InitializeComponent();
+
+			// These are the default full-scale values for each sensor. They, and m_nXMax, are used
+			// as divisors in the scale transforms, so they must not be zero.
+			m_nYMax = 5000;
+			m_nGYMax = 500;
+			m_nXMax = 1000;
+			mut = new System.Threading.Mutex();
+            m_PenX = new Pen(Color.Blue);
+			m_PenY = new Pen(Color.Red);
+			m_PenZ = new Pen(Color.Green);
+			m_PenGX = new Pen(Color.Cyan);
+			m_PenGY = new Pen(Color.Fuchsia);
+			m_PenGZ = new Pen(Color.Lime);
+			m_brushMask = new System.Drawing.SolidBrush( Color.White );
+			m_flgMemDisp = false;
+			// ResizeRedraw is needed because every scale is computed from Width and Height on each
+			// paint. The double-buffer styles keep the repeated full redraws from flickering.
+			this.SetStyle(ControlStyles.ResizeRedraw, true);
+			this.SetStyle(ControlStyles.UserPaint, true);
+			this.SetStyle(ControlStyles.AllPaintingInWmPaint, true);
+			this.SetStyle(ControlStyles.OptimizedDoubleBuffer, true);
+			DoubleBuffered = true;
+		}
+
+		/// <summary> 
+		/// 使用されているリソースに後処理を実行します。
+		/// </summary>
+		private void DisposeComponents()
+		{
+			if( components != null )
+				components.Dispose();
+		}
+
+		#region コンポーネント デザイナで生成されたコード 
+		/// <summary> 
+		/// デザイナ サポートに必要なメソッドです。このメソッドの内容を 
+		/// コード エディタで変更しないでください。
+		/// </summary>
+		private void InitializeComponent()
+		{
+			this.SuspendLayout();
+			//
+			// MyGraphControlAgb
+			//
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
+			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+			this.BackColor = System.Drawing.Color.WhiteSmoke;
+			this.Name = "MyGraphControlAgb";
+			this.Click += new System.EventHandler(this.MyGraphControlAgb_Click);
+			this.ResumeLayout(false);
+
+		}
+		#endregion
+
+		public int SetData(int iScaleX, System.DateTime dtBaseTime, ref dataReceiveAgbCmd data)
+        {
+			int nMaxx = 0;
+			int nMaxcount;
+			uint tBase;
+			uint temp;
+
+			// The point arrays are replaced while the mutex is held, and the paint methods take
+			// the same mutex before reading them, so a paint never sees a half-built set of
+			// arrays.
+			mut.WaitOne();
+			// tBase becomes milliseconds since midnight of the base time, the unit that data.time
+			// is compared against. For example, 01:02:03.004 gives ((1*60+2)*60+3)*1000+4 =
+			// 3723004.
+			tBase = (uint)( dtBaseTime.Hour * 60);
+			temp = (uint)( dtBaseTime.Minute + tBase) * 60;
+			temp = (uint)( dtBaseTime.Second + temp) * 1000;
+			tBase = (uint)dtBaseTime.Millisecond + temp;
+			m_baseTime = dtBaseTime;
+			m_nXMax = iScaleX;
+			// The array size comes from GZ alone. A mismatch in the other lists is only logged
+			// here; it is not corrected.
+			nMaxcount = data.GZ.Count;
+			if( nMaxcount != data.AX.Count ||
+				nMaxcount != data.AY.Count ||
+				nMaxcount != data.AZ.Count ||
+				nMaxcount != data.GX.Count ||
+				nMaxcount != data.GY.Count ||
+				nMaxcount != data.time.Count )
+			{
+				// 描画できない可能性がある！
+				System.Diagnostics.Debug.WriteLine( "描画データ数不一致！" );
+				System.Diagnostics.Debug.WriteLine( "time : " + data.time.Count );
+				System.Diagnostics.Debug.WriteLine( "AX   : " + data.AX.Count );
+				System.Diagnostics.Debug.WriteLine( "AY   : " + data.AY.Count );
+				System.Diagnostics.Debug.WriteLine( "AZ   : " + data.AZ.Count );
+				System.Diagnostics.Debug.WriteLine( "GX   : " + data.GX.Count );
+				System.Diagnostics.Debug.WriteLine( "GY   : " + data.GY.Count );
+				System.Diagnostics.Debug.WriteLine( "GZ   : " + data.GZ.Count );
+			}
+			arrPointX = new System.Drawing.Point[nMaxcount];
+			arrPointY = new System.Drawing.Point[nMaxcount];
+			arrPointZ = new System.Drawing.Point[nMaxcount];
+			arrPointGX = new System.Drawing.Point[nMaxcount];
+			arrPointGY = new System.Drawing.Point[nMaxcount];
+			arrPointGZ = new System.Drawing.Point[nMaxcount];
+
+			try
+			{
+				// The loop walks from the newest sample back. The first sample older than the base
+				// time is pinned to X=0 and the loop stops there, so any earlier entries keep the
+				// default point (0,0).
+				for( int i = nMaxcount - 1; i >= 0; i -- )
+			    {
+					if( data.time[i] < tBase )		// ※基準時間以前のデータはX=0に合わせる。
+					{
+						arrPointX[i].X = 0;
+						arrPointX[i].Y = data.AX[i];
+						arrPointY[i].X = 0;
+						arrPointY[i].Y = data.AY[i];
+						arrPointZ[i].X = 0;
+						arrPointZ[i].Y = data.AZ[i];
+						arrPointGX[i].X = 0;
+						arrPointGX[i].Y = data.GX[i];
+						arrPointGY[i].X = 0;
+						arrPointGY[i].Y = data.GY[i];
+						arrPointGZ[i].X = 0;
+						arrPointGZ[i].Y = data.GZ[i];
+						break;
+					}
+					else
+					{
+						// X is milliseconds after the base time, which is the same unit as m_nXMax
+						// on the horizontal axis.
+						nMaxx = (int)(data.time[i] - tBase);	// 基準時間を0とした時間
+						arrPointX[i].X = nMaxx;
+						arrPointX[i].Y = data.AX[i];
+						arrPointY[i].X = nMaxx;
+						arrPointY[i].Y = data.AY[i];
+						arrPointZ[i].X = nMaxx;
+						arrPointZ[i].Y = data.AZ[i];
+						arrPointGX[i].X = nMaxx;
+						arrPointGX[i].Y = data.GX[i];
+						arrPointGY[i].X = nMaxx;
+						arrPointGY[i].Y = data.GY[i];
+						arrPointGZ[i].X = nMaxx;
+						arrPointGZ[i].Y = data.GZ[i];
+					}
+				}
+			}
+			catch( System.Exception e )
+			{
+				System.Diagnostics.Debug.WriteLine( "描画処理エラー\n[" + e.Message + "]\n" );
+			}
+			finally
+			{
+				mut.ReleaseMutex();
+			}
+			// The return value is the number of samples taken from GZ, not the number that were
+			// actually placed.
+			return nMaxcount;
+		}
+
+		/// <summary>
+		/// ジャイロの描画
+		/// 
+		/// 描画条件：m_checkDspGyro = true
+		/// </summary>
+        public void DrawGyro(Graphics g)
+        {
+			int nCount;
+			Point[]	arrPoint;
+			int nMaxy;
+			StringFormat strFormat;
+			int ofsX;
+			Font drawFont = new Font("small font", 6);
+			SizeF SizeString;
+
+			g.ResetTransform();
+			
+			// DrawImage時のAlpha対応（アルファブレンド処理）
+			g.CompositingMode = CompositingMode.SourceOver;
+			// 座標系設定
+			g.Transform = new Matrix( 1, 0, 0, -1, 0, 0 );
+ 			g.TranslateTransform( 120, this.Height / 2, MatrixOrder.Append );
+			// The vertical range is ±m_nGYMax*10 world units. For example, 500 gives ±5000, with a
+			// silver line every 1000.
+			g.ScaleTransform( (this.Width - 170) / (float)m_nXMax, this.Height / (float)(m_nGYMax * 20) );
+			// 横ライン
+			for( nMaxy = m_nGYMax * -10; nMaxy < m_nGYMax * 10; nMaxy += 1000 )
+			{
+				g.DrawLine(System.Drawing.Pens.Silver, 0, nMaxy, m_nXMax, nMaxy);
+			}
+			if(m_checkDspGyro)
+			{
+				// ジャイロの波形
+				if( (arrPoint = arrPointGX) != null && arrPoint.Length > 1)
+				{
+					if( m_checkDspGyroX )
+						g.DrawLines(m_PenGX, arrPoint);
+					if( m_checkDspGyroY )
+						g.DrawLines(m_PenGY, arrPointGY);
+					if( m_checkDspGyroZ )
+						g.DrawLines(m_PenGZ, arrPointGZ);
+				}
+			}
+			// マスクを入れる
+			ofsX = m_nXMax;
+			// The mask width uses integer division. For m_nXMax=1000 it is 1000/500*50 = 100
+			// units, which is 10% of the span; below 500 the width becomes 0.
+			g.FillRectangle( m_brushMask, ofsX, -20000, ofsX/500*50, 40000 );
+			// カーソル
+			nMaxy = m_nXMax;
+			g.DrawLine( Pens.Black, nMaxy, -20000, nMaxy, 40000 );
+
+			g.ResetTransform();
+			// DrawImage時のAlpha対応（アルファブレンド処理）
+			g.CompositingMode = CompositingMode.SourceOver;
+
+			// ジャイロの文字
+			g.TranslateTransform( 120, this.Height * 0.5F );
+			SizeString = g.MeasureString("-9999", drawFont);
+			strFormat = new StringFormat();
+			strFormat.Alignment = StringAlignment.Far;
+
+			// There is one scale label per step. m_nGYMax=500 gives n from -5 to 5 and labels from
+			// 500 down to -500. The sign is negated because screen Y grows downward.
+			for(nCount = m_nGYMax / -100; nCount <= m_nGYMax / 100; nCount ++)
+			{
+				float	sy;
+
+				sy = (float)(this.Height / (m_nGYMax * 0.02) * nCount);
+				g.DrawString(string.Format("{0, 4}", nCount * -100), drawFont, Brushes.Black, 
+					new RectangleF(this.Width - 170,
+							SizeString.Height * -0.5F + sy, 
+							SizeString.Width, 
+							SizeString.Height), 
+					strFormat);
+			}
+		}
+
+        /// <summary>
+		/// 目盛り描画
+		/// 
+		/// 描画条件：常時
+		/// </summary>
+		public void DrawScaleNum(Graphics g)
+		{
+			int nMaxy;
+			Font drawFont = new Font("small font", 6);
+			SizeF SizeString = new System.Drawing.SizeF();
+			int ofsX;
+
+			g.ResetTransform();
+			// DrawImage時のAlpha対応（アルファブレンド処理）
+			g.CompositingMode = CompositingMode.SourceOver;
+			// 座標系設定
+			g.Transform = new Matrix( 1, 0, 0, -1, 0, 0 );
+ 			g.TranslateTransform( 120, this.Height / 2, MatrixOrder.Append );
+			g.ScaleTransform( (this.Width - 170) / (float)m_nXMax, this.Height / (float)(m_nGYMax * 20) );
+			// マスクを入れる
+			ofsX = m_nXMax;
+			// The mask and cursor repeat the ones in DrawGyro so that the scale labels drawn
+			// afterwards sit on a clean margin.
+			g.FillRectangle( m_brushMask, ofsX, -20000, ofsX/500*50, 40000 );
+			// カーソル
+			nMaxy = m_nXMax;
+			g.DrawLine( Pens.Black, nMaxy, -20000, nMaxy, 40000 );
+
+			g.ResetTransform();
+			// DrawImage時のAlpha対応（アルファブレンド処理）
+			g.CompositingMode = CompositingMode.SourceOver;
+
+			// ジャイロの文字
+			g.TranslateTransform( 120, this.Height * 0.5F );
+			SizeString = g.MeasureString("-9999", drawFont);
+			StringFormat strFormat = new StringFormat();
+			strFormat.Alignment = StringAlignment.Far;
+
+			// ジャイロ
+			for(nMaxy = m_nGYMax / -100; nMaxy <= m_nGYMax / 100; nMaxy ++)
+			{
+				float	sy;
+
+				sy = (float)(this.Height / (m_nGYMax * 0.02) * nMaxy);
+				g.DrawString(string.Format("{0, 4}", nMaxy * -100), drawFont, Brushes.Black, 
+					new RectangleF(this.Width - 170,
+							SizeString.Height * -0.5F + sy, 
+							SizeString.Width, 
+							SizeString.Height), 
+					strFormat);
+			}
+		}
+
+		/// <summary>
+		/// 描画処理
+		/// </summary>
+        protected override void OnPaint(PaintEventArgs e)
+        {
+			int nCount;
+			Point[]	arrPoint;
+			Font drawFont = new Font("small font", 6);
+			int ofsX;
+			int nStart;
+			int TimeWidth;
+			int nSec;
+			int nTimeOfSec;
+			SizeF SizeString = new System.Drawing.SizeF();
+			StringFormat strFormat;
+			float	align;
+
+			if(!DesignMode)
+			{
+				// The origin for the left-side labels and the label text is x=120 at mid-height,
+				// matching the waveform origin before the Y flip is applied.
+				e.Graphics.TranslateTransform(120, this.Height * 0.5F);
+				SizeString = e.Graphics.MeasureString("-99999", drawFont);
+				strFormat = new StringFormat();
+				strFormat.Alignment = StringAlignment.Far;
+
+				for(nCount = m_nYMax / -1000; nCount <= m_nYMax / 1000; nCount ++)
+				{
+					float	sy;
+
+					sy = (float)(this.Height / (m_nYMax * 0.002) * nCount);
+					e.Graphics.DrawString( string.Format("{0, 5}", nCount * -1000), 
+											drawFont, 
+											Brushes.Black, 
+											new RectangleF(-30, 
+												SizeString.Height * -0.5F + sy, 
+												SizeString.Width, 
+												SizeString.Height), 
+											strFormat);
+				}
+				drawFont = new Font("small font", 10, FontStyle.Bold);
+				// ラベル
+				e.Graphics.DrawString(m_strLabel, drawFont, Brushes.Black, 
+							new RectangleF(-120, -8, 100, 16));
+				if(	m_BattImage != null )
+				{
+					// バッテリー情報
+					e.Graphics.DrawImage(m_BattImage,
+										new Rectangle(-95, 12, 40, 16));
+					drawFont = new Font("small font", 10);
+					e.Graphics.DrawString( m_fBatt.ToString("F2") + "V", drawFont, Brushes.Black, 
+										-90, 
+										30 );
+				}
+				// 座標系設定
+				e.Graphics.Transform = new Matrix( 1, 0, 0, -1, 0, 0 );
+ 				e.Graphics.TranslateTransform( 120, this.Height / 2, MatrixOrder.Append );
+				// The vertical range is ±m_nYMax milli-g. For example, the default 5000 gives
+				// horizontal lines every 1000.
+				e.Graphics.ScaleTransform( (this.Width - 170) / (float)m_nXMax, this.Height / (float)(m_nYMax * 2) );
+
+				// 時計上秒線
+				for(ofsX = 1000 - m_baseTime.Millisecond; ofsX < m_nXMax; ofsX += 1000)
+				{
+					int nmaxline;
+
+					nmaxline = m_nYMax;
+					// 縦線を引く
+					e.Graphics.DrawLine(System.Drawing.Pens.LightGray, 
+								ofsX, nmaxline, 
+								ofsX, - nmaxline);
+				}
+				// 画面保護
+				mut.WaitOne();
+				// 横線
+				for( nStart = -m_nYMax; nStart < m_nYMax; nStart += 1000 )
+				{
+					e.Graphics.DrawLine(System.Drawing.Pens.LightGray, 0, nStart, m_nXMax, nStart);
+				}
+				// 生成時刻
+				e.Graphics.DrawLine(System.Drawing.Pens.Black, 0, 0, m_nXMax, 0);
+				// 縦線
+				// Drawn here in the accel space, not after DrawGyro: Mono's libgdiplus reuses the width
+				// it computed for Pens.Black under the gyro scale, which makes a 40 px bar over the
+				// mG labels.
+				e.Graphics.DrawLine(System.Drawing.Pens.Black, 0, m_nYMax, 0, -m_nYMax);
+
+				if(m_checkDspAccel)
+				{
+					// 加速度の波形
+					if( (arrPoint = arrPointX) != null && arrPoint.Length > 1)
+					{
+						if( m_checkDspX )
+							e.Graphics.DrawLines(m_PenX, arrPoint);
+						if( m_checkDspY )
+							e.Graphics.DrawLines(m_PenY, arrPointY);
+						if( m_checkDspZ )
+							e.Graphics.DrawLines(m_PenZ, arrPointZ);
+					}
+				}
+				// ジャイロの描画
+				DrawGyro(e.Graphics);
+
+				if( m_flgMemDisp )
+				{
+					this.DrawScaleNum(e.Graphics);
+				}
+				mut.ReleaseMutex();
+				e.Graphics.ResetTransform();
+				// DrawImage時のAlpha対応（アルファブレンド処理）
+				e.Graphics.CompositingMode = CompositingMode.SourceOver;
+				e.Graphics.TranslateTransform(120, this.Height * 0.5F);
+
+				// 時刻
+				if( m_baseTime != DateTime.MinValue)
+				{
+					DateTime dt;
+					DateTime dt2;
+
+					// 時刻差
+					if( m_nXMax < 30000 )
+					{
+						if( m_nXMax < 10000 )
+							nSec = 1;
+						else
+							nSec = 5;
+					}
+					else
+						nSec = 10;
+					dt2 = m_baseTime;
+					// This rounds up to the next multiple of nSec seconds and then drops the
+					// milliseconds. For example, with a base of 12:34:07.300 and nSec=5, adding 3
+					// s gives :10.300, and removing the milliseconds gives :10.000.
+					dt2 = dt2.AddSeconds(nSec - (m_baseTime.Second % nSec));
+					dt = dt2.AddMilliseconds(-m_baseTime.Millisecond);
+					dt2 = dt;
+					// 時刻フォント
+					drawFont = new Font("small font", 7);
+					// ベースからカーソルまでの差分
+					TimeSpan ts = dt - m_baseTime;
+					// Only the seconds and milliseconds of the difference are used. This holds
+					// because the difference is always less than nSec seconds. In the example
+					// above, TimeWidth is 2700.
+					TimeWidth = ts.Milliseconds + (ts.Seconds*1000);
+					nTimeOfSec = 0;
+					// ベースから秒おきに描画
+					for(ofsX = TimeWidth; ofsX < m_nXMax; ofsX += (nSec*1000))
+					{
+						int	nMinute;
+						int nSecond;
+						string strStr;
+
+						// This converts a time in milliseconds to pixels past the origin using the
+						// same X scale as the waveforms.
+						align = (this.Width - 170) / (float)m_nXMax * ofsX;
+						dt = dt2.AddSeconds(nTimeOfSec);
+						nSecond = dt.Second;
+						nMinute = dt.Minute;
+						strStr = nMinute.ToString("00") + ":" + nSecond.ToString("00");
+						SizeString = e.Graphics.MeasureString(strStr, drawFont);
+						// A label that would extend past the left edge of the plot is skipped. The
+						// WhiteSmoke fill hides grid lines behind the text.
+						if(align - SizeString.Width/2 > 0)
+						{
+							e.Graphics.FillRectangle(System.Drawing.Brushes.WhiteSmoke, 
+								align - (SizeString.Width / 2),
+								this.Height * 0.5F - SizeString.Height * 1.3f,
+								SizeString.Width,
+								SizeString.Height);
+							e.Graphics.DrawString(strStr,
+								drawFont,
+								System.Drawing.Brushes.Black,
+								align - (SizeString.Width / 2),
+								this.Height * 0.5F - SizeString.Height * 1.3f);
+						}
+						nTimeOfSec += nSec;
+					}
+				}
+			}
+		}
+
+		private void MyGraphControlAgb_Click(object sender, System.EventArgs e)
+		{
+			// A click forces a repaint.
+			this.Invalidate();	
+		}
+
+		/// <summary>
+		/// バッテリーの設定
+		/// </summary>
+		/// <param name="fBatt">バッテリー値（0なら設定なし）</param>
+		/// <param name="BattImage">バッテリーの画像</param>
+        public void SetBatt(float fBatt, System.Drawing.Image BattImage)
+		{
+			m_fBatt = fBatt;
+			// A value of 0 keeps the previous image, while the voltage itself is always
+			// overwritten.
+			if( fBatt != 0 )
+				m_BattImage = BattImage;
+		}
+
+		/// <summary>
+		/// ラベルの設定
+		/// </summary>
+		/// <param name="strLabel">ラベル</param>
+		public void SetLabel(string strLabel)
+		{
+			m_strLabel = strLabel;
+		}
+		
+		/// <summary>
+		/// 加速度最大値の設定
+		/// </summary>
+		/// <param name="nMaxMG">最大値（1000mGのとき1000、5000mGのとき5000）を指定</param>
+		public bool SetMaxMG(int nMaxMG)
+		{
+			m_nYMax = nMaxMG;
+			return true;
+		}
+
+		/// <summary>
+		/// ジャイロ最大値の設定
+		/// </summary>
+		/// <param name="nMaxDps">最大値（100dpsのとき100、500dpsのとき500）を指定</param>
+		public bool SetMaxDps( int nMaxDps )
+		{
+			m_nGYMax = nMaxDps;
+			return true;
+		}
+
+		/// <summary>
+		/// 表示フラグ
+		/// </summary>
+		/// <param name="chkAcl">加速度の表示・非表示フラグ</param>
+		/// <param name="chkX">　加速度Ｘ軸表示フラグ</param>
+		/// <param name="chkY">  加速度Ｙ軸表示フラグ</param>
+		/// <param name="chkZ">  加速度Ｚ軸表示フラグ</param>
+		/// <param name="chkGyr">ジャイロの表示・非表示フラグ</param>
+		/// <param name="chkGX"> ジャイロＸ軸表示フラグ</param>
+		/// <param name="chkGY"> ジャイロＹ軸表示フラグ</param>
+		/// <param name="chkGZ"> ジャイロＺ軸表示フラグ</param>
+		public void SetDspLine( bool chkAcl, bool chkX, bool chkY, bool chkZ, 
+							    bool chkGyr, bool chkGX, bool chkGY, bool chkGZ )
+		{
+			m_checkDspAccel = chkAcl;
+			m_checkDspX = chkX;
+			m_checkDspY = chkY;
+			m_checkDspZ = chkZ;
+			m_checkDspGyro = chkGyr;
+			m_checkDspGyroX = chkGX;
+			m_checkDspGyroY = chkGY;
+			m_checkDspGyroZ = chkGZ;
+		}
+
+		/// <summary>
+		/// フラグの設定
+		/// </summary>
+		/// <param name="bFlg">メモリ表示のフラグ</param>
+		public void SetMemDspMode(bool bFlg)
+		{
+			m_flgMemDisp = bFlg;
+		}
+
+		/// <summary>
+		/// 波形の色設定
+		/// </summary>
+		/// <param name="x">加速度Ｘ軸</param>
+		/// <param name="y">加速度Ｙ軸</param>
+		/// <param name="z">加速度Ｚ軸</param>
+		/// <param name="gx">ジャイロＸ軸</param>
+		/// <param name="gy">ジャイロＹ軸</param>
+		/// <param name="gz">ジャイロＺ軸</param>
+		public void SetColor(Color x, Color y, Color z, 
+							Color gx, Color gy, Color gz)
+		{
+            // The new pens replace the old ones; the previous pens are not disposed here.
+            m_PenX = new Pen(x);
+			m_PenY = new Pen(y);
+			m_PenZ = new Pen(z);
+			m_PenGX = new Pen(gx);
+			m_PenGY = new Pen(gy);
+			m_PenGZ = new Pen(gz);
+		}
+		protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
+		{
+			if(disposing)
+			{
+				try
+				{
+					DisposeComponents();
+				}
+				finally
+				{
+					// base.Dispose runs even if disposing the components throws.
+					base.Dispose(true);
+				}
+			}
+			else
+				base.Dispose(false);
+		}
+	}
+}

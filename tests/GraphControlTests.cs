@@ -1,0 +1,56 @@
+using System;
+using System.Drawing;
+using AccelViewer;
+using Xunit;
+
+// SetData places each sample at (ms after the base time, value) and returns the sample count.
+// Samples before the base time are outside the window: the newest of them is pinned to the
+// left edge (X = 0) and older ones are left at (0,0) without their values.
+public class GraphControlTests
+{
+    static readonly DateTime Base = new DateTime(2026, 1, 1, 12, 0, 0);
+    const uint T0 = 12 * 3600 * 1000;
+    static readonly Point[] Expected = { new Point(0, 0), new Point(0, 2), new Point(100, 3), new Point(300, 4) };
+
+    [Fact]
+    public void SenbSamplesLaidOutFromBaseTime()
+    {
+        var d = new dataReceiveSenbCmd();
+        d.init();
+        d.addData(T0 - 900, 0, 0, 1);
+        d.addData(T0 - 500, 0, 0, 2);
+        d.addData(T0 + 100, 0, 0, 3);
+        d.addData(T0 + 300, 0, 0, 4);
+        var g = new MyGraphControl();
+        Assert.Equal(4, g.SetData(1000, Base, ref d));
+        Assert.Equal(Expected, g.arrPointZ);
+    }
+
+    [Fact]
+    public void AgbSamplesLaidOutFromBaseTime()
+    {
+        var d = new dataReceiveAgbCmd();
+        d.init();
+        d.addData(T0 - 900, 0, 0, 0, 0, 0, 1);
+        d.addData(T0 - 500, 0, 0, 0, 0, 0, 2);
+        d.addData(T0 + 100, 0, 0, 0, 0, 0, 3);
+        d.addData(T0 + 300, 0, 0, 0, 0, 0, 4);
+        var g = new MyGraphControlAgb();
+        Assert.Equal(4, g.SetData(1000, Base, ref d));
+        Assert.Equal(Expected, g.arrPointGZ);
+    }
+
+    [Fact]
+    public void AgebSamplesLaidOutFromBaseTime()
+    {
+        var d = new dataReceiveAgebCmd();
+        d.init();
+        d.addData(T0 - 900, 0, 0, 0, 0, 0, 0, 0, 1);
+        d.addData(T0 - 500, 0, 0, 0, 0, 0, 0, 0, 2);
+        d.addData(T0 + 100, 0, 0, 0, 0, 0, 0, 0, 3);
+        d.addData(T0 + 300, 0, 0, 0, 0, 0, 0, 0, 4);
+        var g = new MyGraphControlAgeb();
+        Assert.Equal(4, g.SetData(1000, Base, ref d));
+        Assert.Equal(Expected, g.arrPointAD2);
+    }
+}
