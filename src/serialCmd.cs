@@ -267,6 +267,7 @@ public class SerialCmd : CmdStream, IDisposable
 {
     public SerialPort     m_Port;
     public Mutex          mut;
+    Thread                m_RxThread;
 
 
 
@@ -420,6 +421,14 @@ public class SerialCmd : CmdStream, IDisposable
 
             // 通信バッファをクリア
             m_Port.DiscardInBuffer();
+
+            // Mono never raises DataReceived, so there a thread polls the port until Close.
+            if(Type.GetType("Mono.Runtime") != null)
+            {
+                m_RxThread = new Thread(RxPoll);
+                m_RxThread.IsBackground = true;
+                m_RxThread.Start();
+            }
         }
         catch(System.Exception)
         {
@@ -438,6 +447,11 @@ public class SerialCmd : CmdStream, IDisposable
     public bool Close()
     {
         mut.WaitOne();
+        // Ends the Mono receive thread before the port closes.
+        Thread th = m_RxThread;
+        m_RxThread = null;
+        if(th != null)
+            th.Join();
         try
         {
             m_Port.DiscardInBuffer();
@@ -456,6 +470,17 @@ public class SerialCmd : CmdStream, IDisposable
     private void OnDataReceived(object sender, System.IO.Ports.SerialDataReceivedEventArgs e)
     {
         DataReceived(sender, e);
+    }
+
+    private void RxPoll()
+    {
+        while(m_RxThread == Thread.CurrentThread && m_Port.IsOpen)
+        {
+            if(m_Port.BytesToRead > 0)
+                DataReceived(m_Port, null);
+            else
+                Thread.Sleep(5);
+        }
     }
 
     protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
