@@ -482,7 +482,8 @@ namespace AccelViewer
                     }
                 }
 
-                // The elapsed replay time starts again from zero for the new recording.
+                // The replay clock is set again from the new recording's first sample by the first
+                // draw tick that has data (fncDrawBaseTime).
                 m_tsMem = new TimeSpan(0L);
                 m_flgMemDspStart = true;
 
@@ -568,6 +569,7 @@ namespace AccelViewer
                         ArrangeGraphMcb();
                         break;
                 }
+                dispMaxMag();   // 表示フラグをグラフへ
                 // The draw timer uses the sampling draw interval in milliseconds, so the replay
                 // updates at the same rate as live display.
                 timer_memoryDrawTiming.Interval = m_settingData.m_Sampling.iDrawInterval;

@@ -472,6 +472,7 @@ namespace AccelViewer
 
 			//描画の変更処理
 			fncToolEnableCtrl();
+			dispMaxMag();		// 表示フラグをグラフへ
 			this.Invalidate(true);
 
 			m_flgRunning = true;

@@ -804,8 +804,8 @@ namespace AccelViewer
 		#region 表示幅変更イベント
 		private void numericUpDown_WidthTime_ValueChanged(System.Object sender, System.EventArgs e)
 		{
-			// A new width only needs a repaint while measuring. When stopped, the value is picked
-			// up at the next paint.
+			// The draw timers read the width at every tick, so a new width shows from the next
+			// tick while measuring, and from the next run when stopped.
 			if (m_flgRunning)
 			{
 				// 画面更新
