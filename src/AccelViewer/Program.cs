@@ -18,6 +18,7 @@ namespace AccelViewer
             {
                 return;
             }
+            Application.Run(new Form1());
         }
     }
 }
