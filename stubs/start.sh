@@ -14,6 +14,9 @@ python3 stubs/sensor_receivers.py $DIR &
 STUB=$!
 trap 'kill $STUB' EXIT
 while [ ! -e $DIR/port7 ]; do kill -0 $STUB; sleep 0.1; done
-X=
-[ -n "$DISPLAY" ] || X="xvfb-run -a"
-MONO_IOMAP=all LANG=C.UTF-8 $X env LD_PRELOAD=$DIR/ioctl_pty.so mono bin/Debug/net48/AccelViewer.exe
+export MONO_IOMAP=all LANG=C.UTF-8
+if [ -n "$DISPLAY" ]; then
+    env LD_PRELOAD=$DIR/ioctl_pty.so mono bin/Debug/net48/AccelViewer.exe
+else
+    xvfb-run -a -s "-screen 0 1440x900x24" env LD_PRELOAD=$DIR/ioctl_pty.so mono bin/Debug/net48/AccelViewer.exe
+fi
