@@ -236,11 +236,11 @@ public class AgmbCmd : CmdResp
             }
             else if ((strLine.Length >= 11 ) && strLine.Substring(0, 11).ToLower() == "mem entry 7")
             {
-                m_flgMemlrNo = 6;
+                m_flgMemlrNo = 7;
             }
             else if ((strLine.Length >= 11 ) && strLine.Substring(0, 11).ToLower() == "mem entry 8")
             {
-                m_flgMemlrNo = 7;
+                m_flgMemlrNo = 8;
             }
             else if ((strLine.Length >= 2) && strLine.Substring(0, 2).ToLower() == "ok")
             {
@@ -490,7 +490,7 @@ public class AgmbCmd : CmdResp
     {
         // command string
         // mem listNo
-        //    listNo    1-7
+        //    listNo    1-8
 
         switch (iMemNo)
         {

@@ -62,6 +62,22 @@ public class CmdLayerTests
     }
 
     [Fact]
+    public void MemoryListEntriesLandInTheirSlots()
+    {
+        var s = new TestStream();
+        var agmb = new AgmbCmd();
+        s.SetCmdResp(agmb);
+        agmb.SetMemlrCmd(false);
+        agmb.GetMemList(false);
+        s.Feed("mem entry 7\r\n7\t2026/12/14 10:00:00\t[agmctb 100000000 20 1 0]\r\nmem entry 8\r\n8\t2026/12/14 11:00:00\t[agmctb 110000000 20 1 0]\r\nok\r\n");
+        dataReceiveMemlrCmd list = null;
+        agmb.getRspMemlrDat(ref list);
+        Assert.Equal(0, agmb.GetRetCmd());
+        Assert.Equal("7  2026/12/14 10:00:00  [agmctb 100000000 20 1 0]", list.arrMemlrData[6]);
+        Assert.Equal("8  2026/12/14 11:00:00  [agmctb 110000000 20 1 0]", list.arrMemlrData[7]);
+    }
+
+    [Fact]
     public void RecordSplitAcrossReadsThenBatteryVolt()
     {
         var s = new TestStream();
