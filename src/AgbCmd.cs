@@ -8,7 +8,6 @@ public class AgbCmd : CmdResp
     /// Holds the outcome of the last command. The result code stays -1 until a reply replaces it.
     /// </summary>
     public class _command_resp{
-        public string strCmdName;
         public DateTime dtSendDt; // 送信日時
         public Int16 iResult;
     };
@@ -378,6 +377,7 @@ public class AgbCmd : CmdResp
     public void SetMemlrCmd(bool bAbsolute) {
         m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
         m_CommandRsp.iResult = -1;        // -1の間は未結果
+        m_rspMemlrDat.init();
 
         m_strCmd = "memlr";
     }

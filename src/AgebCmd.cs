@@ -11,7 +11,6 @@ public class AgebCmd : CmdResp
     protected readonly _command_resp m_CommandRsp = new _command_resp();
     public class _command_resp
     {
-        public string strCmdName;
         public DateTime dtSendDt;
         public Int16 iResult;
     }
@@ -416,6 +415,7 @@ public class AgebCmd : CmdResp
     {
         m_CommandRsp.dtSendDt = DateTime.Now;
         m_CommandRsp.iResult = -1;
+        m_rspMemlrDat.init();
 
         m_strCmd = "memlr";
     }

@@ -820,6 +820,7 @@ public class AgmbCmd : CmdResp
 	{
 		m_CommandRsp.dtSendDt = DateTime.Now;
 		m_CommandRsp.iResult = -1;
+		m_rspMemlrDat.init();
 
 		m_strCmd = GetMemlrCmd(bAbsolute);
 	}

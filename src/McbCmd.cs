@@ -788,6 +788,7 @@ public class McbCmd : CmdResp
     {
         m_CommandRsp.dtSendDt = DateTime.Now;
         m_CommandRsp.iResult = -1;
+        m_rspMemlrDat.init();
         m_strCmd = "memlr";
     }
 

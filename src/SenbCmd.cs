@@ -5,13 +5,8 @@ public class SenbCmd : CmdResp
 {
     public class _command_resp
     {
-        public string strCmdName;
         public DateTime dtSendDt;
         public Int16 iResult;
-
-        public _command_resp()
-        {
-        }
     }
 
     protected List<byte> m_RxBin;
@@ -431,6 +426,7 @@ public class SenbCmd : CmdResp
     {
         m_CommandRsp.dtSendDt = DateTime.Now;
         m_CommandRsp.iResult = -1;
+        m_rspMemlrDat.init();
         m_strCmd = "memlr";
     }
 

@@ -21,12 +21,10 @@ public class dataReceiveSenbCmd
 	/// </summary>
 	public void init()
 	{
-		Monitor.Enter(this);
 		this.time = new List<int>();
 		this.X = new List<int>();
 		this.Y = new List<int>();
 		this.Z = new List<int>();
-		Monitor.Exit(this);
 	}
 
 	public void delList(int iSize)

@@ -9,13 +9,6 @@ public class pCmd : CmdResp
 	protected bool	m_bSnoop;
 	protected dataReceivePCmd   m_rspBinDat;
 
-	public pCmd()
-	{
-		m_RxBin = new List<byte>();
-		m_rspBinDat = new dataReceivePCmd();
-		m_rspBinDat.init();
-	}
-
 	protected string Get_pCmd(
 		bool bAbsolute,
 		UInt32	nStartTime,

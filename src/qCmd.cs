@@ -12,13 +12,6 @@ public class qCmd : CmdResp
 
   protected dataReceiveQCmd m_rspBinDat;
 
-  public qCmd()
-  {
-    m_RxBin = new List<Byte>();
-    m_rspBinDat = new dataReceiveQCmd();
-    m_rspBinDat.init();
-  }
-
   //qCmd fn
   protected string Get_qCmd(bool bAbsolute    ///< [in] Absolute or Relative
                           , uint nStartTime   ///< [in] Start Time

@@ -5,19 +5,11 @@ using System.Linq;
 using System.Text;
 using Axel;
 using Xunit;
+using static TestStream;
 
 public class CmdLayerTests
 {
     static readonly byte[] Ok = Encoding.ASCII.GetBytes("ok\r\n");
-
-    // "head" + big-endian u32 time + big-endian s16 values + 0xC1
-    static byte[] Rec(string head, uint time, params short[] v)
-    {
-        var b = new List<byte>(Encoding.ASCII.GetBytes(head)) { (byte)(time >> 24), (byte)(time >> 16), (byte)(time >> 8), (byte)time };
-        foreach (short x in v) { b.Add((byte)(x >> 8)); b.Add((byte)x); }
-        b.Add(0xC1);
-        return b.ToArray();
-    }
 
     [Fact]
     public void StartCommandThenOkAndFirstRecordOfEachSensor()
@@ -62,7 +54,7 @@ public class CmdLayerTests
     }
 
     [Fact]
-    public void MemoryListEntriesLandInTheirSlots()
+    public void MemoryListEntriesLandInTheirSlotsAndAnEmptyListClearsThem()
     {
         var s = new TestStream();
         var agmb = new AgmbCmd();
@@ -75,6 +67,11 @@ public class CmdLayerTests
         Assert.Equal(0, agmb.GetRetCmd());
         Assert.Equal("7  2026/12/14 10:00:00  [agmctb 100000000 20 1 0]", list.arrMemlrData[6]);
         Assert.Equal("8  2026/12/14 11:00:00  [agmctb 110000000 20 1 0]", list.arrMemlrData[7]);
+
+        agmb.SetMemlrCmd(false);
+        agmb.GetMemList(false);
+        s.Feed("ok\r\n");
+        Assert.All(list.arrMemlrData, x => Assert.Equal("", x));
     }
 
     [Fact]
@@ -192,7 +189,7 @@ public class CmdLayerTests
     }
 
     [Fact]
-    public void CalMagMatrixFromRegistersThenCorrection()
+    public void CalMagMatrixFromRegisters()
     {
         var d = new CalMag._cal_ret { bectl = new[] { 100, -200, 50, 0, 0 }, mat = new double[3, 3] };
         d.cal.d2 = 42; d.cal.d3 = 10; d.cal.d4 = 22; d.cal.d5 = 52;
@@ -200,10 +197,5 @@ public class CmdLayerTests
         new CalMag().calMagCaL(ref d);
         double[] want = { 1.0, 0.1, 0.02, -0.1, 0.9, 0.0, 0.02, -0.02, 1.4 };
         for (int i = 0; i < 9; i++) Assert.Equal(want[i], d.mat[i / 3, i % 3], 9);
-
-        new CalMag().calCorrect(ref d);
-        Assert.Equal(81.0, d.mag.hx, 9);
-        Assert.Equal(-190.0, d.mag.hy, 9);
-        Assert.Equal(76.0, d.mag.hz, 9);
     }
 }

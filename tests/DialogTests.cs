@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using AccelViewer;
 using Xunit;
+using static TestStream;
 
 /// <summary>
 /// The three settings dialogs as Form1 uses them: setData, ShowDialog, edit, a button, and the
@@ -11,11 +11,6 @@ using Xunit;
 /// </summary>
 public class DialogTests
 {
-    static T F<T>(object o, string name)
-    {
-        return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-    }
-
     // Runs act from a timer inside the modal loop; a dialog that stays open is closed (Cancel).
     static DialogResult ShowAndDo(Form f, Action act)
     {
@@ -36,19 +31,19 @@ public class DialogTests
         dlg.setData(ref s);
         DialogResult r = ShowAndDo(dlg, () =>
         {
-            F<CheckBox[]>(dlg, "checkBox_usePort")[2].Checked = true;
-            F<ComboBox[]>(dlg, "comboBox_portNo")[2].Text = "/dev/ttyUSB3";
-            F<TextBox[]>(dlg, "textBox_portLabel")[2].Text = "右手";
-            F<TextBox[]>(dlg, "textBox_csvFileName")[2].Text = "r.csv";
-            F<CheckBox[]>(dlg, "checkBox_overWrite")[2].Checked = true;
-            F<TextBox>(dlg, "textBox_folder").Text = "/tmp/csv";
-            F<NumericUpDown>(dlg, "numericUpDown_batteryHigh").Value = 4.1m;
-            F<CheckBox>(dlg, "checkBox_memMode").Checked = true;
-            F<CheckBox>(dlg, "checkBox_trgMode").Checked = true;
-            F<NumericUpDown>(dlg, "numericUpDown_trgTimeMM").Value = 5;
-            F<TextBox[]>(dlg, "textBox_trg")[6].Text = "300";
-            F<ComboBox>(dlg, "comboBox_trgSndPort").Text = "/dev/ttyUSB0";
-            F<Button>(dlg, "button_OK").PerformClick();
+            Field<CheckBox[]>(dlg, "checkBox_usePort")[2].Checked = true;
+            Field<ComboBox[]>(dlg, "comboBox_portNo")[2].Text = "/dev/ttyUSB3";
+            Field<TextBox[]>(dlg, "textBox_portLabel")[2].Text = "右手";
+            Field<TextBox[]>(dlg, "textBox_csvFileName")[2].Text = "r.csv";
+            Field<CheckBox[]>(dlg, "checkBox_overWrite")[2].Checked = true;
+            Field<TextBox>(dlg, "textBox_folder").Text = "/tmp/csv";
+            Field<NumericUpDown>(dlg, "numericUpDown_batteryHigh").Value = 4.1m;
+            Field<CheckBox>(dlg, "checkBox_memMode").Checked = true;
+            Field<CheckBox>(dlg, "checkBox_trgMode").Checked = true;
+            Field<NumericUpDown>(dlg, "numericUpDown_trgTimeMM").Value = 5;
+            Field<TextBox[]>(dlg, "textBox_trg")[6].Text = "300";
+            Field<ComboBox>(dlg, "comboBox_trgSndPort").Text = "/dev/ttyUSB0";
+            Field<Button>(dlg, "button_OK").PerformClick();
         });
         Assert.Equal(DialogResult.OK, r);
         dataPortBattery p = s.m_arrPortBattDat[2];
@@ -72,12 +67,12 @@ public class DialogTests
         dlg.setData(ref s);
         DialogResult r = ShowAndDo(dlg, () =>
         {
-            F<NumericUpDown>(dlg, "numericUpDown_samplingTime").Value = 10;
-            F<NumericUpDown>(dlg, "numericUpDown_averageCount").Value = 4;
-            F<NumericUpDown>(dlg, "numericUpDown_drawInterval").Value = 50;
-            F<NumericUpDown>(dlg, "numericUpDown_startTimeMargin").Value = 7;
-            F<CheckBox>(dlg, "checkBox_magCalCsvOut").Checked = true;
-            F<Button>(dlg, "button_OK").PerformClick();
+            Field<NumericUpDown>(dlg, "numericUpDown_samplingTime").Value = 10;
+            Field<NumericUpDown>(dlg, "numericUpDown_averageCount").Value = 4;
+            Field<NumericUpDown>(dlg, "numericUpDown_drawInterval").Value = 50;
+            Field<NumericUpDown>(dlg, "numericUpDown_startTimeMargin").Value = 7;
+            Field<CheckBox>(dlg, "checkBox_magCalCsvOut").Checked = true;
+            Field<Button>(dlg, "button_OK").PerformClick();
         });
         Assert.Equal(DialogResult.OK, r);
         dataSampling d = s.m_Sampling;
@@ -97,8 +92,8 @@ public class DialogTests
         sm.setData(ref s);
         foreach (Form f in new Form[] { pb, sm })
         {
-            Assert.False(F<Panel>(f, "panel_values").Enabled);
-            Assert.False(F<Button>(f, "button_OK").Enabled);
+            Assert.False(Field<Panel>(f, "panel_values").Enabled);
+            Assert.False(Field<Button>(f, "button_OK").Enabled);
         }
     }
 
@@ -111,16 +106,16 @@ public class DialogTests
         s.m_arrPortBattDat[3].strPortNo = "/dev/ttyS3";
         dlgMemDisp dlg = new dlgMemDisp();
         dlg.setData(ref s);
-        ComboBox port = F<ComboBox>(dlg, "comboBox_port");
-        ListBox list = F<ListBox>(dlg, "listBox_memData");
+        ComboBox port = Field<ComboBox>(dlg, "comboBox_port");
+        ListBox list = Field<ListBox>(dlg, "listBox_memData");
         Assert.Equal(new object[] { "/dev/ttyS1" }, port.Items.Cast<object>());
 
         // 1回目: ポートを選んでリスト取得
         Assert.Equal(DialogResult.OK, ShowAndDo(dlg, () =>
         {
             port.Text = "/dev/ttyS1";
-            F<TextBox>(dlg, "textBox_csvFileName").Text = "m.csv";
-            F<Button>(dlg, "button_OK").PerformClick();
+            Field<TextBox>(dlg, "textBox_csvFileName").Text = "m.csv";
+            Field<Button>(dlg, "button_OK").PerformClick();
         }));
         Assert.Equal("/dev/ttyS1", s.m_strMemCmdPort);
         Assert.Equal("m.csv", s.m_strMemCmdCsvFileName);
@@ -134,8 +129,8 @@ public class DialogTests
         Assert.Equal(DialogResult.OK, ShowAndDo(dlg, () =>
         {
             list.SelectedIndex = 4;
-            F<RadioButton>(dlg, "radioButton_erase").Checked = true;
-            F<Button>(dlg, "button_OK").PerformClick();
+            Field<RadioButton>(dlg, "radioButton_erase").Checked = true;
+            Field<Button>(dlg, "button_OK").PerformClick();
         }));
         Assert.Equal(new[] { 5, 3 }, new[] { s.m_iMemDataNo, s.m_iInitType });
 
@@ -149,7 +144,7 @@ public class DialogTests
         Assert.Equal(DialogResult.Yes, ShowAndDo(dlg, () =>
         {
             list.SelectedIndex = 2;
-            F<Button>(dlg, "button_csvPlay").PerformClick();
+            Field<Button>(dlg, "button_csvPlay").PerformClick();
         }));
         Assert.Equal(new[] { 3, 2 }, new[] { s.m_iMemDataNo, s.m_iInitType });
     }

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using AccelViewer;
 using Axel;
 using Xunit;
+using static TestStream;
 
 /// <summary>
 /// The draw timers' Tick handlers (issue 8), run on a Form1 built as Main builds it, with a gyb
@@ -20,15 +21,7 @@ public class DrawTimerTests
         public override void Write(string text) { base.Write(text); Feed("ok\r\n"); }
     }
 
-    static object Field(object o, string name) { return o.GetType().GetField(name, Any).GetValue(o); }
     static void Call(Form1 form, string name) { typeof(Form1).GetMethod(name, Any).Invoke(form, new object[] { null, EventArgs.Empty }); }
-
-    // "gyb" | time of day in ms | X Y Z | C1, all big-endian
-    static byte[] GybRecord(int ms, short x)
-    {
-        return new byte[] { 0x67, 0x79, 0x62, (byte)(ms >> 24), (byte)(ms >> 16), (byte)(ms >> 8), (byte)ms,
-                            (byte)(x >> 8), (byte)x, 0, 0, 0, 0, 0xC1 };
-    }
 
     static Form1 GybForm(out TestStream port)
     {
@@ -39,7 +32,7 @@ public class DrawTimerTests
         form.m_arrPort[0] = port;
         port.SetCmdResp(form.m_arrGybCmd[0]);
         form.m_arrGybCmd[0].SendGybCmd(true, 0, 20, 1, 0);   // "ok", then records follow as binary
-        ((NumericUpDown)Field(form, "numericUpDown_WidthTime")).Value = 10;
+        Field<NumericUpDown>(form, "numericUpDown_WidthTime").Value = 10;
         return form;
     }
 
@@ -57,8 +50,8 @@ public class DrawTimerTests
         using (Form1 form = GybForm(out port))
         {
             int now = (int)DateTime.Now.TimeOfDay.TotalMilliseconds;
-            port.Feed(GybRecord(now - 20000, 100));
-            port.Feed(GybRecord(now - 1000, 200));
+            port.Feed(Rec("gyb", (uint)(now - 20000), 100, 0, 0));
+            port.Feed(Rec("gyb", (uint)(now - 1000), 200, 0, 0));
 
             Call(form, "timer_drawGybTiming_Tick");
 
@@ -80,9 +73,9 @@ public class DrawTimerTests
             form.m_iPort = 0;
             form.m_flgMemDisp = true;
             form.m_flgMemDspStart = true;
-            ((Timer)Field(form, "timer_memoryDrawTiming")).Interval = 15000;
-            port.Feed(GybRecord(t0, 100));
-            port.Feed(GybRecord(t0 + 30000, 200));
+            Field<Timer>(form, "timer_memoryDrawTiming").Interval = 15000;
+            port.Feed(Rec("gyb", (uint)t0, 100, 0, 0));
+            port.Feed(Rec("gyb", (uint)(t0 + 30000), 200, 0, 0));
 
             Call(form, "timer_memoryDrawTiming_Tick");
             Assert.Equal(10000, form.m_arrGraphGyb[0].arrPointX[0].X);   // first sample at the right edge

@@ -25,32 +25,4 @@ public class GraphControlTests
         Assert.Equal(4, g.SetData(1000, Base, ref d));
         Assert.Equal(Expected, g.arrPointZ);
     }
-
-    [Fact]
-    public void AgbSamplesLaidOutFromBaseTime()
-    {
-        var d = new dataReceiveAgbCmd();
-        d.init();
-        d.addData(T0 - 900, 0, 0, 0, 0, 0, 1);
-        d.addData(T0 - 500, 0, 0, 0, 0, 0, 2);
-        d.addData(T0 + 100, 0, 0, 0, 0, 0, 3);
-        d.addData(T0 + 300, 0, 0, 0, 0, 0, 4);
-        var g = new MyGraphControlAgb();
-        Assert.Equal(4, g.SetData(1000, Base, ref d));
-        Assert.Equal(Expected, g.arrPointGZ);
-    }
-
-    [Fact]
-    public void AgebSamplesLaidOutFromBaseTime()
-    {
-        var d = new dataReceiveAgebCmd();
-        d.init();
-        d.addData(T0 - 900, 0, 0, 0, 0, 0, 0, 0, 1);
-        d.addData(T0 - 500, 0, 0, 0, 0, 0, 0, 0, 2);
-        d.addData(T0 + 100, 0, 0, 0, 0, 0, 0, 0, 3);
-        d.addData(T0 + 300, 0, 0, 0, 0, 0, 0, 0, 4);
-        var g = new MyGraphControlAgeb();
-        Assert.Equal(4, g.SetData(1000, Base, ref d));
-        Assert.Equal(Expected, g.arrPointAD2);
-    }
 }

@@ -1,7 +1,7 @@
-using System.Reflection;
 using System.Windows.Forms;
 using AccelViewer;
 using Xunit;
+using static TestStream;
 
 /// <summary>
 /// The main window as Program.Main builds it: the command-mode menu, the close path and the
@@ -9,11 +9,6 @@ using Xunit;
 /// </summary>
 public class MainWindowTests
 {
-    static T Field<T>(object o, string name)
-    {
-        return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-    }
-
     [Fact]
     public void CommandMenuSwitchesModeAndVisibleGraphs()
     {

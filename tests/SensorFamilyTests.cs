@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Xunit;
+using static TestStream;
 
 /// <summary>
 /// senb, agb and ageb: start and trigger texts, one record through SensorStream into the data lists
@@ -11,16 +12,6 @@ using Xunit;
 /// </summary>
 public class SensorFamilyTests
 {
-    // A big-endian record: name, u32 time, s16 values, 0xC1.
-    static byte[] Rec(string name, uint time, params short[] v)
-    {
-        var b = new List<byte>(Encoding.ASCII.GetBytes(name));
-        b.AddRange(new[] { (byte)(time >> 24), (byte)(time >> 16), (byte)(time >> 8), (byte)time });
-        foreach (short s in v) { b.Add((byte)(s >> 8)); b.Add((byte)s); }
-        b.Add(0xC1);
-        return b.ToArray();
-    }
-
     static readonly string Dir = Path.GetTempPath().TrimEnd('/');
 
     static string ReadCsv(string name)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Text;
 
 // Several tests read and write the settings file beside the program: run them one at a time.
@@ -30,4 +31,18 @@ public class TestStream : SensorStream
         DataReceived(this, null);
     }
     public void Feed(string text) { Feed(Encoding.ASCII.GetBytes(text)); }
+
+    // "head" + big-endian u32 time + big-endian s16 values + 0xC1
+    public static byte[] Rec(string head, uint time, params short[] v)
+    {
+        var b = new List<byte>(Encoding.ASCII.GetBytes(head)) { (byte)(time >> 24), (byte)(time >> 16), (byte)(time >> 8), (byte)time };
+        foreach (short x in v) { b.Add((byte)(x >> 8)); b.Add((byte)x); }
+        b.Add(0xC1);
+        return b.ToArray();
+    }
+
+    public static T Field<T>(object o, string name)
+    {
+        return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+    }
 }

@@ -37,14 +37,6 @@ namespace AccelViewer
             this.helpToolStripMenuItem = new ToolStripMenuItem("ヘルプ");
             this.abortToolStripMenuItem = new ToolStripMenuItem("バージョン情報");
             this.manualPDFToolStripMenuItem = new ToolStripMenuItem("マニュアル(PDF)");
-            this.toolStrip1 = new ToolStrip();
-            this.toolStripLabel1 = new ToolStripLabel();
-            this.toolStripLabel2 = new ToolStripLabel();
-            this.toolStripLabel3 = new ToolStripLabel();
-            this.toolStripLabel4 = new ToolStripLabel();
-            this.toolStripLabel5 = new ToolStripLabel();
-            this.toolStripLabel6 = new ToolStripLabel();
-            this.toolStripLabel7 = new ToolStripLabel();
             this.button_run = new Button();
             this.button_memoryRun = new Button();
             this.button_stop = new Button();
@@ -123,6 +115,7 @@ namespace AccelViewer
             this.agbToolStripMenuItem.Click += new EventHandler(this.agbToolStripMenuItem_Click);
             this.senbToolStripMenuItem.Click += new EventHandler(this.senbToolStripMenuItem_Click);
             this.gybToolStripMenuItem.Click += new EventHandler(this.gybToolStripMenuItem_Click);
+            this.agmbToolStripMenuItem.Checked = true;
             this.agmbToolStripMenuItem.Click += new EventHandler(this.agmbToolStripMenuItem_Click);
             this.mbToolStripMenuItem.Click += new EventHandler(this.mcbToolStripMenuItem_Click);
             this.AgmibToolStripMenuItem.Click += new EventHandler(this.AgmibToolStripMenuItem_Click);
@@ -132,13 +125,6 @@ namespace AccelViewer
             this.GyibToolStripMenuItem.Click += new EventHandler(this.GyibToolStripMenuItem_Click);
             this.abortToolStripMenuItem.Click += new EventHandler(this.abortToolStripMenuItem_Click);
             this.manualPDFToolStripMenuItem.Click += new EventHandler(this.manualPDFToolStripMenuItem_Click);
-            //
-            // toolStrip1 : どのコードからも参照されないため非表示
-            //
-            this.toolStrip1.Items.AddRange(new ToolStripItem[] {
-                this.toolStripLabel1, this.toolStripLabel2, this.toolStripLabel3, this.toolStripLabel4,
-                this.toolStripLabel5, this.toolStripLabel6, this.toolStripLabel7 });
-            this.toolStrip1.Visible = false;
             //
             // ツール行（メニューの下、グラフ上端54の上）
             //
@@ -259,7 +245,7 @@ namespace AccelViewer
                 this.panel_Accel, this.numericUpDown_HeightMG, this.panel_Gyro, this.numericUpDown_HeightDps,
                 this.panel_Mag, this.numericUpDown_Height_uT,
                 this.pictureBox_battHigh, this.pictureBox_battMid, this.pictureBox_battLow, this.pictureBox_battNon,
-                this.toolStrip1, this.menuStrip1 });
+                this.menuStrip1 });
             this.MainMenuStrip = this.menuStrip1;
             this.Text = "AccelViewer";
             this.Resize += new EventHandler(this.Form1_Resize);

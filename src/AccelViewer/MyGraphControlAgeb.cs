@@ -64,9 +64,9 @@ namespace AccelViewer
 			/// デザイナ サポートに必要なコールです。
 			InitializeComponent();
 
-			// Form1 never sends this control its maxima, colours or display flags, so the
-			// defaults of settingData are set here and every trace starts shown. The maxima,
-			// and m_nXMax, are used as divisors in the scale transforms, so they must not be zero.
+			// Form1 never sends this control its maxima or colours, so the defaults of settingData
+			// are set here. The maxima, and m_nXMax, are used as divisors in the scale transforms,
+			// so they must not be zero.
 			m_nYMax = 5000;
 			m_nGYMax = 500;
 			m_nADMax = 1024;
@@ -82,7 +82,6 @@ namespace AccelViewer
 			m_PenAD1 = new Pen(Color.BlueViolet);
 			m_PenAD2 = new Pen(Color.Maroon);
 			m_brushMask = new System.Drawing.SolidBrush( Color.White );
-			SetDspLine(true, true, true, true, true, true, true, true, true, true, true);
 			// ResizeRedraw is needed because every scale is computed from Width and Height on each
 			// paint. The double-buffer styles keep the repeated full redraws from flickering.
 			this.SetStyle(ControlStyles.ResizeRedraw, true);

@@ -627,6 +627,7 @@ namespace Axel
 
 			m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
 			m_CommandRsp.iResult = -1;        // -1の間は未結果
+			m_rspMemlrDat.init();
 
 			m_strCmd = GetMemlrCmd( bAbsolute );
 		}
