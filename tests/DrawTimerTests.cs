@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using AccelViewer;
@@ -84,6 +85,29 @@ public class DrawTimerTests
             Call(form, "timer_memoryDrawTiming_Tick");   // 15 s later in the recording
             Assert.Equal(25000, form.m_arrGraphGyb[0].arrPointX[1].X);
             Assert.Equal(new[] { t0 + 30000 }, Kept(form));
+        }
+    }
+
+    [Fact]
+    public void NoRunStartsWhenItsCsvFileOrTriggerReceivePortCannotBeOpened()
+    {
+        TestStream port;
+        using (Form1 form = GybForm(out port))
+        using (Timer ok = new Timer { Interval = 50 })
+        {
+            // presses OK on each message box the form shows
+            ok.Tick += (o, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != form).ToArray()) f.Close(); };
+            ok.Start();
+            form.m_settingData.m_flgTrgMode = false;
+            form.m_settingData.m_strFolderName = "/nonexistent";
+            form.m_settingData.m_arrPortBattDat[0].strCsvFileName = "p1.csv";
+            Call(form, "button_memoryRun_Click");
+            Assert.False(form.m_flgFileSave || form.m_flgRunning);
+
+            form.m_settingData.m_flgTrgMode = true;
+            form.m_settingData.m_strTrgCmdRcvPort = "/nonexistent/port";
+            Call(form, "button_run_Click");
+            Assert.False(form.m_flgAfterTrg || Field<Timer>(form, "timer_drawTrgTiming").Enabled);
         }
     }
 

@@ -18,6 +18,7 @@ namespace AccelViewer
         {
             DlgAbout f = new DlgAbout();
             f.ShowDialog();
+            f.Dispose();
         }
 
         private void manualPDFToolStripMenuItem_Click(object sender, EventArgs e)
@@ -54,6 +55,7 @@ namespace AccelViewer
             appPortAndBattery.setData(ref m_settingData);
 
             DialogResult dlgPortAndBattery = appPortAndBattery.ShowDialog();
+            appPortAndBattery.Dispose();
             if (DialogResult.Cancel == dlgPortAndBattery)
             {
                 this.Cursor = Cursors.Default;
@@ -312,6 +314,7 @@ namespace AccelViewer
             m_settingData.m_flgRunning = m_flgRunning;
             q.setData(ref m_settingData);
             DialogResult dlgSamplingState = q.ShowDialog(); // サンプリング設定
+            q.Dispose();
 
             if (DialogResult.Cancel == dlgSamplingState)
             {

@@ -332,6 +332,13 @@ namespace AccelViewer
                 }
             }
 
+            // With no recording chosen there is nothing to replay: stop as Cancel does.
+            if (m_settingData.m_iMemDataNo == 0)
+            {
+                button_stop_Click(sender, e);
+                return;
+            }
+
             // From here on the form is in memory-display mode. Run and memory run stay disabled
             // until the replay is stopped.
             button_run.Enabled = false;
@@ -473,11 +480,12 @@ namespace AccelViewer
                                 bCsvError = m_arrMcbCmd[m_iPort].openCsvFile(m_settingData.m_strFolderName, m_settingData.m_strMemCmdCsvFileName, m_settingData.m_flgMemCmdOverWrite);
                                 break;
                         }
-                        // openCsvFile returns true on failure. The user is warned, but the replay
-                        // still goes ahead without a file.
+                        // openCsvFile returns true on failure. The user is warned and, as for a
+                        // missing file name, no read is started.
                         if (bCsvError)
                         {
                             MessageBox.Show("書き込みファイルを確認して、再度実行してください。", "error!", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                            return;
                         }
                     }
                 }

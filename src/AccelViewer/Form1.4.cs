@@ -199,6 +199,10 @@ namespace AccelViewer
 							Debug.WriteLine( "trg receive open OK" );
 						}else{
 							Debug.WriteLine( "trg receive open NG" );
+							MessageBox.Show( "トリガ受信ポートのオープンに失敗しました。\n最初からやり直してください。",
+								"トリガ起動失敗", MessageBoxButtons.OK, MessageBoxIcon.Information
+							);
+							goto FAILED;
 						}
 
 						// 取得コマンド再発行処理
@@ -491,9 +495,9 @@ namespace AccelViewer
 
 		/// <summary>
 		/// Prepares CSV recording and then runs. Without a trigger, each port in use needs a file
-		/// name; an empty name on any port stops before the run. A file that fails to open is only
-		/// reported, and the run still goes ahead. In trigger mode a file is opened only when
-		/// m_flgTrgCmdOverWrite is set, and it is opened on the SENB object of port 0.
+		/// name; an empty name on any port, or a file that fails to open, stops before the run. In
+		/// trigger mode a file is opened only when m_flgTrgCmdOverWrite is set, and it is opened on
+		/// the SENB object of port 0.
 		/// </summary>
 		private void button_memoryRun_Click(object sender, EventArgs e) {
 			bool retResp = false;
@@ -593,6 +597,7 @@ namespace AccelViewer
 							MessageBox.Show( "書き込みファイルを確認して、再度実行してください。",
 								"error!", MessageBoxButtons.OK, MessageBoxIcon.Error
 							);
+							goto CLOSE;
 						}
 					}else{
 						MessageBox.Show( "ＣＳＶファイル名が設定されていません。記録するＣＳＶファイル名を入力してください。",
@@ -620,6 +625,7 @@ namespace AccelViewer
 							MessageBox.Show( "書き込みファイルを確認して、再度実行してください。",
 								"error!", MessageBoxButtons.OK, MessageBoxIcon.Error
 							);
+							goto CLOSE;
 						}
 					}else{
 						MessageBox.Show( "ＣＳＶファイル名が設定されていません。記録するＣＳＶファイル名を入力してください。",

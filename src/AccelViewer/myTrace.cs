@@ -61,6 +61,10 @@ namespace AccelViewer
 
 		protected virtual void Dispose(bool disposing)
 		{
+			if (disposing)
+			{
+				myTraceMutex.Close();
+			}
 		}
 
 		public void Dispose()
