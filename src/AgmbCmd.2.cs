@@ -334,15 +334,17 @@ public class AgmbCmd : CmdResp
 				}
 			}
 			if(IsBatt( ref m_RxBin, ref m_fVolt ) ){
+				m_bSnoop = false;
 				Debug.WriteLine("AgmctbCmd::RespBin() volt "+ m_fVolt );
 			}else if(IsSett(ref m_RxBin, ref sstart ) ){
+				m_bSnoop = false;
 				DateTime now = DateTime.Now;
 				DateTime nows = now;
 				TimeSpan diffTime = now - sstart;
 
 				Debug.WriteLine("AgebCmd::RespBin() sett found "
 					+ sstart.ToString("HH:mm:ss.fff")+ " PC="
-					+ nows.ToString("HH:mm:ss.fff") + " diff=" + diffTime.Milliseconds +" ms");
+					+ nows.ToString("HH:mm:ss.fff") + " diff=" + diffTime.TotalMilliseconds +" ms");
 			}
 			
 			// "OK"
@@ -360,6 +362,8 @@ public class AgmbCmd : CmdResp
 				// buffered. They are appended to on the next call.
 				break;
 			}
+			// A reply was consumed, so the frame after it is kept.
+			m_bSnoop = false;
 
 		}while(m_RxBin.Count!=0);
     }

@@ -100,8 +100,8 @@ public class CmdResp
     public bool IsBatt(ref List<Byte> m_RxBin, ref float fVolt )
     {
         // Expects "volt:" followed by 5 voltage characters and 2 more bytes, 12 in total, such as
-        // "volt:3.301\r\n". Convert.ToSingle uses the current culture and throws on text it cannot
-        // parse.
+        // "volt:3.301\r\n". The voltage is read with a period as decimal point whatever the
+        // culture; Convert.ToSingle throws on text it cannot parse.
         if(m_RxBin.Count >= 12)
         {
             if( m_RxBin[0] == 'v' &&
@@ -120,7 +120,7 @@ public class CmdResp
                 m_RxBin.CopyTo(5, byteArr, 0, 5);
                 m_RxBin.RemoveRange(0, 12);
 
-				fVolt = System.Convert.ToSingle( asciiEncoding.GetString( byteArr ) );
+				fVolt = System.Convert.ToSingle( asciiEncoding.GetString( byteArr ), System.Globalization.CultureInfo.InvariantCulture );
 
                 return true;
             }

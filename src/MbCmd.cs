@@ -47,6 +47,18 @@ public class MbCmd : CmdResp
     protected int[] m_bectl    = new int[5];
     protected double[,] m_mat  = new double[3, 3];
 
+    public MbCmd()
+    {
+        m_RxBin = new List<byte>();
+        m_rspBinDat = new dataReceiveMbCmd();
+        m_rspBinDat.init();
+        m_rspMemlrDat = new dataReceiveMemlrCmd();
+        m_mat[0, 0] = m_mat[1, 1] = m_mat[2, 2] = 1.0;
+        m_dat.bectl = m_bectl;
+        m_dat.mat = m_mat;
+        CalbInit();
+    }
+
     protected double  m_iXCalMax = -999999999.0;
     protected double  m_iXCalMin =  999999999.0;
     protected double  m_iXOffset = 0.0;
@@ -387,7 +399,7 @@ public class MbCmd : CmdResp
                 {
                     // Twenty or more bytes that do not form a live record put the parser back into
                     // snoop mode. The mb, mcalb and text checks below still run on the same bytes
-                    // in this pass.
+                    // in this pass, and snoop mode ends again when one of them takes them.
                     m_bSnoop = true; // 値が合わないので、バイナリ切り替えへ
                 }
             }
@@ -413,17 +425,17 @@ public class MbCmd : CmdResp
                 // batdatの判定
                 if (IsBatt(ref m_RxBin, ref m_fVolt))
                 {
+                    m_bSnoop = false;
                     Debug.WriteLine("MbCmd::RespBin() volt " + m_fVolt);
                 }
                 // settの判定
                 else if (IsSett(ref m_RxBin, ref dtSendTime))
                 {
+                    m_bSnoop = false;
                     DateTime dtTime = DateTime.Now;
                     TimeSpan tsTimeSpan = dtTime - dtSendTime;
 
-                    // TimeSpan.Milliseconds is only the 0–999 component, so a gap of 1.2 s is
-                    // logged as 200.
-                    Debug.WriteLine("AgebCmd::RespBin() sett found " + dtSendTime.ToString("HH:mm:ss.fff") + " PC=" + dtTime.ToString("HH:mm:ss.fff") + " diff=" + tsTimeSpan.Milliseconds + " ms");
+                    Debug.WriteLine("AgebCmd::RespBin() sett found " + dtSendTime.ToString("HH:mm:ss.fff") + " PC=" + dtTime.ToString("HH:mm:ss.fff") + " diff=" + tsTimeSpan.TotalMilliseconds + " ms");
                 }
 
                 // OKの判定
@@ -446,6 +458,8 @@ public class MbCmd : CmdResp
                     break;  // 残りがあれば、跨がったパケットがあるので次へ
                 }
             }
+            // A packet or reply was taken from the front, so the next packet is kept.
+            m_bSnoop = false;
         } while (m_RxBin.Count != 0);
 
     }

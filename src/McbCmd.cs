@@ -106,8 +106,8 @@ public class McbCmd : CmdResp
     {
         string strStartTimeHead = bAbsolute ? "" : "+";
 
-        // This builds the same "mctb" text as GetMcbCmd.
-        return "mctb " + strStartTimeHead + nStartTime.ToString( "000000000" ) + " " + nSampling + " " + nCount + " " + nTimes;
+        // The same layout as GetMcbCmd, with the "mttb" command.
+        return "mttb " + strStartTimeHead + nStartTime.ToString( "000000000" ) + " " + nSampling + " " + nCount + " " + nTimes;
     }
 
     /// <summary>
@@ -299,7 +299,7 @@ public class McbCmd : CmdResp
                     DateTime dtPC = DateTime.Now;
                     TimeSpan diff = dtPC - dtBaseTime;  // 絶対時より - 受信時間
                     System.Diagnostics.Debug.WriteLine("AgebCmd::RespBin() sett found " + dtBaseTime.ToString("HH:mm:ss.fff") + " PC=" + dtPC.ToString("HH:mm:ss.fff")
-                        + " diff=" + diff.Milliseconds + " ms");
+                        + " diff=" + diff.TotalMilliseconds + " ms");
                 }
                 if (IsOk(ref m_RxBin) == true)
                 {

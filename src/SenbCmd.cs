@@ -152,7 +152,7 @@ public class SenbCmd : CmdResp
                 DateTime dtPC = DateTime.Now;
                 TimeSpan diff = dtPC - dtBaseTime;  // 絶対時より - 受信時間
                 System.Diagnostics.Debug.WriteLine("SenbCmd::RespBin() sett found " + dtBaseTime.ToString("HH:mm:ss.fff") + " PC=" + dtPC.ToString("HH:mm:ss.fff")
-                    + " diff=" + diff.Milliseconds + " ms");
+                    + " diff=" + diff.TotalMilliseconds + " ms");
             }
             else if (IsOk(ref m_RxBin) == true)
             {

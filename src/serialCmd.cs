@@ -393,6 +393,14 @@ public class SerialCmd : CmdStream, IDisposable
 
         mut.WaitOne();
 
+        // Reopening first closes the current port, as an open port takes no new name or buffer
+        // size; Close takes the same mutex, which works only because a Mutex can be re-entered by
+        // the thread that holds it.
+        if(m_Port.IsOpen)
+        {
+            Close();
+        }
+
         // ポート名設定
         m_Port.PortName         = strPortName;
 
@@ -404,13 +412,6 @@ public class SerialCmd : CmdStream, IDisposable
 
 
         bRet = true;
-
-        // Reopening first closes the current port; Close takes the same mutex, which works only
-        // because a Mutex can be re-entered by the thread that holds it.
-        if(m_Port.IsOpen)
-        {
-            Close();
-        }
 
         try
         {

@@ -25,6 +25,8 @@ public class CmdLayerTests
         Assert.Equal("mctb +000000500 20 1 0\r\n", s.Sent.Last());
         Assert.Equal(0, mcb.GetRetCmd());
         Assert.Equal(new[] { 123456, -200, 300, 700 }, new[] { dm.time[0], dm.X[0], dm.Y[0], dm.Z[0] });
+        mcb.SendMtbCmd(false, 500, 20, 1, 0);
+        Assert.Equal("mttb +000000500 20 1 0\r\n", s.Sent.Last());
 
         s = new TestStream();
         var agmb = new AgmbCmd();
@@ -90,7 +92,16 @@ public class CmdLayerTests
         Assert.Equal(new[] { 42, 1, -2, 3 }, new[] { dg.time[0], dg.GX[0], dg.GY[0], dg.GZ[0] });
 
         gyb.GetBatt(false);
-        s.Feed("volt:3.301\r\n");
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        try
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            s.Feed("volt:3.301\r\n");
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+        }
         Assert.Equal("batt\r\n", s.Sent.Last());
         Assert.Equal(3.301f, gyb.getBattDat());
     }
@@ -186,6 +197,13 @@ public class CmdLayerTests
         {
             if (saved != null) File.WriteAllBytes(path, saved); else File.Delete(path);
         }
+    }
+
+    [Fact]
+    public void StrLeftBKeepsToTheByteCount()
+    {
+        Assert.Equal("ab", DetectComPort.StrFunc.StrLeftB("abc", 2));
+        Assert.Equal("abc", DetectComPort.StrFunc.StrLeftB("abc", 5));
     }
 
     [Fact]

@@ -24,6 +24,7 @@ public class DeviceTests
             McbCmd mcb = new McbCmd();
             port.SetCmdResp(mcb);
             Assert.True(port.Open(Path.Combine(dir, "port1")), "Open failed; is stubs/ioctl_pty.c built and in LD_PRELOAD?");
+            Assert.True(port.Open(Path.Combine(dir, "port1")));     // reopening an open port
 
             port.SetCmdMode(false);
             mcb.SetStopAllCmd();

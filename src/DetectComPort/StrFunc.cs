@@ -16,7 +16,7 @@ namespace DetectComPort
 			for (int i = 0; i < strSrc.Length; i++)
 			{
 				string text2 = new string(strSrc[i], 1);
-				if (nByte < 0)
+				if (nByte <= 0)
 				{
 					break;
 				}
