@@ -47,18 +47,6 @@ public class MbCmd : CmdResp
     protected int[] m_bectl    = new int[5];
     protected double[,] m_mat  = new double[3, 3];
 
-    public MbCmd()
-    {
-        m_RxBin = new List<byte>();
-        m_rspBinDat = new dataReceiveMbCmd();
-        m_rspBinDat.init();
-        m_rspMemlrDat = new dataReceiveMemlrCmd();
-        m_mat[0, 0] = m_mat[1, 1] = m_mat[2, 2] = 1.0;
-        m_dat.bectl = m_bectl;
-        m_dat.mat = m_mat;
-        CalbInit();
-    }
-
     protected double  m_iXCalMax = -999999999.0;
     protected double  m_iXCalMin =  999999999.0;
     protected double  m_iXOffset = 0.0;

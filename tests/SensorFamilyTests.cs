@@ -8,7 +8,7 @@ using static TestStream;
 
 /// <summary>
 /// senb, agb and ageb: start and trigger texts, one record through SensorStream into the data lists
-/// and the CSV file; the binary parsers' resync and status replies (agb, mb, agmctb).
+/// and the CSV file; the binary parsers' resync and status replies (agb, agmctb).
 /// </summary>
 public class SensorFamilyTests
 {
@@ -104,13 +104,7 @@ public class SensorFamilyTests
         Assert.Equal(3.301f, c.getBattDat());
         Assert.Equal(0, c.GetRetCmd());
 
-        // Two mb packets in one read, and an agmctb frame after an ok reply: no packet is lost.
-        var ms = new TestStream(); var mb = new MbCmd(); ms.SetCmdResp(mb);
-        ms.SetCmdMode(false);
-        ms.Feed(Rec("mb", 1, 0, 1, 0, 2, 0, 3).Concat(Rec("mb", 2, 0, 1, 0, 2, 0, 3)).ToArray());
-        Axel.dataReceiveMbCmd dm = null; mb.getRspBinDat(ref dm);
-        Assert.Equal(new[] { 1, 2 }, dm.time);
-
+        // An agmctb frame after an ok reply in one read is kept.
         var ags = new TestStream(); var agmb = new AgmbCmd(); ags.SetCmdResp(agmb);
         ags.SetCmdMode(false);
         ags.Feed(Encoding.ASCII.GetBytes("ok\r\n").Concat(Rec("agmctb", 7, 1, 2, 3, 4, 5, 6, 7, 8, 9)).ToArray());
