@@ -8,7 +8,7 @@ using static TestStream;
 
 /// <summary>
 /// senb, agb and ageb: start and trigger texts, one record through SensorStream into the data lists
-/// and the CSV file, and the binary parser's resync and status replies.
+/// and the CSV file; the binary parsers' resync and status replies (agb, agmctb).
 /// </summary>
 public class SensorFamilyTests
 {
@@ -103,5 +103,12 @@ public class SensorFamilyTests
         Assert.Equal(new[] { 2, 3 }, d.time);
         Assert.Equal(3.301f, c.getBattDat());
         Assert.Equal(0, c.GetRetCmd());
+
+        // An agmctb frame after an ok reply in one read is kept.
+        var ags = new TestStream(); var agmb = new AgmbCmd(); ags.SetCmdResp(agmb);
+        ags.SetCmdMode(false);
+        ags.Feed(Encoding.ASCII.GetBytes("ok\r\n").Concat(Rec("agmctb", 7, 1, 2, 3, 4, 5, 6, 7, 8, 9)).ToArray());
+        dataReceiveAgmbCmd da = null; agmb.getRspBinDat(ref da);
+        Assert.Equal(new uint[] { 7 }, da.time);
     }
 }
