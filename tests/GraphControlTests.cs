@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Windows.Forms;
 using AccelViewer;
 using Xunit;
 
@@ -24,5 +25,27 @@ public class GraphControlTests
         var g = new MyGraphControl();
         Assert.Equal(4, g.SetData(1000, Base, ref d));
         Assert.Equal(Expected, g.arrPointZ);
+    }
+
+    class Agmb : MyGraphControlAgmb { public void Draw(Graphics g) => OnPaint(new PaintEventArgs(g, ClientRectangle)); }
+    class Agb : MyGraphControlAgb { public void Draw(Graphics g) => OnPaint(new PaintEventArgs(g, ClientRectangle)); }
+
+    // Agmb draws the battery voltage like Agb: once, as "3.30V".
+    [Fact]
+    public void AgmbBatteryDrawnLikeAgb()
+    {
+        Bitmap Shot(Control c, Action<Graphics> paint)
+        {
+            c.Size = new Size(600, 200);
+            var b = new Bitmap(600, 200);
+            using (var g = Graphics.FromImage(b)) { g.Clear(Color.WhiteSmoke); paint(g); }
+            return b;
+        }
+        var agmb = new Agmb(); agmb.SetBatt(3.301f, new Bitmap(40, 16));
+        var agb = new Agb(); agb.SetBatt(3.301f, new Bitmap(40, 16));
+        Bitmap a = Shot(agmb, agmb.Draw), e = Shot(agb, agb.Draw);
+        for (int x = 0; x < 85; x++)
+            for (int y = 110; y < 160; y++)
+                Assert.Equal(e.GetPixel(x, y), a.GetPixel(x, y));
     }
 }

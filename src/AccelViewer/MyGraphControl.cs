@@ -228,6 +228,7 @@ namespace AccelViewer
 					e.Graphics.DrawImage(this.m_BattImage, rect);
 					Font font = new Font("small font", 10f);
 					e.Graphics.DrawString(this.m_fBatt.ToString("F2") + "V", font, Brushes.Black, (float)-90, (float)30);
+					font.Dispose();
 				}
 				// Flips Y so positive values point up. The scale maps m_nXMax milliseconds onto
 				// Width - 120 px and -m_nYMax..m_nYMax onto the full height.
@@ -351,7 +352,12 @@ namespace AccelViewer
 						}
 						while (num20 < this.m_nXMax);
 					}
+					font5.Dispose();
 				}
+				small_font.Dispose();
+				format.Dispose();
+				font2.Dispose();
+				matrix.Dispose();
 			}
 		}
 

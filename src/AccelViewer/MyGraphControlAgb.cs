@@ -289,6 +289,8 @@ namespace AccelViewer
 							SizeString.Height), 
 					strFormat);
 			}
+			drawFont.Dispose();
+			strFormat.Dispose();
 		}
 
         /// <summary>
@@ -342,6 +344,8 @@ namespace AccelViewer
 							SizeString.Height), 
 					strFormat);
 			}
+			drawFont.Dispose();
+			strFormat.Dispose();
 		}
 
 		/// <summary>
@@ -384,6 +388,7 @@ namespace AccelViewer
 												SizeString.Height), 
 											strFormat);
 				}
+				drawFont.Dispose();
 				drawFont = new Font("small font", 10, FontStyle.Bold);
 				// ラベル
 				e.Graphics.DrawString(m_strLabel, drawFont, Brushes.Black, 
@@ -393,6 +398,7 @@ namespace AccelViewer
 					// バッテリー情報
 					e.Graphics.DrawImage(m_BattImage,
 										new Rectangle(-95, 12, 40, 16));
+					drawFont.Dispose();
 					drawFont = new Font("small font", 10);
 					e.Graphics.DrawString( m_fBatt.ToString("F2") + "V", drawFont, Brushes.Black, 
 										-90, 
@@ -481,6 +487,7 @@ namespace AccelViewer
 					dt = dt2.AddMilliseconds(-m_baseTime.Millisecond);
 					dt2 = dt;
 					// 時刻フォント
+					drawFont.Dispose();
 					drawFont = new Font("small font", 7);
 					// ベースからカーソルまでの差分
 					TimeSpan ts = dt - m_baseTime;
@@ -522,7 +529,9 @@ namespace AccelViewer
 						nTimeOfSec += nSec;
 					}
 				}
+				strFormat.Dispose();
 			}
+			drawFont.Dispose();
 		}
 
 		private void MyGraphControlAgb_Click(object sender, System.EventArgs e)

@@ -314,6 +314,8 @@ namespace AccelViewer
 							SizeString.Height), 
 					strFormat);
 			}
+			drawFont.Dispose();
+			strFormat.Dispose();
 		}
 
 		/// <summary>
@@ -376,6 +378,8 @@ namespace AccelViewer
 			g.CompositingMode = CompositingMode.SourceOver;
 
 			g.TranslateTransform(120, this.Height * 0.5F);
+			drawFont.Dispose();
+			strFormat.Dispose();
 		}
 
 		/// <summary>
@@ -418,6 +422,7 @@ namespace AccelViewer
 												SizeString.Height), 
 											strFormat);
 				}
+				drawFont.Dispose();
 				drawFont = new Font("small font", 10, FontStyle.Bold);
 				// ラベル
 				e.Graphics.DrawString(m_strLabel, drawFont, Brushes.Black, 
@@ -427,6 +432,7 @@ namespace AccelViewer
 					// バッテリー情報
 					e.Graphics.DrawImage(m_BattImage,
 										new Rectangle(-95, 12, 40, 16));
+					drawFont.Dispose();
 					drawFont = new Font("small font", 10);
 					e.Graphics.DrawString( m_fBatt.ToString("F2") + "V", drawFont, Brushes.Black, 
 										-90, 
@@ -510,6 +516,7 @@ namespace AccelViewer
 					dt = dt2.AddMilliseconds(-m_baseTime.Millisecond);
 					dt2 = dt;
 					// 時刻フォント
+					drawFont.Dispose();
 					drawFont = new Font("small font", 7);
 					// ベースからカーソルまでの差分
 					TimeSpan ts = dt - m_baseTime;
@@ -551,7 +558,9 @@ namespace AccelViewer
 						nTimeOfSec += nSec;
 					}
 				}
+				strFormat.Dispose();
 			}
+			drawFont.Dispose();
 		}
 
 		private void MyGraphControlAgeb_Click(object sender, System.EventArgs e)

@@ -161,7 +161,7 @@ namespace AccelViewer
 				nMaxcount != data.GY.Count ||
 				nMaxcount != data.MX.Count ||
 				nMaxcount != data.MY.Count ||
-				nMaxcount != data.MZ.Count ||
+				nMaxcount != data.GZ.Count ||
 				nMaxcount != data.time.Count )
 			{
 				// 描画できない可能性がある！
@@ -331,6 +331,8 @@ namespace AccelViewer
 							SizeString.Height), 
 					strFormat);
 			}
+			drawFont.Dispose();
+			strFormat.Dispose();
 		}
 
 		/// <summary>
@@ -371,6 +373,7 @@ namespace AccelViewer
 							SizeString.Height),
 					strFormat);
 			}
+			drawFont.Dispose();
 			drawFont = new Font("small font", 10, FontStyle.Bold);
 			// ラベル
 			g.DrawString(m_strLabel, drawFont, Brushes.Black, 
@@ -380,9 +383,6 @@ namespace AccelViewer
 				// バッテリー情報
 				g.DrawImage(m_BattImage,
 					new Rectangle(-95, 12, 40, 16));
-				drawFont = new Font("small font", 10);
-				g.DrawString( m_fBatt.ToString() + "V", drawFont, Brushes.Black, 
-					-90, 30 );
 			}
 
 			// ３Ｄコンパスの描画
@@ -442,6 +442,8 @@ namespace AccelViewer
 			g.CompositingMode = CompositingMode.SourceOver;
 
 			g.TranslateTransform(120, this.Height * 0.5F);
+			drawFont.Dispose();
+			strFormat.Dispose();
 		}
 
 		/// <summary>
@@ -509,6 +511,10 @@ namespace AccelViewer
 
 			g.DrawString(string.Format("{0, 3}", "方位:" + intangle + "°"),
 							drawFont, Brushes.Black, RectTemp, strFormat);
+			penBlue.Dispose();
+			penMyTemp2.Dispose();
+			drawFont.Dispose();
+			strFormat.Dispose();
 
 		}		// DrawCompass
 
@@ -578,6 +584,7 @@ namespace AccelViewer
 			g.CompositingMode = CompositingMode.SourceOver;
 			g.TranslateTransform(120, this.Height * 0.5F);
 			SizeString = g.MeasureString("-9999", drawFont);
+			strFormat.Dispose();
 			strFormat = new StringFormat();
 			strFormat.Alignment = StringAlignment.Far;
 
@@ -594,6 +601,8 @@ namespace AccelViewer
 									SizeString.Width, SizeString.Height), 
 					strFormat);
 			}
+			drawFont.Dispose();
+			strFormat.Dispose();
 		}
 
 		/// <summary>
@@ -636,6 +645,7 @@ namespace AccelViewer
 												SizeString.Height), 
 											strFormat);
 				}
+				drawFont.Dispose();
 				drawFont = new Font("small font", 10, FontStyle.Bold);
 				// ラベル
 				e.Graphics.DrawString(m_strLabel, drawFont, Brushes.Black, 
@@ -645,6 +655,7 @@ namespace AccelViewer
 					// バッテリー情報
 					e.Graphics.DrawImage(m_BattImage,
 										new Rectangle(-95, 12, 40, 16));
+					drawFont.Dispose();
 					drawFont = new Font("small font", 10);
 					e.Graphics.DrawString( m_fBatt.ToString("F2") + "V", drawFont, Brushes.Black, 
 										-90, 
@@ -739,6 +750,7 @@ namespace AccelViewer
 					dt = dt2.AddMilliseconds(-m_baseTime.Millisecond);
 					dt2 = dt;
 					// 時刻フォント
+					drawFont.Dispose();
 					drawFont = new Font("small font", 7);
 					// ベースからカーソルまでの差分
 					TimeSpan ts = dt - m_baseTime;
@@ -780,7 +792,9 @@ namespace AccelViewer
 						nTimeOfSec += nSec;
 					}
 				}
+				strFormat.Dispose();
 			}
+			drawFont.Dispose();
 		}
 
 		private void MyGraphControlAgmb_Click(object sender, System.EventArgs e)
@@ -895,7 +909,10 @@ namespace AccelViewer
 							Color gx, Color gy, Color gz, 
 							Color mx, Color my, Color mz)
 		{
-            // The new pens replace the old ones; the previous pens are not disposed here.
+            // The new pens replace the old ones, which are disposed first.
+			m_PenX.Dispose(); m_PenY.Dispose(); m_PenZ.Dispose();
+			m_PenGX.Dispose(); m_PenGY.Dispose(); m_PenGZ.Dispose();
+			m_PenMX.Dispose(); m_PenMY.Dispose(); m_PenMZ.Dispose();
             m_PenX = new Pen(x);
 			m_PenY = new Pen(y);
 			m_PenZ = new Pen(z);
@@ -921,6 +938,11 @@ namespace AccelViewer
 				try
 				{
 					DisposeComponents();
+					mut.Close();
+					m_PenX.Dispose(); m_PenY.Dispose(); m_PenZ.Dispose();
+					m_PenGX.Dispose(); m_PenGY.Dispose(); m_PenGZ.Dispose();
+					m_PenMX.Dispose(); m_PenMY.Dispose(); m_PenMZ.Dispose();
+					m_brushMask.Dispose();
 				}
 				finally
 				{

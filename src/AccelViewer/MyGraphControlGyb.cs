@@ -303,6 +303,7 @@ namespace AccelViewer
 
 				Font v_fontBatt= new Font("small font", 10f);
 				e.Graphics.DrawString( string.Format("{0:F2}",this.m_fBatt)+"V", v_fontBatt, Brushes.Black, -90 , 30 );
+				v_fontBatt.Dispose();
 			}
 
 			// Y座標 は 上が正
@@ -455,8 +456,13 @@ namespace AccelViewer
 						wSec += num;
 					}while(wTime < m_nXMax);
 				}
+				font.Dispose();
 
 			}
+			font1.Dispose();
+			sf.Dispose();
+			v_fontMonth.Dispose();
+			matrix.Dispose();
 
 		}
 
@@ -529,6 +535,7 @@ namespace AccelViewer
 		/// <param name="z"></param>
 		public void SetColor(Color x, Color y, Color z)
 		{
+			m_PenX.Dispose(); m_PenY.Dispose(); m_PenZ.Dispose();
 			m_PenX = new Pen(x);
 			m_PenY = new Pen(y);
 			m_PenZ = new Pen(z);
@@ -541,6 +548,9 @@ namespace AccelViewer
 			try
 			{
 				CleanupComponents();
+				mut.Close();
+				m_PenX.Dispose(); m_PenY.Dispose(); m_PenZ.Dispose();
+				m_brushMask.Dispose();
 			}
 			finally
 			{

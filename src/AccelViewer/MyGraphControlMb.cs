@@ -292,6 +292,10 @@ namespace AccelViewer
 			RectangleF Rct = new RectangleF (pt, TextSize);
 			v_Rect = Rct;
 			g.DrawString (string.Format("{0, 3}",("方位:" +iDeg.ToString()+ "°")), font, Brushes.Black, v_Rect, sf );
+			pen1.Dispose();
+			pen2.Dispose();
+			font.Dispose();
+			sf.Dispose();
 
 
 
@@ -357,6 +361,7 @@ namespace AccelViewer
 
 				Font v_fontBatt= new Font("small font", 10f);
 				e.Graphics.DrawString( string.Format("{0:F2}",this.m_fBatt)+"V", v_fontBatt, Brushes.Black, -90 , 30 );
+				v_fontBatt.Dispose();
 			}
 			// コンパスを描く。
 
@@ -520,8 +525,13 @@ namespace AccelViewer
 						wSec += num;
 					}while(wTime < m_nXMax);
 				}
+				font.Dispose();
 
 			}
+			font1.Dispose();
+			sf.Dispose();
+			v_fontMonth.Dispose();
+			matrix.Dispose();
 
 		}
 
@@ -577,6 +587,7 @@ namespace AccelViewer
 		/// <param name="z"></param>
 		public void SetColor(Color x, Color y, Color z)
 		{
+			m_PenX.Dispose(); m_PenY.Dispose(); m_PenZ.Dispose();
 			m_PenX = new Pen(x);
 			m_PenY = new Pen(y);
 			m_PenZ = new Pen(z);
@@ -613,6 +624,8 @@ namespace AccelViewer
 			try
 			{
 				CleanupComponents();
+				mut.Close();
+				m_PenX.Dispose(); m_PenY.Dispose(); m_PenZ.Dispose();
 			}
 			finally
 			{

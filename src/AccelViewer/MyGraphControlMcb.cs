@@ -252,6 +252,11 @@ namespace AccelViewer
 			ef2 = rect;
 			ef = ef2;
 			g.DrawString(string.Format("{0, 3}", "方位:" + num7 + "°"), font, Brushes.Black, ef, format);
+			pen.Dispose();
+			pen2.Dispose();
+			pen3.Dispose();
+			font.Dispose();
+			format.Dispose();
 		}
 
 		protected override void OnPaint(PaintEventArgs e)
@@ -294,6 +299,7 @@ namespace AccelViewer
 					e.Graphics.DrawImage(this.m_BattImage, rect);
 					Font font = new Font("small font", 10f);
 					e.Graphics.DrawString(this.m_fBatt.ToString("F2") + "V", font, Brushes.Black, (float)-90, (float)30);
+					font.Dispose();
 				}
 				// The compass reads the shared arrays, so it runs under the mutex.
 				this.mut.WaitOne();
@@ -428,7 +434,12 @@ namespace AccelViewer
 						}
 						while (num20 < this.m_nXMax);
 					}
+					font5.Dispose();
 				}
+				small_font.Dispose();
+				format.Dispose();
+				font2.Dispose();
+				matrix.Dispose();
 			}
 		}
 
@@ -469,6 +480,7 @@ namespace AccelViewer
 
 		public void SetColor(Color x, Color y, Color z)
 		{
+			this.m_PenX.Dispose(); this.m_PenY.Dispose(); this.m_PenZ.Dispose();
 			this.m_PenX = new Pen(x);
 			this.m_PenY = new Pen(y);
 			this.m_PenZ = new Pen(z);
@@ -490,6 +502,8 @@ namespace AccelViewer
 				try
 				{
 					this.DisposeComponents();
+					this.mut.Close();
+					this.m_PenX.Dispose(); this.m_PenY.Dispose(); this.m_PenZ.Dispose();
 				}
 				finally
 				{

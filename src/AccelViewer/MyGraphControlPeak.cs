@@ -78,8 +78,8 @@ public void SetData(double dScale, ref List<Int32> PtX, ref List<Int32> PtY, ref
     	int tick,i;
       
       arrPointX = new Point[PtX.Count] ;
-      arrPointY = new Point[PtY.Count] ;
-      arrPointZ = new Point[PtZ.Count] ;
+      arrPointY = new Point[PtX.Count] ;
+      arrPointZ = new Point[PtX.Count] ;
       for (i=0; i <  PtX.Count; i = i + 1){
            tick = (int)(i * dScale);
 	   arrPointX[i].X = tick ;
@@ -176,7 +176,7 @@ protected override void OnPaint(PaintEventArgs e)
 		int height = m_nYMax ;
 		int lmax;
 
-		for (y = -height;y < height; y = y + 1000){
+		for (y = -height / 1000 * 1000;y < height; y = y + 1000){
 		  e.Graphics.DrawLine(Pens.LightGray, 0, y, 1000, y);
 		}
 		
@@ -190,14 +190,19 @@ protected override void OnPaint(PaintEventArgs e)
 
 		pXY = arrPointX ;
 		if (pXY != null){
-		    // DrawLines needs at least two points. Only the X array is checked, so the Y and Z
-		    // arrays must be the same length.
+		    // DrawLines needs at least two points. Only the X array is checked; SetData makes the
+		    // Y and Z arrays the same length.
 		    if (pXY.Length > 1) {
 		      if (m_checkDspX) e.Graphics.DrawLines(Pens.Blue, arrPointX);
 		      if (m_checkDspY) e.Graphics.DrawLines(Pens.Red, arrPointY);
 		      if (m_checkDspZ) e.Graphics.DrawLines(Pens.Green, arrPointZ);
 		    }
 		}
+		font.Dispose();
+		font2.Dispose();
+		font3.Dispose();
+		format.Dispose();
+		m.Dispose();
 		     	    
 	} // if (!DesignMode){
 
