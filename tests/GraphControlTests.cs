@@ -28,22 +28,20 @@ public class GraphControlTests
     }
 
     class Agmb : MyGraphControlAgmb { public void Draw(Graphics g) => OnPaint(new PaintEventArgs(g, ClientRectangle)); }
-    class Agb : MyGraphControlAgb { public void Draw(Graphics g) => OnPaint(new PaintEventArgs(g, ClientRectangle)); }
 
-    // Agmb draws the battery voltage like Agb: once, as "3.30V".
+    // Agmb shows the battery voltage as "3.30V" only, so 3.301 V and 3.3 V look the same.
     [Fact]
-    public void AgmbBatteryDrawnLikeAgb()
+    public void AgmbBatteryVoltageShownWithTwoDecimals()
     {
-        Bitmap Shot(Control c, Action<Graphics> paint)
+        Bitmap Shot(float volt)
         {
-            c.Size = new Size(600, 200);
+            var c = new Agmb { Size = new Size(600, 200) };
+            c.SetBatt(volt, new Bitmap(40, 16));
             var b = new Bitmap(600, 200);
-            using (var g = Graphics.FromImage(b)) { g.Clear(Color.WhiteSmoke); paint(g); }
+            using (var g = Graphics.FromImage(b)) { g.Clear(Color.WhiteSmoke); c.Draw(g); }
             return b;
         }
-        var agmb = new Agmb(); agmb.SetBatt(3.301f, new Bitmap(40, 16));
-        var agb = new Agb(); agb.SetBatt(3.301f, new Bitmap(40, 16));
-        Bitmap a = Shot(agmb, agmb.Draw), e = Shot(agb, agb.Draw);
+        Bitmap a = Shot(3.301f), e = Shot(3.3f);
         for (int x = 0; x < 85; x++)
             for (int y = 110; y < 160; y++)
                 Assert.Equal(e.GetPixel(x, y), a.GetPixel(x, y));

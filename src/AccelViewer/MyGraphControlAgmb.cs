@@ -383,6 +383,10 @@ namespace AccelViewer
 				// バッテリー情報
 				g.DrawImage(m_BattImage,
 					new Rectangle(-95, 12, 40, 16));
+				drawFont.Dispose();
+				drawFont = new Font("small font", 10);
+				g.DrawString( m_fBatt.ToString("F2") + "V", drawFont, Brushes.Black, 
+					-90, 30 );
 			}
 
 			// ３Ｄコンパスの描画
