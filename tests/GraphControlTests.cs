@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Windows.Forms;
 using AccelViewer;
 using Xunit;
 
@@ -24,5 +25,25 @@ public class GraphControlTests
         var g = new MyGraphControl();
         Assert.Equal(4, g.SetData(1000, Base, ref d));
         Assert.Equal(Expected, g.arrPointZ);
+    }
+
+    class Agmb : MyGraphControlAgmb { public void Draw(Graphics g) => OnPaint(new PaintEventArgs(g, ClientRectangle)); }
+
+    // Agmb shows the battery voltage as "3.30V" only, so 3.301 V and 3.3 V look the same.
+    [Fact]
+    public void AgmbBatteryVoltageShownWithTwoDecimals()
+    {
+        Bitmap Shot(float volt)
+        {
+            var c = new Agmb { Size = new Size(600, 200) };
+            c.SetBatt(volt, new Bitmap(40, 16));
+            var b = new Bitmap(600, 200);
+            using (var g = Graphics.FromImage(b)) { g.Clear(Color.WhiteSmoke); c.Draw(g); }
+            return b;
+        }
+        Bitmap a = Shot(3.301f), e = Shot(3.3f);
+        for (int x = 0; x < 85; x++)
+            for (int y = 110; y < 160; y++)
+                Assert.Equal(e.GetPixel(x, y), a.GetPixel(x, y));
     }
 }
