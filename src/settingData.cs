@@ -144,7 +144,7 @@ public class settingData : IDisposable
 	public bool readAllSettingData()
 	{
 		int xIndex ;
-		int dInDex ;
+		int iPort ;
 		int i ;
 		List<string> fileLines=new List<string>() ;
 		if(File.Exists(this.m_strSettingFilePath))
@@ -234,15 +234,15 @@ public class settingData : IDisposable
 							}
 							xIndex=xIndex+1 ;
 							this.m_iGsensorNo=Convert.ToInt16(fileLines[xIndex]) ;
-							// uIndex builds the expected header, "[Port No.1]" through "[Port
-							// No.7]"; dInDex is the array slot, one less.
-							int uIndex=1 ;
-							dInDex=0 ;
+							// iPortNo builds the expected header, "[Port No.1]" through "[Port
+							// No.7]"; iPort is the array slot, one less.
+							int iPortNo=1 ;
+							iPort=0 ;
 							do
 							{
 								string sn ;
-								i=uIndex ;
-								uIndex=uIndex+1 ; // count up
+								i=iPortNo ;
+								iPortNo=iPortNo+1 ; // count up
 								sn=string.Format("[Port No.{0}]" , i) ;
 								// When a header does not match, the entry keeps its earlier values
 								// and only that header line is consumed, so the following lines
@@ -253,39 +253,39 @@ public class settingData : IDisposable
 								xIndex=xIndex+1 ; // use usb port
 								if(fileLines[xIndex].Equals("1"))
 								{
-									this.m_arrPortBattDat[dInDex].bUsePort=true ;
+									this.m_arrPortBattDat[iPort].bUsePort=true ;
 								}
 								else
 								{
-									this.m_arrPortBattDat[dInDex].bUsePort=false ;
+									this.m_arrPortBattDat[iPort].bUsePort=false ;
 								}
 								xIndex=xIndex+1 ; // Port No
-								this.m_arrPortBattDat[dInDex].strPortNo=fileLines[xIndex] ;
+								this.m_arrPortBattDat[iPort].strPortNo=fileLines[xIndex] ;
 								xIndex=xIndex+1 ; // Port Label
-								this.m_arrPortBattDat[dInDex].strPortLabel=fileLines[xIndex] ;
+								this.m_arrPortBattDat[iPort].strPortLabel=fileLines[xIndex] ;
 								xIndex=xIndex+1 ; // printBD
 								if(fileLines[xIndex].Equals("1"))
 								{
-									this.m_arrPortBattDat[dInDex].bSniff=true ;
+									this.m_arrPortBattDat[iPort].bSniff=true ;
 								}
 								else
 								{
-									this.m_arrPortBattDat[dInDex].bSniff=false ;
+									this.m_arrPortBattDat[iPort].bSniff=false ;
 								}
 								xIndex=xIndex+1 ; // csv file name
-								this.m_arrPortBattDat[dInDex].strCsvFileName=fileLines[xIndex] ;
+								this.m_arrPortBattDat[iPort].strCsvFileName=fileLines[xIndex] ;
 								xIndex=xIndex+1 ; // over write.
 								if(fileLines[xIndex].Equals("1"))
 								{
-									this.m_arrPortBattDat[dInDex].bOverWrite=true ;
+									this.m_arrPortBattDat[iPort].bOverWrite=true ;
 								}
 								else
 								{
-									this.m_arrPortBattDat[dInDex].bOverWrite=false ;
+									this.m_arrPortBattDat[iPort].bOverWrite=false ;
 								}
 								}
-								dInDex=dInDex+1 ;
-							} while(dInDex < 7) ;
+								iPort=iPort+1 ;
+							} while(iPort < 7) ;
 							// Everything from here to the memory-command overwrite flag sits in
 							// the fixed order writeAllSettingData uses after the seven port
 							// blocks.
@@ -556,17 +556,17 @@ public class settingData : IDisposable
 						// Default sensor number is 3.
 						this.m_iGsensorNo=3 ;
 						
-			dInDex=0 ;
+			iPort=0 ;
 			do
 			{
-				this.m_arrPortBattDat[dInDex].bUsePort=false ;
-				this.m_arrPortBattDat[dInDex].strPortNo="" ;
-				this.m_arrPortBattDat[dInDex].strPortLabel="" ;
-				this.m_arrPortBattDat[dInDex].bSniff=false ;
-				this.m_arrPortBattDat[dInDex].strCsvFileName="" ;
-				this.m_arrPortBattDat[dInDex].bOverWrite=false ;
-				dInDex=dInDex+1 ;
-			} while(dInDex < 7) ;
+				this.m_arrPortBattDat[iPort].bUsePort=false ;
+				this.m_arrPortBattDat[iPort].strPortNo="" ;
+				this.m_arrPortBattDat[iPort].strPortLabel="" ;
+				this.m_arrPortBattDat[iPort].bSniff=false ;
+				this.m_arrPortBattDat[iPort].strCsvFileName="" ;
+				this.m_arrPortBattDat[iPort].bOverWrite=false ;
+				iPort=iPort+1 ;
+			} while(iPort < 7) ;
 			// Default storage folder is the root of drive C.
 			this.m_strFolderName="c:\\" ;
 			this.m_bWriteTimeFormat=false ;
@@ -647,7 +647,7 @@ public class settingData : IDisposable
 			// The array always has seven entries, so this block is always written.
 			if(0<this.m_arrPortBattDat.Length)
 			{
-				int dInDex ;
+				int iPort ;
 				int i ;
 				string uStr ;
 				uSw.WriteLine("[Port&Battery]") ;
@@ -691,13 +691,13 @@ public class settingData : IDisposable
 					uSw.WriteLine("0") ;
 				}
 				uSw.WriteLine(this.m_iGsensorNo.ToString()) ; //
-				dInDex=0 ;
+				iPort=0 ;
 				do
 				{
-					i=dInDex+1 ;
+					i=iPort+1 ;
 					uStr=string.Format("[Port No.{0}]" , i) ;
 					uSw.WriteLine(uStr) ; // port No.1 or No.2 ...
-					if(this.m_arrPortBattDat[dInDex].bUsePort )
+					if(this.m_arrPortBattDat[iPort].bUsePort )
 					{
 						uSw.WriteLine("1") ;
 					}
@@ -705,9 +705,9 @@ public class settingData : IDisposable
 					{
 						uSw.WriteLine("0") ;
 					}
-					uSw.WriteLine(this.m_arrPortBattDat[dInDex].strPortNo) ; // Port No.
-					uSw.WriteLine(this.m_arrPortBattDat[dInDex].strPortLabel) ; // Port Label
-						if(this.m_arrPortBattDat[dInDex].bSniff)
+					uSw.WriteLine(this.m_arrPortBattDat[iPort].strPortNo) ; // Port No.
+					uSw.WriteLine(this.m_arrPortBattDat[iPort].strPortLabel) ; // Port Label
+						if(this.m_arrPortBattDat[iPort].bSniff)
 						{
 							uSw.WriteLine("1") ;
 						}
@@ -715,8 +715,8 @@ public class settingData : IDisposable
 						{
 							uSw.WriteLine("0") ;
 						}
-					uSw.WriteLine(this.m_arrPortBattDat[dInDex].strCsvFileName ) ; // csv file name
-					if(this.m_arrPortBattDat[dInDex].bOverWrite )
+					uSw.WriteLine(this.m_arrPortBattDat[iPort].strCsvFileName ) ; // csv file name
+					if(this.m_arrPortBattDat[iPort].bOverWrite )
 					{
 						uSw.WriteLine("1") ;
 					}
@@ -724,9 +724,9 @@ public class settingData : IDisposable
 					{
 						uSw.WriteLine("0") ;
 					}
-					// i is already dInDex plus one, so this advances to the next port.
-					dInDex=i ;
-				} while(dInDex < 7) ;
+					// i is already iPort plus one, so this advances to the next port.
+					iPort=i ;
+				} while(iPort < 7) ;
 				uSw.WriteLine(this.m_strFolderName) ; // path to data storage
 				if(this.m_bWriteTimeFormat)
 				{
