@@ -112,11 +112,11 @@ public class settingData : IDisposable
 	/// the shared folder, time-format and battery values.
 	/// </summary>
 	public void setDataPortBattery(int iIndex, dataPortBattery dat, string strFolderName,
-	                               bool bWriteiTimeFormat, string strBatHigh, string strBatMid, string strBatLow, bool bCheckBAT)
+	                               bool bWriteTimeFormat, string strBatHigh, string strBatMid, string strBatLow, bool bCheckBAT)
 	{
 		m_arrPortBattDat[iIndex] = dat ;
 		m_strFolderName = strFolderName ;
-		m_bWriteTimeFormat = bWriteiTimeFormat ;
+		m_bWriteTimeFormat = bWriteTimeFormat ;
 		m_strBatteryHigh = strBatHigh ;
 		m_strBatteryMid = strBatMid ;
 		m_strBatteryLow = strBatLow ;
