@@ -932,7 +932,6 @@ public class settingData : IDisposable
 	/// </summary>
 	public bool DeleteSettingDataFile()
 	{
-		bool flgDeleted=false ;
 		try
 		{
 			File.Delete(m_strSettingFilePath);
@@ -942,7 +941,7 @@ public class settingData : IDisposable
 			// Returns false on any failure, such as a locked file or missing permission.
 			Debug.WriteLine("delete file failed: " + ex.ToString());
 			
-			return flgDeleted;
+			return false;
 		}
 		return true;
 	}
