@@ -12,35 +12,35 @@ namespace DetectComPort
 		
 		public static string StrLeftB(string strSrc, int nByte)
 		{
-			string text = "";
+			string strResult = "";
 			for (int i = 0; i < strSrc.Length; i++)
 			{
-				string text2 = new string(strSrc[i], 1);
+				string strChar = new string(strSrc[i], 1);
 				if (nByte <= 0)
 				{
 					break;
 				}
 				// A character taking more than one Shift_JIS byte counts as two. If fewer than two
 				// remain, a space takes its place.
-				if (Encoding.GetEncoding("Shift_JIS").GetByteCount(text2) > 1)
+				if (Encoding.GetEncoding("Shift_JIS").GetByteCount(strChar) > 1)
 				{
 					if (nByte >= 2)
 					{
-						text += text2;
+						strResult += strChar;
 					}
 					else
 					{
-						text += " ";
+						strResult += " ";
 					}
 					nByte -= 2;
 				}
 				else
 				{
-					text += text2;
+					strResult += strChar;
 					nByte--;
 				}
 			}
-			return text;
+			return strResult;
 		}
 	}
 }
