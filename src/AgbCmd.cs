@@ -109,7 +109,7 @@ public class AgbCmd : CmdResp
         // AX AY AZ GX GY GZ as big-endian 16-bit values.
         UInt32 tim;
         Int16 ax, ay, az, gx, gy, gz;
-        UInt32 @do, dt, dx;
+        UInt32 min, sec, msec;
         String txtLine;
         Union1 uni1 = new Union1();
 
@@ -127,13 +127,13 @@ public class AgbCmd : CmdResp
         if( m_flgWrite == true ) {
             if( m_flgWriteTimeFormat == true ) {
                 // 3723456 ms becomes "010203456"; hours do not wrap at 24.
-                dt = tim / 1000;
-                dx = tim - (dt * 1000);
-                dt = (dt % 60);
-                @do = (tim / 60000) % 60;
-                UInt32 uho = (tim / 3600000);
+                sec = tim / 1000;
+                msec = tim - (sec * 1000);
+                sec = (sec % 60);
+                min = (tim / 60000) % 60;
+                UInt32 hour = (tim / 3600000);
 
-                txtLine = "agb,," + uho.ToString("00") + @do.ToString("00") + dt.ToString("00") + dx.ToString("000");
+                txtLine = "agb,," + hour.ToString("00") + min.ToString("00") + sec.ToString("00") + msec.ToString("000");
             } else {
                 txtLine = "agb,," + tim;
             }

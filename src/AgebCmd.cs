@@ -212,13 +212,13 @@ public class AgebCmd : CmdResp
         if(m_flgWrite){
             if(m_flgWriteTimeFormat){
                 // 3723456 ms is written as "010203456"; hours are not wrapped at 24.
-                UInt32 tmp_ui32separate = (UInt32)(ui32Time/1000);
-                UInt32 tmp_x = (UInt32)(ui32Time - tmp_ui32separate*1000);
-                UInt32 tmp_y = (UInt32)(tmp_ui32separate % 60 );
-                UInt32 tmp_z = (UInt32)((ui32Time /60000 ) %60);
-                tmp_ui32separate = (UInt32) (ui32Time/3600000);
+                UInt32 ui32TotalSec = ui32Time/1000;
+                UInt32 ui32MSec = ui32Time - ui32TotalSec*1000;
+                UInt32 ui32Sec = ui32TotalSec % 60;
+                UInt32 ui32Min = (ui32Time /60000 ) %60;
+                UInt32 ui32Hour = ui32Time/3600000;
 
-                series = "ageb,,"+tmp_ui32separate.ToString("00") +tmp_z.ToString("00") + tmp_y.ToString("00")+tmp_x.ToString("000");
+                series = "ageb,,"+ui32Hour.ToString("00") +ui32Min.ToString("00") + ui32Sec.ToString("00")+ui32MSec.ToString("000");
             }else{
                 // The raw time is written as an unformatted millisecond count.
                 series = "ageb,,"+ui32Time;

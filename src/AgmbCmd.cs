@@ -417,21 +417,21 @@ public class AgmbCmd : CmdResp
 		data.addData(ui32Time, iAcclZ, iAcclY, iAcclX, iMagZ, iMagY, iMagX, iAD1, iAD2, iAD3);
 		
 		if(m_flgWrite ){
-			UInt32 tmp_ui32separate;
+			UInt32 ui32TotalSec, ui32Hour;
 			
-			UInt32 tmp_x, tmp_y, tmp_z;
+			UInt32 ui32MSec, ui32Sec, ui32Min;
 
 			// Splits the time in milliseconds into hhmmssfff. For example, 3723456 gives 1 h, 2
 			// min, 3 s and 456 ms, written as "010203456". Hours are not wrapped at 24 and can use
 			// more than two digits.
 			if(m_flgWriteTimeFormat){
-				tmp_ui32separate = (UInt32)(ui32Time/1000);  
-				tmp_x = (UInt32)(ui32Time - tmp_ui32separate*1000);
-				tmp_y = (UInt32)(tmp_ui32separate % 60 );
-				tmp_z = (UInt32)((ui32Time /60000 ) %60);
-				tmp_ui32separate = (UInt32) (ui32Time/3600000);
+				ui32TotalSec = ui32Time/1000;  
+				ui32MSec = ui32Time - ui32TotalSec*1000;
+				ui32Sec = ui32TotalSec % 60;
+				ui32Min = (ui32Time /60000 ) %60;
+				ui32Hour = ui32Time/3600000;
 
-				series = "agmctb,,"+tmp_ui32separate.ToString("00") +tmp_z.ToString("00")  + tmp_y.ToString("00")+tmp_x.ToString("000")+ ","
+				series = "agmctb,,"+ui32Hour.ToString("00") +ui32Min.ToString("00")  + ui32Sec.ToString("00")+ui32MSec.ToString("000")+ ","
 				+ iAcclZ +","
 				+ iAcclY +","
 				+ iAcclX +","

@@ -233,7 +233,7 @@ namespace Axel
 			UInt32 tim;
 			String txtX, txtY, txtZ;
 			Int16 x, y, z;
-			UInt32 @do, dt, dx;
+			UInt32 min, sec, msec;
 			UInt32 t1, t2, t3, t4;
 			Union1 uni1;
 			uni1 = new Union1();
@@ -266,16 +266,16 @@ namespace Axel
 				if( m_flgWriteTimeFormat == true ) {
 					// Splits the millisecond count into hh mm ss mmm with no separators. For
 					// example, 3723456 ms becomes 01 02 03 456, giving the text "010203456".
-					dt = tim / 1000;
-					dx = tim - (dt * 1000);
-					dt = (dt % 60);
-					@do = (tim / 60000) % 60;
+					sec = tim / 1000;
+					msec = tim - (sec * 1000);
+					sec = (sec % 60);
+					min = (tim / 60000) % 60;
 					// Hours do not wrap at 24, so the hour field can grow past two digits.
-					UInt32 uho = (tim / 3600000);
+					UInt32 hour = (tim / 3600000);
 
 					txtX = "gyb";
 					txtY = ",";
-					txtZ = "," + uho.ToString("00") + @do.ToString("00") + dt.ToString("00") + dx.ToString("000") + "," + x + "," + y + "," + z;
+					txtZ = "," + hour.ToString("00") + min.ToString("00") + sec.ToString("00") + msec.ToString("000") + "," + x + "," + y + "," + z;
 					
 				} else {
 					txtX = "gyb";
