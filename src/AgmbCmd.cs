@@ -594,7 +594,7 @@ public class AgmbCmd : CmdResp
 		m_iZOffset = 0;
 	}
 
-	public void SetMsetcCmd( bool a)
+	public void SetMsetcCmd( bool bOn)
 	{
 		m_CommandRsp.dtSendDt = DateTime.Now;
 		m_CommandRsp.iResult = -1;
@@ -602,17 +602,17 @@ public class AgmbCmd : CmdResp
 		// command string
 		// msetc [on|off]
 		String state;
-		if(a)		state = "on";
+		if(bOn)		state = "on";
 		else		state = "off";
 
 		m_strCmd = "msetc " + state;
 
 	}
 
-    public void SendMsetcCmd(bool a)
+    public void SendMsetcCmd(bool bOn)
     {
 		String state;
-		if(a)		state = "on";
+		if(bOn)		state = "on";
 		else		state = "off";
 		
 		raise_OnWriteCmd(true, "msetc " + state);

@@ -947,15 +947,15 @@ public class MbCmd : CmdResp
     /// <summary>
     /// コマンドセット msetc
     /// </summary>
-    /// <param name="a">インタラクティブモードの設定値</param>
-    public void SetMsetcCmd(bool a)
+    /// <param name="bOn">インタラクティブモードの設定値</param>
+    public void SetMsetcCmd(bool bOn)
     {
         m_CommandRsp.dtSendDt = DateTime.Now;   // コマンド送信時刻
         m_CommandRsp.iResult = -1;              // 完了なし
 
         string strCmd;
 
-        if (a == true)
+        if (bOn == true)
         {
             strCmd = "on";
         }
@@ -973,12 +973,12 @@ public class MbCmd : CmdResp
     /// <summary>
     /// コマンド発行 msetc
     /// </summary>
-    /// <param name="a">インタラクティブモードの設定値</param>
-    public void SendMsetcCmd(bool a)
+    /// <param name="bOn">インタラクティブモードの設定値</param>
+    public void SendMsetcCmd(bool bOn)
     {
         string strCmd;
 
-        if (a == true)
+        if (bOn == true)
         {
             strCmd = "on";
         }

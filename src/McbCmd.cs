@@ -147,8 +147,8 @@ public class McbCmd : CmdResp
 
     protected string GetMsetcCmd(bool bAbsolute)
     {
-        string strStartTimeHead = bAbsolute ? "on" : "off";
-        return "msetc " + strStartTimeHead;
+        string strState = bAbsolute ? "on" : "off";
+        return "msetc " + strState;
     }
 
     public override bool RespLine(string[] strCmdToken, string strLine)
@@ -382,19 +382,19 @@ public class McbCmd : CmdResp
                 uiTime_Sub_H    = (UInt32)(uiTime / (1000 * 60 * 60));
             
                 string strStr;
-                string strHead  = ",";
+                string strSep  = ",";
 
-                strStr = "mctb" + strHead + strHead + uiTime_Sub_H.ToString("00") + uiTime_Sub_M.ToString("00") + uiTime_Sub_S.ToString("00") +
-                         uiTime_Sub_MS_S.ToString("000") + strHead + x + strHead + y + strHead + z;
+                strStr = "mctb" + strSep + strSep + uiTime_Sub_H.ToString("00") + uiTime_Sub_M.ToString("00") + uiTime_Sub_S.ToString("00") +
+                         uiTime_Sub_MS_S.ToString("000") + strSep + x + strSep + y + strSep + z;
 
                 m_fileAccess.write( ref strStr );
             }
             else      //データ出力フォーマットが数値形式の場合
             {
-                string strHead = ",";
+                string strSep = ",";
                 // The doubled comma leaves an empty second CSV column, matching the time-format
                 // branch.
-                string strStr = "mctb" + strHead + strHead + uiTime + strHead + x + strHead + y + strHead + z;
+                string strStr = "mctb" + strSep + strSep + uiTime + strSep + x + strSep + y + strSep + z;
                 m_fileAccess.write( ref strStr );
             }
         }
@@ -549,17 +549,17 @@ public class McbCmd : CmdResp
     /// <summary>
     /// Snifferのオン・オフを切り替えるコマンドを送信
     /// </summary>
-    public void SetMsetcCmd(bool a)
+    public void SetMsetcCmd(bool bOn)
     {
-        string strStartTimeHead = a ? "on" : "off";
+        string strState = bOn ? "on" : "off";
         m_CommandRsp.dtSendDt = DateTime.Now;
         m_CommandRsp.iResult = -1;
-        m_strCmd = "msetc " + strStartTimeHead;
+        m_strCmd = "msetc " + strState;
     }
-    public void SendMsetcCmd(bool a)
+    public void SendMsetcCmd(bool bOn)
     {
-        string strStartTimeHead = a ? "on" : "off";
-        raise_OnWriteCmd(true, "msetc " + strStartTimeHead);
+        string strState = bOn ? "on" : "off";
+        raise_OnWriteCmd(true, "msetc " + strState);
     }
 
     /// <summary>

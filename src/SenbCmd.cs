@@ -208,7 +208,7 @@ public class SenbCmd : CmdResp
 
         if (m_flgWrite == true)
         {
-            string strHead = ",";
+            string strSep = ",";
             string strStr;
             if (m_flgWriteTimeFormat == true)       //データ出力フォーマットが時間形式の場合
             {
@@ -219,12 +219,12 @@ public class SenbCmd : CmdResp
                 UInt32 uiTime_Sub_M = (uiTime / (1000 * 60)) % 60;
                 UInt32 uiTime_Sub_H = uiTime / (1000 * 60 * 60);
 
-                strStr = "senb" + strHead + strHead + uiTime_Sub_H.ToString("00") + uiTime_Sub_M.ToString("00") + uiTime_Sub_S.ToString("00") +
-                         uiTime_Sub_MS_S.ToString("000") + strHead + x + strHead + y + strHead + z;
+                strStr = "senb" + strSep + strSep + uiTime_Sub_H.ToString("00") + uiTime_Sub_M.ToString("00") + uiTime_Sub_S.ToString("00") +
+                         uiTime_Sub_MS_S.ToString("000") + strSep + x + strSep + y + strSep + z;
             }
             else      //データ出力フォーマットが数値形式の場合
             {
-                strStr = "senb" + strHead + strHead + uiTime + strHead + x + strHead + y + strHead + z;
+                strStr = "senb" + strSep + strSep + uiTime + strSep + x + strSep + y + strSep + z;
             }
             m_fileAccess.write(ref strStr);
         }

@@ -231,7 +231,7 @@ namespace Axel
 			// Decodes one 14-byte frame. Bytes 0 to 2 are "gyb" and byte 13 is 0xC1, which RespBin
 			// has already checked. The time is big-endian in bytes 3 to 6.
 			UInt32 tim;
-			String txtX, txtY, txtZ;
+			String txtName, txtSep, txtValues;
 			Int16 x, y, z;
 			UInt32 min, sec, msec;
 			UInt32 t1, t2, t3, t4;
@@ -273,17 +273,17 @@ namespace Axel
 					// Hours do not wrap at 24, so the hour field can grow past two digits.
 					UInt32 hour = (tim / 3600000);
 
-					txtX = "gyb";
-					txtY = ",";
-					txtZ = "," + hour.ToString("00") + min.ToString("00") + sec.ToString("00") + msec.ToString("000") + "," + x + "," + y + "," + z;
+					txtName = "gyb";
+					txtSep = ",";
+					txtValues = "," + hour.ToString("00") + min.ToString("00") + sec.ToString("00") + msec.ToString("000") + "," + x + "," + y + "," + z;
 					
 				} else {
-					txtX = "gyb";
-					txtY = ",";
-					txtZ = "," + tim + "," + x + "," + y + "," + z;
+					txtName = "gyb";
+					txtSep = ",";
+					txtValues = "," + tim + "," + x + "," + y + "," + z;
 				}
 
-				String txtLine = txtX + txtY + txtZ;
+				String txtLine = txtName + txtSep + txtValues;
 				m_fileAccess.write(ref txtLine);
             }
 		}
