@@ -92,8 +92,8 @@ public class CmdResp
     [return: MarshalAs(UnmanagedType.U1)]
     public bool GetBatt( [MarshalAs(UnmanagedType.U1)] bool bCmdTrace )
     {
-        string  strTime = "batt";
-        return (OnWriteCmd!=null) ? OnWriteCmd(bCmdTrace, strTime) : false;
+        string  strCmd = "batt";
+        return (OnWriteCmd!=null) ? OnWriteCmd(bCmdTrace, strCmd) : false;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -132,7 +132,7 @@ public class CmdResp
     public bool IsEnd(ref List<Byte> m_RxBin)
     {
     	int     looptmp;
-        string  strSett = "end";
+        string  strEnd = "end";
 
         // Needs "end" plus 2 trailing bytes, presumably CR LF; all 5 are removed.
         if(m_RxBin.Count >= 5)
@@ -141,7 +141,7 @@ public class CmdResp
 			while(true)
 			{
                 ushort us = (byte)(m_RxBin[looptmp] | 0x20);
-                if (us != strSett[looptmp])
+                if (us != strEnd[looptmp])
                 {
                     return false;
                 }
@@ -160,7 +160,7 @@ public class CmdResp
     public bool IsOk(ref List<Byte> m_RxBin)
     {
     	int     looptmp;
-        string  strSett = "ok";
+        string  strOk = "ok";
 
         // Needs "ok" plus 2 trailing bytes; 4 are removed. IsNg below follows the same rule.
         if(m_RxBin.Count >= 4)
@@ -169,7 +169,7 @@ public class CmdResp
 			while(true)
 			{
                 ushort us = (byte)(m_RxBin[looptmp] | 0x20);
-                if (us != strSett[looptmp])
+                if (us != strOk[looptmp])
                 {
                     return false;
                 }
@@ -188,7 +188,7 @@ public class CmdResp
     public bool IsNg(ref List<Byte> m_RxBin)
     {
         int     looptmp;
-        string  strSett = "ng";
+        string  strNg = "ng";
 
         if(m_RxBin.Count >= 4)
         {
@@ -196,7 +196,7 @@ public class CmdResp
 			while(true)
 			{
                 ushort us = (byte)(m_RxBin[looptmp] | 0x20);
-                if (us != strSett[looptmp])
+                if (us != strNg[looptmp])
                 {
                     return false;
                 }
@@ -281,7 +281,7 @@ public class CmdResp
         int     min;
         int     sec;
         int     millsec;
-        int     home;
+        int     days;
         DateTime    dt = new DateTime(1, 1, 1, 0, 0, 0, 0);
 
         dtRet = dt;
@@ -317,9 +317,9 @@ public class CmdResp
 
         // Hours of 24 or more roll into the day field; for example, hour 25 gives day 2 at 01:xx.
         // The date is 0001-01-01 based and only the time of day is meaningful.
-        home = hour / 24;
+        days = hour / 24;
 
-        DateTime    dt2 = new DateTime(1, 1, home+1, hour-(home*24), min, sec, millsec);
+        DateTime    dt2 = new DateTime(1, 1, days+1, hour-(days*24), min, sec, millsec);
         dtRet = dt2;
 
         return true;
