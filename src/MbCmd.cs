@@ -71,13 +71,9 @@ public class MbCmd : CmdResp
     protected string GetMbCmd(bool bAbsolute, uint nStartTime, int nSampling, int nCount, int nTimes)
     {
         string strFormat = (bAbsolute ? "" : "+");      // 実行コマンドフォーマット
-        uint nTime = nStartTime;
-        int nFrequency = nSampling;
-        int nLogCount = nCount;
-        int nSendTimes = nTimes;
 
         // mb 開始時刻 サンプリング間隔[ms] ログ保持数 間隔発行数
-        return string.Format("mb {0}{1} {2} {3} {4}", strFormat, nTime.ToString("000000000"), nFrequency, nLogCount, nSendTimes);
+        return string.Format("mb {0}{1} {2} {3} {4}", strFormat, nStartTime.ToString("000000000"), nSampling, nCount, nTimes);
     }
 
     /// <summary>
@@ -92,13 +88,9 @@ public class MbCmd : CmdResp
     protected string GetMtbCmd(bool bAbsolute, uint nStartTime, int nSampling, int nCount, int nTimes)
     {
         string strFormat = (bAbsolute ? "" : "+");      // 実行コマンドフォーマット
-        uint nTime = nStartTime;
-        int nFrequency = nSampling;
-        int nLogCount = nCount;
-        int nSendTimes = nTimes;
 
         // mtb 開始時刻 サンプリング間隔[ms] ログ保持数 間隔発行数
-        return string.Format("mtb {0}{1} {2} {3} {4}", strFormat, nTime.ToString("000000000"), nFrequency, nLogCount, nSendTimes);
+        return string.Format("mtb {0}{1} {2} {3} {4}", strFormat, nStartTime.ToString("000000000"), nSampling, nCount, nTimes);
     }
 
     /// <summary>
@@ -126,9 +118,8 @@ public class MbCmd : CmdResp
     /// <returns>コマンド文字列</returns>
     protected string GetMemCmd(bool bAbsolute, int iMode)
     {
-        int iMemMode = iMode;
         // mem モード
-        return string.Format("{0}{1}", "mem", " " + iMemMode);
+        return string.Format("{0}{1}", "mem", " " + iMode);
     }
 
     /// <summary>
@@ -149,9 +140,8 @@ public class MbCmd : CmdResp
     /// <returns>コマンド文字列</returns>
     protected string GetMemrCmd(bool bAbsolute, int iLst)
     {
-        int iShiftLst = iLst;
         // memr メモリ番号
-        return string.Format("{0}{1}", "memr", " " + iShiftLst);
+        return string.Format("{0}{1}", "memr", " " + iLst);
     }
 
     /// <summary>
@@ -1257,10 +1247,8 @@ public class MbCmd : CmdResp
         m_CommandRsp.dtSendDt = DateTime.Now;   // コマンド送信時刻
         m_CommandRsp.iResult = -1;              // 完了なし
 
-        int iMemMode = iMode;
-
         // mem モード
-        m_strCmd = string.Format("{0}{1}", "mem", " " + iMemMode);
+        m_strCmd = string.Format("{0}{1}", "mem", " " + iMode);
     }
 
 
@@ -1287,10 +1275,8 @@ public class MbCmd : CmdResp
         m_CommandRsp.dtSendDt = DateTime.Now;   // コマンド送信時刻
         m_CommandRsp.iResult = -1;              // 完了なし
 
-        int iShiftLst = iLst;
-
         // memr メモリ番号
-        m_strCmd = string.Format("{0}{1}", "memr", " " + iShiftLst);
+        m_strCmd = string.Format("{0}{1}", "memr", " " + iLst);
     }
 
 
@@ -1316,9 +1302,7 @@ public class MbCmd : CmdResp
     public bool SetMemMode(bool bCmdTrace, int iMemMode)
     {
         // コマンドの作成
-        int iMode = iMemMode;
-
-        string sendCommnd = string.Format("{0}{1}", "mem", " "+ iMode);
+        string sendCommnd = string.Format("{0}{1}", "mem", " "+ iMemMode);
 
         return raise_OnWriteCmd(bCmdTrace, sendCommnd);
     }
@@ -1347,9 +1331,7 @@ public class MbCmd : CmdResp
     public bool GetMemData(bool bCmdTrace, int iMemNo)
     {
         // コマンドの作成
-        int iMem = iMemNo;
-
-        string sendCommnd = string.Format("{0}{1}", "memr", " " + iMem);
+        string sendCommnd = string.Format("{0}{1}", "memr", " " + iMemNo);
 
         return raise_OnWriteCmd(bCmdTrace, sendCommnd);
     }

@@ -16,19 +16,15 @@ public class pCmd : CmdResp
 		Int32 	nCount,
 		Int32 	nTimes)
 	{
-		string	p;
-		UInt32 t = nStartTime;
-		int s = nSampling;
-		int c = nCount;
-		int r = nTimes;
+		string	prefix;
 		if (bAbsolute)
-			p = "";
+			prefix = "";
 		else	
-			p = "+";
+			prefix = "+";
 		
 		// A relative start adds a "+" prefix. The time is zero-padded to nine digits, e.g. "p
 		// +000001234 10 5 3".
-		return "p " + p + t.ToString("000000000") + " " + s.ToString() + " " + c.ToString() + " " + r.ToString();
+		return "p " + prefix + nStartTime.ToString("000000000") + " " + nSampling.ToString() + " " + nCount.ToString() + " " + nTimes.ToString();
 	}
 
 	public override bool RespLine(string[] strCmdToken, string strLine)

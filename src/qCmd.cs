@@ -30,20 +30,15 @@ public class qCmd : CmdResp
       strAbs = "+";
     }
 
-    uint StartTime = nStartTime;
-    int  Sampling  = nSampling;
-    int  Count     = nCount;
-    int  Times     = nTimes;
-
     // Start time is zero-padded to nine digits and prefixed with "+" when relative. Example:
     // relative, 120, 10, 5, 1 gives "p +000000120 10 5 1".
-    string strParam =   strAbs + StartTime.ToString("000000000")
+    string strParam =   strAbs + nStartTime.ToString("000000000")
                       + " "
-                      + Sampling.ToString()
+                      + nSampling.ToString()
                       + " "
-                      + Count.ToString()
+                      + nCount.ToString()
                       + " "
-                      + Times.ToString()
+                      + nTimes.ToString()
                       ;
     return "p " + strParam ;
   }

@@ -49,15 +49,6 @@ namespace Axel
 		/// </summary>
 		protected String GetGybCmd(bool bAbsolute, 	UInt32 nStartTime, Int32 nSampling, Int32 nCount, Int32 nTimes ) {
 			String tmp, ret;
-			UInt32 d_nStartTime;
-			Int32  d_nSampling;
-			Int32  d_nCount;
-			Int32  d_nTimes;
-
-            d_nTimes = nTimes;
-            d_nCount = nCount;
-			d_nSampling = nSampling;
-			d_nStartTime= nStartTime;
 
 			if (bAbsolute == true) {
 				tmp = "";
@@ -67,24 +58,15 @@ namespace Axel
 
 			// A leading "+" marks the start time as relative. Without the "+", the start time is
 			// absolute.
-			ret = "gyb " + tmp + d_nStartTime.ToString("000000000") + " " + d_nSampling.ToString() + " " + d_nCount.ToString() + " " + d_nTimes.ToString();
+			ret = "gyb " + tmp + nStartTime.ToString("000000000") + " " + nSampling.ToString() + " " + nCount.ToString() + " " + nTimes.ToString();
 
 			return ret;
 		}
 
 		protected String GetTrgCmd(String BDadd, bool bAbsolute, 	String nStartTime, String nTrgGX, String nTrgGY, String nTrgGZ ) {
 			String tmp, ret;
-			String d_nStartTime;
-			String d_nTrgGX;
-			String d_nTrgGY;
-			String d_nTrgGZ;
-			String d_BDadd;
 			String spc;
 			
-			d_BDadd  = BDadd;
-			d_nTrgGX = nTrgGX;
-			d_nTrgGY = nTrgGY;
-			d_nTrgGZ = nTrgGZ;
 			spc = " ";
 
             if (bAbsolute == true) {
@@ -92,10 +74,9 @@ namespace Axel
             } else {
                 tmp = "+";
             }
-            d_nStartTime = nStartTime;
             // The three "n" fields sit between the start time and the three trigger values. The
             // order of the fields is fixed, so they must stay in that position.
-            ret = "txtrg " + d_BDadd + spc + tmp + d_nStartTime + spc + "n" + spc + "n" + spc + "n" + spc + d_nTrgGX + spc + d_nTrgGY + spc + d_nTrgGZ;
+            ret = "txtrg " + BDadd + spc + tmp + nStartTime + spc + "n" + spc + "n" + spc + "n" + spc + nTrgGX + spc + nTrgGY + spc + nTrgGZ;
 			return ret;
 		}
 
@@ -111,9 +92,7 @@ namespace Axel
 		}
 
 		protected String GetMemCmd(bool bAbsolute, int iMode) {
-			int d_iMode;
-			d_iMode = iMode;
-			return "mem" + " " + d_iMode.ToString();
+			return "mem" + " " + iMode.ToString();
 		}
 
 		protected String GetMemlrCmd(bool bAbsolute) {
@@ -121,9 +100,7 @@ namespace Axel
 		}
 
 		protected String GetMemrCmd(bool bAbsolute, int iLst) {
-			int d_iLst;
-			d_iLst = iLst;
-			return "memr" + " " + d_iLst.ToString();
+			return "memr" + " " + iLst.ToString();
 		}
 
 		protected String GetMemersCmd(bool bAbsolute) {
