@@ -92,7 +92,7 @@ public class AgebCmd : CmdResp
             }
             else if ((strLine.Length >= 2) && strLine.Substring(0, 2).ToLower() == "ok")
             {
-                m_CommandRsp.iResult = 0;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                 Debug.WriteLine("memlr command ret OK");
             }
             else if (m_flgMemlrNo != 0)
@@ -110,13 +110,13 @@ public class AgebCmd : CmdResp
             }
             else if (strLine.ToLower() == "ok")
             {
-                m_CommandRsp.iResult = 0;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                 Debug.WriteLine("AgebCmd::RespLine : command ret OK");
                 return false;
             }
             else if (strLine.ToLower() == "ng")
             {
-                m_CommandRsp.iResult = 1;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_NG;
                 Debug.WriteLine("AgebCmd::RespLine : command ret NG");
                 return false;
             }
@@ -163,10 +163,10 @@ public class AgebCmd : CmdResp
             }else if(IsSett(ref m_RxBin, ref sstart ) ){
                 Debug.WriteLine("AgebCmd::RespBin() sett found " + sstart.ToString("HH:mm:ss.fff"));
             }else if(IsOk(ref m_RxBin)){
-                m_CommandRsp.iResult = 0;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                 Debug.WriteLine("AgebCmd::RespBin() OK found");
             }else if (IsNg(ref m_RxBin)){
-                m_CommandRsp.iResult = 1;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_NG;
                 Debug.WriteLine("AgebCmd::RespBin() NG found");
             }else if(IsEnd(ref m_RxBin)){
                 m_CommandRsp.iResult = 3;
@@ -343,7 +343,7 @@ public class AgebCmd : CmdResp
                 }
 
                 if (DateTime.Compare(now, response.dtSendDt.AddMilliseconds(5000)) > 0)
-                    return 2;
+                    return (int)CmdResp.RETRES.RETRES_TIMEOUT;
             }catch(Exception){
                 break;
             }

@@ -244,7 +244,7 @@ public class AgmbCmd : CmdResp
             }
             else if ((strLine.Length >= 2) && strLine.Substring(0, 2).ToLower() == "ok")
             {
-                m_CommandRsp.iResult = 0;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                 Debug.WriteLine("memlr command ret OK");
             }
             else
@@ -271,13 +271,13 @@ public class AgmbCmd : CmdResp
             }
             else if (strLine.ToLower() == "ok")
             {
-                m_CommandRsp.iResult = 0;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                 Debug.WriteLine("AgmbCmd::RespLine : command ret OK");
                 return false;
             }
             else if (strLine.ToLower() == "ng")
             {
-                m_CommandRsp.iResult = 1;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_NG;
                 Debug.WriteLine("AgmbCmd::RespLine : command ret NG");
                 return false;
             }
@@ -349,10 +349,10 @@ public class AgmbCmd : CmdResp
 			
 			// "OK"
 			if(IsOk(ref m_RxBin)){
-				m_CommandRsp.iResult = 0;
+				m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
 				Debug.WriteLine("AgmctbCmd::RespBin() OK found");
 			}else if (IsNg(ref m_RxBin)){
-				m_CommandRsp.iResult = 1;
+				m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_NG;
 				Debug.WriteLine("AgmctbCmd::RespBin() NG found");
 			}else if(IsEnd(ref m_RxBin)){
 				m_CommandRsp.iResult = 3;
@@ -745,7 +745,7 @@ public class AgmbCmd : CmdResp
 				dtlimit = response.dtSendDt.AddMilliseconds(5000);
 
 				if (DateTime.Compare(now, dtlimit) > 0)
-					return 2;
+					return (int)CmdResp.RETRES.RETRES_TIMEOUT;
 			}catch(Exception){
 				break;
 			}

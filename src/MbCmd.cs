@@ -241,7 +241,7 @@ public class MbCmd : CmdResp
             {
                 // For memlr, "ok" records success but still returns true, unlike the general "ok"
                 // branch below.
-                m_CommandRsp.iResult = 0;   // 正常終了
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;   // 正常終了
                 Debug.WriteLine("memlr command ret OK");
             }
             else
@@ -302,7 +302,7 @@ public class MbCmd : CmdResp
         // 受信データが"ok"の行のとき
         else if (strLine.ToLower() == "ok")
         {
-            m_CommandRsp.iResult = 0;   // 正常終了
+            m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;   // 正常終了
             Debug.WriteLine("MbCmd::RespLine : command ret OK");
             return false;               // ここで処理を打ち切る
         }
@@ -310,7 +310,7 @@ public class MbCmd : CmdResp
         // 受信データが"ng"の行のとき
         else if (strLine.ToLower() == "ng")
         {
-            m_CommandRsp.iResult = 1;       // 異常終了
+            m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_NG;       // 異常終了
             Debug.WriteLine("MbCmd::RespLine : command ret NG");
             return false;                   // ここで処理を打ち切る
         }
@@ -419,14 +419,14 @@ public class MbCmd : CmdResp
                 // OKの判定
                 if (IsOk(ref m_RxBin))
                 {
-                    m_CommandRsp.iResult = 0;   // 正常終了
+                    m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;   // 正常終了
                     Debug.WriteLine("MbCmd::RespBin() OK found");
                 }
 
                 // NGの判定
                 else if(IsNg(ref m_RxBin))
                 {
-                    m_CommandRsp.iResult = 1;   // 異常終了
+                    m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_NG;   // 異常終了
                     Debug.WriteLine("MbCmd::RespBin() NG found");
                 }
                 else
@@ -1105,7 +1105,7 @@ public class MbCmd : CmdResp
                 dtNowMore3Sec = CommandRspTmp.dtSendDt.AddMilliseconds(5 * 1000.0);
 
                 // タイムアウトチェック
-                if (DateTime.Compare(dtNow, dtNowMore3Sec) > 0) return 2;            // compare now:sendtime
+                if (DateTime.Compare(dtNow, dtNowMore3Sec) > 0) return (int)CmdResp.RETRES.RETRES_TIMEOUT;            // compare now:sendtime
 
             }
             catch (Exception)

@@ -198,7 +198,7 @@ public class McbCmd : CmdResp
             }
             else if ( (strLine.Length >= 2) && (strLine.Substring( 0, 2 ).ToLower() == "ok") )
             {
-                m_CommandRsp.iResult = 0;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                 System.Diagnostics.Debug.WriteLine("memlr command ret OK");
             }
             else
@@ -224,13 +224,13 @@ public class McbCmd : CmdResp
             }
             else if ( strLine.ToLower() == "ok" )
             {
-                m_CommandRsp.iResult = 0;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                 System.Diagnostics.Debug.WriteLine("McbCmd::RespLine : command ret OK");
                 return false;   // もう終了してよろし。
             }
             else if ( strLine.ToLower() == "ng" )
             {
-                m_CommandRsp.iResult = 1;       // 1:NG
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_NG;       // 1:NG
                 System.Diagnostics.Debug.WriteLine("McbCmd::RespLine : command ret NG");
                 return false;   // もう終了してよろし。
             }
@@ -303,12 +303,12 @@ public class McbCmd : CmdResp
                 }
                 if (IsOk(ref m_RxBin) == true)
                 {
-                    m_CommandRsp.iResult = 0;
+                    m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                     System.Diagnostics.Debug.WriteLine("McbCmd::RespBin() OK found");
                 }
                 else if (IsNg(ref m_RxBin) == true)
                 {
-                    m_CommandRsp.iResult = 1;
+                    m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_NG;
                     System.Diagnostics.Debug.WriteLine("McbCmd::RespBin() NG found");
                 }
                 else if (IsEnd(ref m_RxBin) == true)
@@ -651,7 +651,7 @@ public class McbCmd : CmdResp
                 DateTime Limit = cr.dtSendDt.AddMilliseconds(5000);
                 if (DateTime.Compare(now, Limit) > 0)
                 {       // 送信時間から、５０００ｍｓ経過した
-                    return 2;           // = timeout
+                    return (int)CmdResp.RETRES.RETRES_TIMEOUT;           // = timeout
                 }
             }
         }

@@ -74,7 +74,7 @@ public class SenbCmd : CmdResp
             }
             else if ((strLine.Length >= 2) && (strLine.Substring(0, 2).ToLower() == "ok"))
             {
-                m_CommandRsp.iResult = 0;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                 System.Diagnostics.Debug.WriteLine("memlr command ret OK");
             }
             else if (m_flgMemlrNo != 0)
@@ -92,13 +92,13 @@ public class SenbCmd : CmdResp
             }
             else if (strLine.ToLower() == "ok")
             {
-                m_CommandRsp.iResult = 0;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                 System.Diagnostics.Debug.WriteLine("SenbCmd::RespLine : command ret OK");
                 return false;   // もう終了してよろし。
             }
             else if (strLine.ToLower() == "ng")
             {
-                m_CommandRsp.iResult = 1;       // 1:NG
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_NG;       // 1:NG
                 System.Diagnostics.Debug.WriteLine("SenbCmd::RespLine : command ret NG");
                 return false;   // もう終了してよろし。
             }
@@ -156,12 +156,12 @@ public class SenbCmd : CmdResp
             }
             else if (IsOk(ref m_RxBin) == true)
             {
-                m_CommandRsp.iResult = 0;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                 System.Diagnostics.Debug.WriteLine("SenbCmd::RespBin() OK found");
             }
             else if (IsNg(ref m_RxBin) == true)
             {
-                m_CommandRsp.iResult = 1;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_NG;
                 System.Diagnostics.Debug.WriteLine("SenbCmd::RespBin() NG found");
             }
             else if (IsEnd(ref m_RxBin) == true)
@@ -320,7 +320,7 @@ public class SenbCmd : CmdResp
                 DateTime Limit = cr.dtSendDt.AddMilliseconds(5000);
                 if (DateTime.Compare(now, Limit) > 0)
                 {       // 送信時間から、５０００ｍｓ経過した
-                    return 2;           // = timeout
+                    return (int)CmdResp.RETRES.RETRES_TIMEOUT;           // = timeout
                 }
             }
         }
