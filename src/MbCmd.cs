@@ -538,7 +538,7 @@ public class MbCmd : CmdResp
                     // Converts milliseconds since start to HHMMSSmmm: 3723456 ms gives 01 02 03
                     // 456, written as "010203456".
                     UInt32 nTotalSecs = uTime / 1000;                           // 経過秒
-                    UInt32 nMiulSecs = uTime - nTotalSecs * 1000;               // 1000分の1秒
+                    UInt32 nMilliSecs = uTime - nTotalSecs * 1000;              // 1000分の1秒
                     UInt32 nSeconds  = nTotalSecs % 60;                         // 秒
                     UInt32 nMinutes  = uTime / 60000 % 60;                      // 分
                     // Hours are not wrapped at 24, so runs over 99 hours print more than two
@@ -550,7 +550,7 @@ public class MbCmd : CmdResp
                     // This extended row writes raw axis counts followed by matrix cells
                     // mat[0,1]..mat[2,2]. mat[0,0] is not written.
                     string csv = "mb,," + nHours.ToString("00") + nMinutes.ToString("00") + nSeconds.ToString("00")
-                        + nMiulSecs.ToString("000") + c + (-bectl[0]) + c + bectl[1] + c + bectl[2] + "," + m_dat.mat[0, 1]
+                        + nMilliSecs.ToString("000") + c + (-bectl[0]) + c + bectl[1] + c + bectl[2] + "," + m_dat.mat[0, 1]
                         + "," + m_dat.mat[0, 2]
                         + "," + m_dat.mat[1, 0]
                         + "," + m_dat.mat[1, 1]
@@ -564,13 +564,13 @@ public class MbCmd : CmdResp
                 else
                 {
                     UInt32 nTotalSecs = uTime / 1000;                           // 経過秒
-                    UInt32 nMiulSecs = uTime - nTotalSecs * 1000;               // 1000分の1秒
+                    UInt32 nMilliSecs = uTime - nTotalSecs * 1000;              // 1000分の1秒
                     UInt32 nSeconds = nTotalSecs % 60;                          // 秒
                     UInt32 nMinutes = uTime / 60000 % 60;                       // 分
                     UInt32 nHours = uTime / 60000 / 60;                         // 時
                     CalMag._gio_mag_loc dat = m_dat.mag;
                     string c = ",";
-                    string csvMag = "mb,," + nHours.ToString("00") + nMinutes.ToString("00") + nSeconds.ToString("00") + nMiulSecs.ToString("000") + c +
+                    string csvMag = "mb,," + nHours.ToString("00") + nMinutes.ToString("00") + nSeconds.ToString("00") + nMilliSecs.ToString("000") + c +
                         dat.hx + c + dat.hy + c + dat.hz;
                     m_fileAccess.write(ref csvMag);
                 }
@@ -702,7 +702,7 @@ public class MbCmd : CmdResp
                 if (m_flgWriteMode == true)
                 {
                     UInt32 nTotalSecs = uTime / 1000;                           // 経過秒
-                    UInt32 nMiulSecs = uTime - nTotalSecs * 1000;               // 1000分の1秒
+                    UInt32 nMilliSecs = uTime - nTotalSecs * 1000;              // 1000分の1秒
                     UInt32 nSeconds = nTotalSecs % 60;                          // 秒
                     UInt32 nMinutes = uTime / 60000 % 60;                       // 分
                     UInt32 nHours = (uTime / 60000) / 60;                       // 時
@@ -710,7 +710,7 @@ public class MbCmd : CmdResp
                     string c = ",";
                     int[] bectl = m_dat.bectl;
                     string csv = "mtb,," + nHours.ToString("00") + nMinutes.ToString("00") + nSeconds.ToString("00")
-                        + nMiulSecs.ToString("000") + c + (-bectl[0]) + c + bectl[1] + c + bectl[2] + "," + m_dat.mat[0, 1]
+                        + nMilliSecs.ToString("000") + c + (-bectl[0]) + c + bectl[1] + c + bectl[2] + "," + m_dat.mat[0, 1]
                         + "," + m_dat.mat[0, 2]
                         + "," + m_dat.mat[1, 0]
                         + "," + m_dat.mat[1, 1]
@@ -724,13 +724,13 @@ public class MbCmd : CmdResp
                 else
                 {
                     UInt32 nTotalSecs = uTime / 1000;                           // 経過秒
-                    UInt32 nMiulSecs = uTime - nTotalSecs * 1000;               // 1000分の1秒
+                    UInt32 nMilliSecs = uTime - nTotalSecs * 1000;              // 1000分の1秒
                     UInt32 nSeconds = nTotalSecs % 60;                          // 秒
                     UInt32 nMinutes = uTime / 60000 % 60;                       // 分
                     UInt32 nHours = (uTime / 60000) / 60;                       // 時
                     CalMag._gio_mag_loc dat = m_dat.mag;
                     string c = ",";
-                    string csvMag = "mtb,," + nHours.ToString("00") + nMinutes.ToString("00") + nSeconds.ToString("00") + nMiulSecs.ToString("000") + c +
+                    string csvMag = "mtb,," + nHours.ToString("00") + nMinutes.ToString("00") + nSeconds.ToString("00") + nMilliSecs.ToString("000") + c +
                         dat.hx + c + dat.hy + c + dat.hz;
                     m_fileAccess.write(ref csvMag);
                 }
@@ -1086,7 +1086,7 @@ public class MbCmd : CmdResp
         while (true)
         {
             DateTime dtNow = DateTime.Now;                  // nowの取得時刻の保存
-            DateTime dtNowMore3Sec = dtNow;  // 送信時刻の5秒後
+            DateTime dtLimit = dtNow;  // 送信時刻の5秒後
 
             try
             {
@@ -1102,10 +1102,10 @@ public class MbCmd : CmdResp
                 }
 
                 // 送信時刻 + 5秒
-                dtNowMore3Sec = CommandRspTmp.dtSendDt.AddMilliseconds(5 * 1000.0);
+                dtLimit = CommandRspTmp.dtSendDt.AddMilliseconds(5 * 1000.0);
 
                 // タイムアウトチェック
-                if (DateTime.Compare(dtNow, dtNowMore3Sec) > 0) return (int)CmdResp.RETRES.RETRES_TIMEOUT;            // compare now:sendtime
+                if (DateTime.Compare(dtNow, dtLimit) > 0) return (int)CmdResp.RETRES.RETRES_TIMEOUT;            // compare now:sendtime
 
             }
             catch (Exception)
