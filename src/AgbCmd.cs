@@ -168,7 +168,7 @@ public class AgbCmd : CmdResp
                 {
                     byte b = m_RxBin[0];
                     m_RxBin.RemoveRange(0, 1);
-                    if (b == (byte)0xC1)
+                    if (b == 0xC1)
                     {
                         m_bSnoop = false;
                         break;
@@ -176,7 +176,7 @@ public class AgbCmd : CmdResp
                 }
             }
 
-            if (m_RxBin.Count >= 20 && (m_RxBin[0] == (byte)0x61) && (m_RxBin[1] == (byte)0x67) && (m_RxBin[2] == (byte)0x62) && (m_RxBin[19] == (byte)0xC1))
+            if (m_RxBin.Count >= 20 && (m_RxBin[0] == 0x61) && (m_RxBin[1] == 0x67) && (m_RxBin[2] == 0x62) && (m_RxBin[19] == 0xC1))
             {
                 OnOneRecord(m_RxBin);
                 m_RxBin.RemoveRange(0, 20);
@@ -294,7 +294,7 @@ public class AgbCmd : CmdResp
                 iResult = cmd_rsp.iResult;
 
                 if (iResult != -1) {
-                    return (int)iResult;
+                    return iResult;
                 }
 
                 // The deadline is worked out again on every pass, so a new Set call moves it.

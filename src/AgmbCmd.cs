@@ -339,12 +339,11 @@ public class AgmbCmd : CmdResp
 			}else if(IsSett(ref m_RxBin, ref sstart ) ){
 				m_bSnoop = false;
 				DateTime now = DateTime.Now;
-				DateTime nows = now;
 				TimeSpan diffTime = now - sstart;
 
 				Debug.WriteLine("AgebCmd::RespBin() sett found "
 					+ sstart.ToString("HH:mm:ss.fff")+ " PC="
-					+ nows.ToString("HH:mm:ss.fff") + " diff=" + diffTime.TotalMilliseconds +" ms");
+					+ now.ToString("HH:mm:ss.fff") + " diff=" + diffTime.TotalMilliseconds +" ms");
 			}
 			
 			// "OK"
@@ -729,9 +728,8 @@ public class AgmbCmd : CmdResp
 			try{
 				// variable
 				DateTime now;
-				DateTime dtlimit = new DateTime();
+				DateTime dtlimit;
 				now = DateTime.Now;
-				dtlimit = now;
 
 				_command_resp response = m_CommandRsp;
 

@@ -1207,11 +1207,10 @@ public class MbCmd : CmdResp
     }
     public void closeCsvFile()
     {
-        MyFileAccess a = m_fileAccess;
-        if (a.m_swSaveCsvFile != null)
+        if (m_fileAccess.m_swSaveCsvFile != null)
         {
             // StreamWriterの終了処理
-            a.close();
+            m_fileAccess.close();
         }
     }
 

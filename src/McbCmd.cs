@@ -350,10 +350,9 @@ public class McbCmd : CmdResp
         u.b0 = RxBin[13];
         Int16 z = u.si;
 
-        dataReceiveMcbCmd dTmp = m_rspBinDat;
         // This divides by m_iZCalMax, which CalbInit sets to -999999999, so right after CalbInit
         // the result is near zero and negative. With z = 350 and a Z maximum of 700 it gives 45.
-        dTmp.m_dFukukaku = ((double)z / (double)m_iZCalMax) * 90.0;
+        m_rspBinDat.m_dFukukaku = (z / m_iZCalMax) * 90.0;
         // The time, X, Y and Z lists grow together, one entry per record, so index i refers to the
         // same sample in all four lists.
         this.m_rspBinDat.time.Add((int)uiTime);

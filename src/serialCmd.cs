@@ -300,7 +300,7 @@ public class SerialCmd : CmdStream, IDisposable
 
         	IDisposable   idis;
 
-        	idis = (IDisposable)m_Port;
+        	idis = m_Port;
         	if(idis != null)
         	    idis.Dispose();
 

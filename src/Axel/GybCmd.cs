@@ -326,7 +326,7 @@ namespace Axel
                     // 0xC1 itself is then dropped, so the following byte starts a new frame.
                     while (m_RxBin.Count > 0)
                     {
-                        if (m_RxBin[0] == (byte)0xC1)
+                        if (m_RxBin[0] == 0xC1)
                         {
                             break;
                         }
@@ -351,7 +351,7 @@ namespace Axel
                     // Checks for the "gyb" header and the 0xC1 terminator. If they do not match,
                     // resync is switched on. Nothing is removed at this step, so the snoop step on
                     // the next pass does the skipping.
-                    if ((m_RxBin[0] == (byte)0x67) && (m_RxBin[1] == (byte)0x79) && (m_RxBin[2] == (byte)0x62) && (m_RxBin[13] == (byte)0xC1))
+                    if ((m_RxBin[0] == 0x67) && (m_RxBin[1] == 0x79) && (m_RxBin[2] == 0x62) && (m_RxBin[13] == 0xC1))
                     {
                         OnOneRecord(m_RxBin);
                         m_RxBin.RemoveRange(0, 14);
@@ -484,30 +484,25 @@ namespace Axel
 		// コマンドの結果を待つ (5秒でタイムアウト)
 		public int GetRetCmd() {
 			_command_resp  cmd_rsp;
-			DateTime  now_dt, to_dt, to_dt2;
+			DateTime  now_dt, to_dt;
 			Int16     iResult;
-            to_dt2 = new DateTime();
 
             try {
     			while (true) {
     			    now_dt = DateTime.Now;
-    			    to_dt2 = now_dt;
     			    cmd_rsp = m_CommandRsp;
 
     			    iResult = cmd_rsp.iResult;
 
     			    if (iResult != -1) {
-    			        return (int)iResult;
+    			        return iResult;
     			    }
 
     			    // The deadline is worked out again on every pass from the current dtSendDt, so
     			    // a new Set call moves the deadline.
     			    to_dt = cmd_rsp.dtSendDt.AddMilliseconds(5000.0);
 
-    			    int check;
-    			    check = DateTime.Compare(now_dt, to_dt);
-
-    			    if (check > 0) {
+    			    if (DateTime.Compare(now_dt, to_dt) > 0) {
     			        return (int)(RETRES.RETRES_TIMEOUT);
     			    }
     			}
