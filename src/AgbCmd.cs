@@ -41,15 +41,15 @@ public class AgbCmd : CmdResp
     /// e.g. "agb +000010000 20 1 0".
     /// </summary>
     protected String GetAgbCmd(bool bAbsolute, UInt32 nStartTime, Int32 nSampling, Int32 nCount, Int32 nTimes ) {
-        String tmp = bAbsolute ? "" : "+";
-        return "agb " + tmp + nStartTime.ToString("000000000") + " " + nSampling.ToString() + " " + nCount.ToString() + " " + nTimes.ToString();
+        String prefix = bAbsolute ? "" : "+";
+        return "agb " + prefix + nStartTime.ToString("000000000") + " " + nSampling.ToString() + " " + nCount.ToString() + " " + nTimes.ToString();
     }
 
     // txtrg BD_add [+]StartTime ThrX ThrY ThrZ ThrGX ThrGY ThrGZ
     protected String GetTrgCmd(String BDadd, bool bAbsolute, String nStartTime, String nTrgX, String nTrgY, String nTrgZ, String nTrgGX, String nTrgGY, String nTrgGZ ) {
-        String tmp = bAbsolute ? "" : "+";
+        String prefix = bAbsolute ? "" : "+";
         String spc = " ";
-        return "txtrg " + BDadd + spc + tmp + nStartTime + spc + nTrgX + spc + nTrgY + spc + nTrgZ + spc + nTrgGX + spc + nTrgGY + spc + nTrgGZ;
+        return "txtrg " + BDadd + spc + prefix + nStartTime + spc + nTrgX + spc + nTrgY + spc + nTrgZ + spc + nTrgGX + spc + nTrgGY + spc + nTrgGZ;
     }
 
     /// <summary>

@@ -28,14 +28,14 @@ public class SensorStream : SerialCmd
         if(m_CmdResp!=null)
             m_CmdResp.RespBin( strCmdToken, RxBuf );
     }
-    public void SetCmdResp(CmdResp CmdResp)
+    public void SetCmdResp(CmdResp cmdResp)
     {
         // Detaching with a new delegate works because delegate equality compares the target and
         // the method.
         if(m_CmdResp != null)
             m_CmdResp.OnWriteCmd -= new WriteCmdEvt(WriteCmd);
 
-        m_CmdResp = CmdResp;
+        m_CmdResp = cmdResp;
         // A null argument throws here, after m_CmdResp has already been set to null.
         m_CmdResp.OnWriteCmd += new WriteCmdEvt(WriteCmd);
     }

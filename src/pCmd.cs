@@ -122,7 +122,6 @@ public class pCmd : CmdResp
     public void OnOneRecord(  List<byte> RxBin)
     {
     	UInt32 m0,m1,m2,m3;      
-        	 byte xxl, xxh;
 
         	byte[] arry = RxBin.ToArray();
 	      int i;
@@ -140,37 +139,37 @@ public class pCmd : CmdResp
 	      m_rspBinDat.timeMaxX.Add((int)maxXT);
 	       // The first byte goes to b1 and the second to b0, so the reading is stored high byte
 	       // first.
-	       xxl =  arry[i+8];	       xxh =  arry[i+9];     bb.b1 = xxl ;		bb.b0 = xxh ;
+	       bb.b1 = arry[i+8];	       bb.b0 = arry[i+9];
 	       m_rspBinDat.maxX.Add(bb.a);
 
 	      m0 = (UInt32) arry[i+10]* 256U;	    m1 = (m0 + arry[i+11]) * 256U;        m2 = (m1 + arry[i+12]) * 256U;        m3 = m2 + arry[i+13];
 	      UInt32 minXT = m3;
 	      m_rspBinDat.timeMinX.Add((int)minXT);
-	       xxl =  arry[i+16];	       xxh =  arry[i+17];     bb.b1 = xxl ;		bb.b0 = xxh ;
+	       bb.b1 = arry[i+16];	       bb.b0 = arry[i+17];
 	       m_rspBinDat.minX.Add(bb.a);	 
 
 	      m0 = (UInt32)arry[i+18]* 256U;	    m1 = (m0 + arry[i+19]) * 256U;        m2 = (m1 + arry[i+20]) * 256U;        m3 = m2 + arry[i+21];
 	      UInt32 maxYT = m3;
 	      m_rspBinDat.timeMaxY.Add((int)maxYT);
-	       xxl =  arry[i+24];	       xxh =  arry[i+25];     bb.b1 = xxl ;		bb.b0 = xxh ;
+	       bb.b1 = arry[i+24];	       bb.b0 = arry[i+25];
 	       m_rspBinDat.maxY.Add(bb.a);	 
 
 	      m0 = (UInt32)arry[i+26]* 256U;	    m1 = (m0 + arry[i+27]) * 256U;        m2 = (m1 + arry[i+28]) * 256U;        m3 = m2 + arry[i+29];
 	      UInt32 minYT = m3;
 	      m_rspBinDat.timeMinY.Add((int)minYT);
-	       xxl =  arry[i+32];	       xxh =  arry[i+33];     bb.b1 = xxl ;		bb.b0 = xxh ;
+	       bb.b1 = arry[i+32];	       bb.b0 = arry[i+33];
 	       m_rspBinDat.minY.Add(bb.a);	 
 
 	      m0 = (UInt32)arry[i+34]* 256U;	    m1 = (m0 + arry[i+35]) * 256U;        m2 = (m1 + arry[i+36]) * 256U;        m3 = m2 + arry[i+37];
 	      UInt32 maxZT = m3;
 	      m_rspBinDat.timeMaxZ.Add((int)maxZT);
-	       xxl =  arry[i+40];	       xxh =  arry[i+41];     bb.b1 = xxl ;		bb.b0 = xxh ;
+	       bb.b1 = arry[i+40];	       bb.b0 = arry[i+41];
 	       m_rspBinDat.maxZ.Add(bb.a);
 
 	      m0 = (UInt32)arry[i+42]* 256U;	    m1 = (m0 + arry[i+43]) * 256U;        m2 = (m1 + arry[i+44]) * 256U;        m3 = m2 + arry[i+45];
 	      UInt32 minZT = m3;
 	      m_rspBinDat.timeMinZ.Add((int)minZT);
-	       xxl =  arry[i+48];	       xxh =  arry[i+49];     bb.b1 = xxl ;		bb.b0 = xxh ;
+	       bb.b1 = arry[i+48];	       bb.b0 = arry[i+49];
 	       m_rspBinDat.minZ.Add((Int32)bb.a);
 
     }

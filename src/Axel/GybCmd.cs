@@ -48,35 +48,35 @@ namespace Axel
 		/// gives "gyb +000001500 10 100 1".
 		/// </summary>
 		protected String GetGybCmd(bool bAbsolute, 	UInt32 nStartTime, Int32 nSampling, Int32 nCount, Int32 nTimes ) {
-			String tmp, ret;
+			String prefix, ret;
 
 			if (bAbsolute == true) {
-				tmp = "";
+				prefix = "";
 			} else {
-				tmp = "+";
+				prefix = "+";
 			}
 
 			// A leading "+" marks the start time as relative. Without the "+", the start time is
 			// absolute.
-			ret = "gyb " + tmp + nStartTime.ToString("000000000") + " " + nSampling.ToString() + " " + nCount.ToString() + " " + nTimes.ToString();
+			ret = "gyb " + prefix + nStartTime.ToString("000000000") + " " + nSampling.ToString() + " " + nCount.ToString() + " " + nTimes.ToString();
 
 			return ret;
 		}
 
 		protected String GetTrgCmd(String BDadd, bool bAbsolute, 	String nStartTime, String nTrgGX, String nTrgGY, String nTrgGZ ) {
-			String tmp, ret;
+			String prefix, ret;
 			String spc;
 			
 			spc = " ";
 
             if (bAbsolute == true) {
-                tmp = "";
+                prefix = "";
             } else {
-                tmp = "+";
+                prefix = "+";
             }
             // The three "n" fields sit between the start time and the three trigger values. The
             // order of the fields is fixed, so they must stay in that position.
-            ret = "txtrg " + BDadd + spc + tmp + nStartTime + spc + "n" + spc + "n" + spc + "n" + spc + nTrgGX + spc + nTrgGY + spc + nTrgGZ;
+            ret = "txtrg " + BDadd + spc + prefix + nStartTime + spc + "n" + spc + "n" + spc + "n" + spc + nTrgGX + spc + nTrgGY + spc + nTrgGZ;
 			return ret;
 		}
 
