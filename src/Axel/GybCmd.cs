@@ -388,10 +388,7 @@ namespace Axel
         /// </summary>
         public void SetGybCmd(bool bAbsolute, UInt32 nStartTime, Int32 nSampling, Int32 nCount, Int32 nTimes)
         {
-            DateTime dtSendDt;
-            dtSendDt = DateTime.Now;
-
-            m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
+            m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
             // -1 is the value that GetRetCmd waits on, so it must be set before the reply can
             // arrive.
             m_CommandRsp.iResult = -1;        // -1の間は未結果
@@ -408,10 +405,7 @@ namespace Axel
 
         public void SetStopAllCmd()
         {
-            DateTime dtSendDt;
-            dtSendDt = DateTime.Now;
-
-            m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
+            m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
             m_CommandRsp.iResult = -1;        // -1の間は未結果
 
             m_strCmd = "stop all";
@@ -433,10 +427,7 @@ namespace Axel
 
 		public void SetTrgCmd(String strBDadd, bool bAbsolute, String nStartTime,  String nTrgGX,  String nTrgGY,  String nTrgGZ )
 		{
-			DateTime dtSendDt;
-			dtSendDt = DateTime.Now;
-
-			m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
+			m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
 			m_CommandRsp.iResult = -1;        // -1の間は未結果
 
 			m_strCmd = GetTrgCmd( strBDadd, bAbsolute, nStartTime, nTrgGX, nTrgGY, nTrgGZ );
@@ -450,10 +441,7 @@ namespace Axel
 
 
 		public void SetSniffCmd(bool bAbsolute, bool flgOff) {
-            DateTime dtSendDt;
-            dtSendDt = DateTime.Now;
-
-            m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
+            m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
             m_CommandRsp.iResult = -1;        // -1の間は未結果
 
             if (flgOff == true)
@@ -468,10 +456,7 @@ namespace Axel
         }
 
 		public void SetSettCmd(bool bAbsolute, ValueType dt ) {
-			DateTime dtSendDt;
-			dtSendDt = DateTime.Now;
-
-			m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
+			m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
 			m_CommandRsp.iResult = -1;        // -1の間は未結果
 
 			m_strCmd = GetSettCmd( bAbsolute, dt );
@@ -584,20 +569,14 @@ namespace Axel
 
 
 		public void SetMemCmd(bool bAbsolute, int iMode) {
-			DateTime dtSendDt;
-			dtSendDt = DateTime.Now;
-
-			m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
+			m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
 			m_CommandRsp.iResult = -1;        // -1の間は未結果
 
 			m_strCmd = GetMemCmd( bAbsolute, iMode );
 		}
 
 		public void SetMemlrCmd(bool bAbsolute) {
-			DateTime dtSendDt;
-			dtSendDt = DateTime.Now;
-
-			m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
+			m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
 			m_CommandRsp.iResult = -1;        // -1の間は未結果
 			m_rspMemlrDat.init();
 
@@ -605,20 +584,14 @@ namespace Axel
 		}
 
 		public void SetMemrCmd(bool bAbsolute, int iLst) {
-			DateTime dtSendDt;
-			dtSendDt = DateTime.Now;
-
-			m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
+			m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
 			m_CommandRsp.iResult = -1;        // -1の間は未結果
 
 			m_strCmd = GetMemrCmd( bAbsolute, iLst );
 		}
 
 		public void SetMemersCmd(bool bAbsolute) {
-			DateTime dtSendDt;
-			dtSendDt = DateTime.Now;
-
-			m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
+			m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
 			m_CommandRsp.iResult = -1;        // -1の間は未結果
 
 			m_strCmd = GetMemersCmd( bAbsolute );
@@ -631,9 +604,7 @@ namespace Axel
 
 
 		public bool SetMemMode(bool bCmdTrace, int iMemMode) {
-			String  tmpStr;
-			tmpStr = GetMemCmd( bCmdTrace, iMemMode );
-			return raise_OnWriteCmd(bCmdTrace, tmpStr);
+			return raise_OnWriteCmd(bCmdTrace, GetMemCmd( bCmdTrace, iMemMode ));
 		}
 
 
@@ -644,9 +615,7 @@ namespace Axel
 
 
 		public bool GetMemData(bool bCmdTrace, int iMemNo) {
-			String  tmpStr;
-			tmpStr = GetMemrCmd( bCmdTrace, iMemNo );
-			return raise_OnWriteCmd(bCmdTrace, tmpStr);
+			return raise_OnWriteCmd(bCmdTrace, GetMemrCmd( bCmdTrace, iMemNo ));
 		}
 
 		public bool DelMemData(bool bCmdTrace) {
