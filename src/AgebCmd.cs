@@ -197,15 +197,15 @@ public class AgebCmd : CmdResp
         ui32Time = ((uint)RxBin[6]+ ui32Time) * 256;
         ui32Time = (uint)RxBin[7]+ ui32Time;
         // Each channel is two bytes with the earlier byte in b1, read back as a signed 16-bit value.
-        Union1 iflipflop = new Union1();
-        iflipflop.b1 = RxBin[8];  iflipflop.b0 = RxBin[9];  iAcclX = iflipflop.a;
-        iflipflop.b1 = RxBin[10]; iflipflop.b0 = RxBin[11]; iAcclY = iflipflop.a;
-        iflipflop.b1 = RxBin[12]; iflipflop.b0 = RxBin[13]; iAcclZ = iflipflop.a;
-        iflipflop.b1 = RxBin[14]; iflipflop.b0 = RxBin[15]; iGyroX = iflipflop.a;
-        iflipflop.b1 = RxBin[16]; iflipflop.b0 = RxBin[17]; iGyroY = iflipflop.a;
-        iflipflop.b1 = RxBin[18]; iflipflop.b0 = RxBin[19]; iGyroZ = iflipflop.a;
-        iflipflop.b1 = RxBin[20]; iflipflop.b0 = RxBin[21]; iAD1 = iflipflop.a;
-        iflipflop.b1 = RxBin[22]; iflipflop.b0 = RxBin[23]; iAD2 = iflipflop.a;
+        Union1 uni1 = new Union1();
+        uni1.b1 = RxBin[8];  uni1.b0 = RxBin[9];  iAcclX = uni1.a;
+        uni1.b1 = RxBin[10]; uni1.b0 = RxBin[11]; iAcclY = uni1.a;
+        uni1.b1 = RxBin[12]; uni1.b0 = RxBin[13]; iAcclZ = uni1.a;
+        uni1.b1 = RxBin[14]; uni1.b0 = RxBin[15]; iGyroX = uni1.a;
+        uni1.b1 = RxBin[16]; uni1.b0 = RxBin[17]; iGyroY = uni1.a;
+        uni1.b1 = RxBin[18]; uni1.b0 = RxBin[19]; iGyroZ = uni1.a;
+        uni1.b1 = RxBin[20]; uni1.b0 = RxBin[21]; iAD1 = uni1.a;
+        uni1.b1 = RxBin[22]; uni1.b0 = RxBin[23]; iAD2 = uni1.a;
 
         m_rspBinDat.addData(ui32Time, iAcclX, iAcclY, iAcclZ, iGyroX, iGyroY, iGyroZ, iAD1, iAD2);
 

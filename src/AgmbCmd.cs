@@ -385,26 +385,26 @@ public class AgmbCmd : CmdResp
 		ui32Time = ((uint)RxBin[8]+ ui32Time) * 256;
 		ui32Time = (uint)RxBin[9]+ ui32Time;
 		// acclz
-		Union1 iflipflop = new Union1();
+		Union1 uni1 = new Union1();
 		// Each channel is two bytes with the earlier byte in b1, read back as a signed 16-bit
 		// value. The channel order in the frame is Z, Y, X.
-		iflipflop.b1 = RxBin[10]; iflipflop.b0 = RxBin[11];	iAcclZ = iflipflop.a;
+		uni1.b1 = RxBin[10]; uni1.b0 = RxBin[11];	iAcclZ = uni1.a;
 		// accly
-		iflipflop.b1 = RxBin[12]; iflipflop.b0 = RxBin[13];	iAcclY = iflipflop.a;
+		uni1.b1 = RxBin[12]; uni1.b0 = RxBin[13];	iAcclY = uni1.a;
 		// acclx
-		iflipflop.b1 = RxBin[14]; iflipflop.b0 = RxBin[15];	iAcclX = iflipflop.a;
+		uni1.b1 = RxBin[14]; uni1.b0 = RxBin[15];	iAcclX = uni1.a;
 		// magz
-		iflipflop.b1 = RxBin[16]; iflipflop.b0 = RxBin[17];	iMagZ = iflipflop.a;
+		uni1.b1 = RxBin[16]; uni1.b0 = RxBin[17];	iMagZ = uni1.a;
 		// magy
-		iflipflop.b1 = RxBin[18]; iflipflop.b0 = RxBin[19];	iMagY = iflipflop.a;
+		uni1.b1 = RxBin[18]; uni1.b0 = RxBin[19];	iMagY = uni1.a;
 		// magx
-		iflipflop.b1 = RxBin[20]; iflipflop.b0 = RxBin[21];	iMagX = iflipflop.a;
+		uni1.b1 = RxBin[20]; uni1.b0 = RxBin[21];	iMagX = uni1.a;
 		// ad1
-		iflipflop.b1 = RxBin[22]; iflipflop.b0 = RxBin[23];	iAD1 = iflipflop.a;
+		uni1.b1 = RxBin[22]; uni1.b0 = RxBin[23];	iAD1 = uni1.a;
 		// ad2
-		iflipflop.b1 = RxBin[24]; iflipflop.b0 = RxBin[25];	iAD2 = iflipflop.a;
+		uni1.b1 = RxBin[24]; uni1.b0 = RxBin[25];	iAD2 = uni1.a;
 		// ad3
-		iflipflop.b1 = RxBin[26]; iflipflop.b0 = RxBin[27];	iAD3 = iflipflop.a;
+		uni1.b1 = RxBin[26]; uni1.b0 = RxBin[27];	iAD3 = uni1.a;
 		
 		dataReceiveAgmbCmd data = this.m_rspBinDat;
 		
