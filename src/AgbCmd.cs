@@ -41,15 +41,15 @@ public class AgbCmd : CmdResp
     /// e.g. "agb +000010000 20 1 0".
     /// </summary>
     protected String GetAgbCmd(bool bAbsolute, UInt32 nStartTime, Int32 nSampling, Int32 nCount, Int32 nTimes ) {
-        String tmp = bAbsolute ? "" : "+";
-        return "agb " + tmp + nStartTime.ToString("000000000") + " " + nSampling.ToString() + " " + nCount.ToString() + " " + nTimes.ToString();
+        String prefix = bAbsolute ? "" : "+";
+        return "agb " + prefix + nStartTime.ToString("000000000") + " " + nSampling.ToString() + " " + nCount.ToString() + " " + nTimes.ToString();
     }
 
     // txtrg BD_add [+]StartTime ThrX ThrY ThrZ ThrGX ThrGY ThrGZ
     protected String GetTrgCmd(String BDadd, bool bAbsolute, String nStartTime, String nTrgX, String nTrgY, String nTrgZ, String nTrgGX, String nTrgGY, String nTrgGZ ) {
-        String tmp = bAbsolute ? "" : "+";
+        String prefix = bAbsolute ? "" : "+";
         String spc = " ";
-        return "txtrg " + BDadd + spc + tmp + nStartTime + spc + nTrgX + spc + nTrgY + spc + nTrgZ + spc + nTrgGX + spc + nTrgGY + spc + nTrgGZ;
+        return "txtrg " + BDadd + spc + prefix + nStartTime + spc + nTrgX + spc + nTrgY + spc + nTrgZ + spc + nTrgGX + spc + nTrgGY + spc + nTrgGZ;
     }
 
     /// <summary>
@@ -109,7 +109,7 @@ public class AgbCmd : CmdResp
         // AX AY AZ GX GY GZ as big-endian 16-bit values.
         UInt32 tim;
         Int16 ax, ay, az, gx, gy, gz;
-        UInt32 @do, dt, dx;
+        UInt32 min, sec, msec;
         String txtLine;
         Union1 uni1 = new Union1();
 
@@ -127,13 +127,13 @@ public class AgbCmd : CmdResp
         if( m_flgWrite == true ) {
             if( m_flgWriteTimeFormat == true ) {
                 // 3723456 ms becomes "010203456"; hours do not wrap at 24.
-                dt = tim / 1000;
-                dx = tim - (dt * 1000);
-                dt = (dt % 60);
-                @do = (tim / 60000) % 60;
-                UInt32 uho = (tim / 3600000);
+                sec = tim / 1000;
+                msec = tim - (sec * 1000);
+                sec = (sec % 60);
+                min = (tim / 60000) % 60;
+                UInt32 hour = (tim / 3600000);
 
-                txtLine = "agb,," + uho.ToString("00") + @do.ToString("00") + dt.ToString("00") + dx.ToString("000");
+                txtLine = "agb,," + hour.ToString("00") + min.ToString("00") + sec.ToString("00") + msec.ToString("000");
             } else {
                 txtLine = "agb,," + tim;
             }
@@ -168,7 +168,7 @@ public class AgbCmd : CmdResp
                 {
                     byte b = m_RxBin[0];
                     m_RxBin.RemoveRange(0, 1);
-                    if (b == (byte)0xC1)
+                    if (b == 0xC1)
                     {
                         m_bSnoop = false;
                         break;
@@ -176,7 +176,7 @@ public class AgbCmd : CmdResp
                 }
             }
 
-            if (m_RxBin.Count >= 20 && (m_RxBin[0] == (byte)0x61) && (m_RxBin[1] == (byte)0x67) && (m_RxBin[2] == (byte)0x62) && (m_RxBin[19] == (byte)0xC1))
+            if (m_RxBin.Count >= 20 && (m_RxBin[0] == 0x61) && (m_RxBin[1] == 0x67) && (m_RxBin[2] == 0x62) && (m_RxBin[19] == 0xC1))
             {
                 OnOneRecord(m_RxBin);
                 m_RxBin.RemoveRange(0, 20);
@@ -294,7 +294,7 @@ public class AgbCmd : CmdResp
                 iResult = cmd_rsp.iResult;
 
                 if (iResult != -1) {
-                    return (int)iResult;
+                    return iResult;
                 }
 
                 // The deadline is worked out again on every pass, so a new Set call moves it.

@@ -92,7 +92,7 @@ public class AgebCmd : CmdResp
             }
             else if ((strLine.Length >= 2) && strLine.Substring(0, 2).ToLower() == "ok")
             {
-                m_CommandRsp.iResult = 0;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                 Debug.WriteLine("memlr command ret OK");
             }
             else if (m_flgMemlrNo != 0)
@@ -110,13 +110,13 @@ public class AgebCmd : CmdResp
             }
             else if (strLine.ToLower() == "ok")
             {
-                m_CommandRsp.iResult = 0;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                 Debug.WriteLine("AgebCmd::RespLine : command ret OK");
                 return false;
             }
             else if (strLine.ToLower() == "ng")
             {
-                m_CommandRsp.iResult = 1;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_NG;
                 Debug.WriteLine("AgebCmd::RespLine : command ret NG");
                 return false;
             }
@@ -163,10 +163,10 @@ public class AgebCmd : CmdResp
             }else if(IsSett(ref m_RxBin, ref sstart ) ){
                 Debug.WriteLine("AgebCmd::RespBin() sett found " + sstart.ToString("HH:mm:ss.fff"));
             }else if(IsOk(ref m_RxBin)){
-                m_CommandRsp.iResult = 0;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                 Debug.WriteLine("AgebCmd::RespBin() OK found");
             }else if (IsNg(ref m_RxBin)){
-                m_CommandRsp.iResult = 1;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_NG;
                 Debug.WriteLine("AgebCmd::RespBin() NG found");
             }else if(IsEnd(ref m_RxBin)){
                 m_CommandRsp.iResult = 3;
@@ -197,28 +197,28 @@ public class AgebCmd : CmdResp
         ui32Time = ((uint)RxBin[6]+ ui32Time) * 256;
         ui32Time = (uint)RxBin[7]+ ui32Time;
         // Each channel is two bytes with the earlier byte in b1, read back as a signed 16-bit value.
-        Union1 iflipflop = new Union1();
-        iflipflop.b1 = RxBin[8];  iflipflop.b0 = RxBin[9];  iAcclX = iflipflop.a;
-        iflipflop.b1 = RxBin[10]; iflipflop.b0 = RxBin[11]; iAcclY = iflipflop.a;
-        iflipflop.b1 = RxBin[12]; iflipflop.b0 = RxBin[13]; iAcclZ = iflipflop.a;
-        iflipflop.b1 = RxBin[14]; iflipflop.b0 = RxBin[15]; iGyroX = iflipflop.a;
-        iflipflop.b1 = RxBin[16]; iflipflop.b0 = RxBin[17]; iGyroY = iflipflop.a;
-        iflipflop.b1 = RxBin[18]; iflipflop.b0 = RxBin[19]; iGyroZ = iflipflop.a;
-        iflipflop.b1 = RxBin[20]; iflipflop.b0 = RxBin[21]; iAD1 = iflipflop.a;
-        iflipflop.b1 = RxBin[22]; iflipflop.b0 = RxBin[23]; iAD2 = iflipflop.a;
+        Union1 uni1 = new Union1();
+        uni1.b1 = RxBin[8];  uni1.b0 = RxBin[9];  iAcclX = uni1.a;
+        uni1.b1 = RxBin[10]; uni1.b0 = RxBin[11]; iAcclY = uni1.a;
+        uni1.b1 = RxBin[12]; uni1.b0 = RxBin[13]; iAcclZ = uni1.a;
+        uni1.b1 = RxBin[14]; uni1.b0 = RxBin[15]; iGyroX = uni1.a;
+        uni1.b1 = RxBin[16]; uni1.b0 = RxBin[17]; iGyroY = uni1.a;
+        uni1.b1 = RxBin[18]; uni1.b0 = RxBin[19]; iGyroZ = uni1.a;
+        uni1.b1 = RxBin[20]; uni1.b0 = RxBin[21]; iAD1 = uni1.a;
+        uni1.b1 = RxBin[22]; uni1.b0 = RxBin[23]; iAD2 = uni1.a;
 
         m_rspBinDat.addData(ui32Time, iAcclX, iAcclY, iAcclZ, iGyroX, iGyroY, iGyroZ, iAD1, iAD2);
 
         if(m_flgWrite){
             if(m_flgWriteTimeFormat){
                 // 3723456 ms is written as "010203456"; hours are not wrapped at 24.
-                UInt32 tmp_ui32separate = (UInt32)(ui32Time/1000);
-                UInt32 tmp_x = (UInt32)(ui32Time - tmp_ui32separate*1000);
-                UInt32 tmp_y = (UInt32)(tmp_ui32separate % 60 );
-                UInt32 tmp_z = (UInt32)((ui32Time /60000 ) %60);
-                tmp_ui32separate = (UInt32) (ui32Time/3600000);
+                UInt32 ui32TotalSec = ui32Time/1000;
+                UInt32 ui32MSec = ui32Time - ui32TotalSec*1000;
+                UInt32 ui32Sec = ui32TotalSec % 60;
+                UInt32 ui32Min = (ui32Time /60000 ) %60;
+                UInt32 ui32Hour = ui32Time/3600000;
 
-                series = "ageb,,"+tmp_ui32separate.ToString("00") +tmp_z.ToString("00") + tmp_y.ToString("00")+tmp_x.ToString("000");
+                series = "ageb,,"+ui32Hour.ToString("00") +ui32Min.ToString("00") + ui32Sec.ToString("00")+ui32MSec.ToString("000");
             }else{
                 // The raw time is written as an unformatted millisecond count.
                 series = "ageb,,"+ui32Time;
@@ -343,7 +343,7 @@ public class AgebCmd : CmdResp
                 }
 
                 if (DateTime.Compare(now, response.dtSendDt.AddMilliseconds(5000)) > 0)
-                    return 2;
+                    return (int)CmdResp.RETRES.RETRES_TIMEOUT;
             }catch(Exception){
                 break;
             }

@@ -71,13 +71,9 @@ public class MbCmd : CmdResp
     protected string GetMbCmd(bool bAbsolute, uint nStartTime, int nSampling, int nCount, int nTimes)
     {
         string strFormat = (bAbsolute ? "" : "+");      // 実行コマンドフォーマット
-        uint nTime = nStartTime;
-        int nFrequency = nSampling;
-        int nLogCount = nCount;
-        int nSendTimes = nTimes;
 
         // mb 開始時刻 サンプリング間隔[ms] ログ保持数 間隔発行数
-        return string.Format("mb {0}{1} {2} {3} {4}", strFormat, nTime.ToString("000000000"), nFrequency, nLogCount, nSendTimes);
+        return string.Format("mb {0}{1} {2} {3} {4}", strFormat, nStartTime.ToString("000000000"), nSampling, nCount, nTimes);
     }
 
     /// <summary>
@@ -92,13 +88,9 @@ public class MbCmd : CmdResp
     protected string GetMtbCmd(bool bAbsolute, uint nStartTime, int nSampling, int nCount, int nTimes)
     {
         string strFormat = (bAbsolute ? "" : "+");      // 実行コマンドフォーマット
-        uint nTime = nStartTime;
-        int nFrequency = nSampling;
-        int nLogCount = nCount;
-        int nSendTimes = nTimes;
 
         // mtb 開始時刻 サンプリング間隔[ms] ログ保持数 間隔発行数
-        return string.Format("mtb {0}{1} {2} {3} {4}", strFormat, nTime.ToString("000000000"), nFrequency, nLogCount, nSendTimes);
+        return string.Format("mtb {0}{1} {2} {3} {4}", strFormat, nStartTime.ToString("000000000"), nSampling, nCount, nTimes);
     }
 
     /// <summary>
@@ -126,9 +118,8 @@ public class MbCmd : CmdResp
     /// <returns>コマンド文字列</returns>
     protected string GetMemCmd(bool bAbsolute, int iMode)
     {
-        int iMemMode = iMode;
         // mem モード
-        return string.Format("{0}{1}", "mem", " " + iMemMode);
+        return string.Format("{0}{1}", "mem", " " + iMode);
     }
 
     /// <summary>
@@ -149,9 +140,8 @@ public class MbCmd : CmdResp
     /// <returns>コマンド文字列</returns>
     protected string GetMemrCmd(bool bAbsolute, int iLst)
     {
-        int iShiftLst = iLst;
         // memr メモリ番号
-        return string.Format("{0}{1}", "memr", " " + iShiftLst);
+        return string.Format("{0}{1}", "memr", " " + iLst);
     }
 
     /// <summary>
@@ -251,7 +241,7 @@ public class MbCmd : CmdResp
             {
                 // For memlr, "ok" records success but still returns true, unlike the general "ok"
                 // branch below.
-                m_CommandRsp.iResult = 0;   // 正常終了
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;   // 正常終了
                 Debug.WriteLine("memlr command ret OK");
             }
             else
@@ -312,7 +302,7 @@ public class MbCmd : CmdResp
         // 受信データが"ok"の行のとき
         else if (strLine.ToLower() == "ok")
         {
-            m_CommandRsp.iResult = 0;   // 正常終了
+            m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;   // 正常終了
             Debug.WriteLine("MbCmd::RespLine : command ret OK");
             return false;               // ここで処理を打ち切る
         }
@@ -320,7 +310,7 @@ public class MbCmd : CmdResp
         // 受信データが"ng"の行のとき
         else if (strLine.ToLower() == "ng")
         {
-            m_CommandRsp.iResult = 1;       // 異常終了
+            m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_NG;       // 異常終了
             Debug.WriteLine("MbCmd::RespLine : command ret NG");
             return false;                   // ここで処理を打ち切る
         }
@@ -429,14 +419,14 @@ public class MbCmd : CmdResp
                 // OKの判定
                 if (IsOk(ref m_RxBin))
                 {
-                    m_CommandRsp.iResult = 0;   // 正常終了
+                    m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;   // 正常終了
                     Debug.WriteLine("MbCmd::RespBin() OK found");
                 }
 
                 // NGの判定
                 else if(IsNg(ref m_RxBin))
                 {
-                    m_CommandRsp.iResult = 1;   // 異常終了
+                    m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_NG;   // 異常終了
                     Debug.WriteLine("MbCmd::RespBin() NG found");
                 }
                 else
@@ -548,7 +538,7 @@ public class MbCmd : CmdResp
                     // Converts milliseconds since start to HHMMSSmmm: 3723456 ms gives 01 02 03
                     // 456, written as "010203456".
                     UInt32 nTotalSecs = uTime / 1000;                           // 経過秒
-                    UInt32 nMiulSecs = uTime - nTotalSecs * 1000;               // 1000分の1秒
+                    UInt32 nMilliSecs = uTime - nTotalSecs * 1000;              // 1000分の1秒
                     UInt32 nSeconds  = nTotalSecs % 60;                         // 秒
                     UInt32 nMinutes  = uTime / 60000 % 60;                      // 分
                     // Hours are not wrapped at 24, so runs over 99 hours print more than two
@@ -560,7 +550,7 @@ public class MbCmd : CmdResp
                     // This extended row writes raw axis counts followed by matrix cells
                     // mat[0,1]..mat[2,2]. mat[0,0] is not written.
                     string csv = "mb,," + nHours.ToString("00") + nMinutes.ToString("00") + nSeconds.ToString("00")
-                        + nMiulSecs.ToString("000") + c + (-bectl[0]) + c + bectl[1] + c + bectl[2] + "," + m_dat.mat[0, 1]
+                        + nMilliSecs.ToString("000") + c + (-bectl[0]) + c + bectl[1] + c + bectl[2] + "," + m_dat.mat[0, 1]
                         + "," + m_dat.mat[0, 2]
                         + "," + m_dat.mat[1, 0]
                         + "," + m_dat.mat[1, 1]
@@ -574,13 +564,13 @@ public class MbCmd : CmdResp
                 else
                 {
                     UInt32 nTotalSecs = uTime / 1000;                           // 経過秒
-                    UInt32 nMiulSecs = uTime - nTotalSecs * 1000;               // 1000分の1秒
+                    UInt32 nMilliSecs = uTime - nTotalSecs * 1000;              // 1000分の1秒
                     UInt32 nSeconds = nTotalSecs % 60;                          // 秒
                     UInt32 nMinutes = uTime / 60000 % 60;                       // 分
                     UInt32 nHours = uTime / 60000 / 60;                         // 時
                     CalMag._gio_mag_loc dat = m_dat.mag;
                     string c = ",";
-                    string csvMag = "mb,," + nHours.ToString("00") + nMinutes.ToString("00") + nSeconds.ToString("00") + nMiulSecs.ToString("000") + c +
+                    string csvMag = "mb,," + nHours.ToString("00") + nMinutes.ToString("00") + nSeconds.ToString("00") + nMilliSecs.ToString("000") + c +
                         dat.hx + c + dat.hy + c + dat.hz;
                     m_fileAccess.write(ref csvMag);
                 }
@@ -712,7 +702,7 @@ public class MbCmd : CmdResp
                 if (m_flgWriteMode == true)
                 {
                     UInt32 nTotalSecs = uTime / 1000;                           // 経過秒
-                    UInt32 nMiulSecs = uTime - nTotalSecs * 1000;               // 1000分の1秒
+                    UInt32 nMilliSecs = uTime - nTotalSecs * 1000;              // 1000分の1秒
                     UInt32 nSeconds = nTotalSecs % 60;                          // 秒
                     UInt32 nMinutes = uTime / 60000 % 60;                       // 分
                     UInt32 nHours = (uTime / 60000) / 60;                       // 時
@@ -720,7 +710,7 @@ public class MbCmd : CmdResp
                     string c = ",";
                     int[] bectl = m_dat.bectl;
                     string csv = "mtb,," + nHours.ToString("00") + nMinutes.ToString("00") + nSeconds.ToString("00")
-                        + nMiulSecs.ToString("000") + c + (-bectl[0]) + c + bectl[1] + c + bectl[2] + "," + m_dat.mat[0, 1]
+                        + nMilliSecs.ToString("000") + c + (-bectl[0]) + c + bectl[1] + c + bectl[2] + "," + m_dat.mat[0, 1]
                         + "," + m_dat.mat[0, 2]
                         + "," + m_dat.mat[1, 0]
                         + "," + m_dat.mat[1, 1]
@@ -734,13 +724,13 @@ public class MbCmd : CmdResp
                 else
                 {
                     UInt32 nTotalSecs = uTime / 1000;                           // 経過秒
-                    UInt32 nMiulSecs = uTime - nTotalSecs * 1000;               // 1000分の1秒
+                    UInt32 nMilliSecs = uTime - nTotalSecs * 1000;              // 1000分の1秒
                     UInt32 nSeconds = nTotalSecs % 60;                          // 秒
                     UInt32 nMinutes = uTime / 60000 % 60;                       // 分
                     UInt32 nHours = (uTime / 60000) / 60;                       // 時
                     CalMag._gio_mag_loc dat = m_dat.mag;
                     string c = ",";
-                    string csvMag = "mtb,," + nHours.ToString("00") + nMinutes.ToString("00") + nSeconds.ToString("00") + nMiulSecs.ToString("000") + c +
+                    string csvMag = "mtb,," + nHours.ToString("00") + nMinutes.ToString("00") + nSeconds.ToString("00") + nMilliSecs.ToString("000") + c +
                         dat.hx + c + dat.hy + c + dat.hz;
                     m_fileAccess.write(ref csvMag);
                 }
@@ -947,15 +937,15 @@ public class MbCmd : CmdResp
     /// <summary>
     /// コマンドセット msetc
     /// </summary>
-    /// <param name="a">インタラクティブモードの設定値</param>
-    public void SetMsetcCmd(bool a)
+    /// <param name="bOn">インタラクティブモードの設定値</param>
+    public void SetMsetcCmd(bool bOn)
     {
         m_CommandRsp.dtSendDt = DateTime.Now;   // コマンド送信時刻
         m_CommandRsp.iResult = -1;              // 完了なし
 
         string strCmd;
 
-        if (a == true)
+        if (bOn == true)
         {
             strCmd = "on";
         }
@@ -973,12 +963,12 @@ public class MbCmd : CmdResp
     /// <summary>
     /// コマンド発行 msetc
     /// </summary>
-    /// <param name="a">インタラクティブモードの設定値</param>
-    public void SendMsetcCmd(bool a)
+    /// <param name="bOn">インタラクティブモードの設定値</param>
+    public void SendMsetcCmd(bool bOn)
     {
         string strCmd;
 
-        if (a == true)
+        if (bOn == true)
         {
             strCmd = "on";
         }
@@ -1096,7 +1086,7 @@ public class MbCmd : CmdResp
         while (true)
         {
             DateTime dtNow = DateTime.Now;                  // nowの取得時刻の保存
-            DateTime dtNowMore3Sec = dtNow;  // 送信時刻の5秒後
+            DateTime dtLimit = dtNow;  // 送信時刻の5秒後
 
             try
             {
@@ -1112,10 +1102,10 @@ public class MbCmd : CmdResp
                 }
 
                 // 送信時刻 + 5秒
-                dtNowMore3Sec = CommandRspTmp.dtSendDt.AddMilliseconds(5 * 1000.0);
+                dtLimit = CommandRspTmp.dtSendDt.AddMilliseconds(5 * 1000.0);
 
                 // タイムアウトチェック
-                if (DateTime.Compare(dtNow, dtNowMore3Sec) > 0) return 2;            // compare now:sendtime
+                if (DateTime.Compare(dtNow, dtLimit) > 0) return (int)CmdResp.RETRES.RETRES_TIMEOUT;            // compare now:sendtime
 
             }
             catch (Exception)
@@ -1217,11 +1207,10 @@ public class MbCmd : CmdResp
     }
     public void closeCsvFile()
     {
-        MyFileAccess a = m_fileAccess;
-        if (a.m_swSaveCsvFile != null)
+        if (m_fileAccess.m_swSaveCsvFile != null)
         {
             // StreamWriterの終了処理
-            a.close();
+            m_fileAccess.close();
         }
     }
 
@@ -1257,10 +1246,8 @@ public class MbCmd : CmdResp
         m_CommandRsp.dtSendDt = DateTime.Now;   // コマンド送信時刻
         m_CommandRsp.iResult = -1;              // 完了なし
 
-        int iMemMode = iMode;
-
         // mem モード
-        m_strCmd = string.Format("{0}{1}", "mem", " " + iMemMode);
+        m_strCmd = string.Format("{0}{1}", "mem", " " + iMode);
     }
 
 
@@ -1287,10 +1274,8 @@ public class MbCmd : CmdResp
         m_CommandRsp.dtSendDt = DateTime.Now;   // コマンド送信時刻
         m_CommandRsp.iResult = -1;              // 完了なし
 
-        int iShiftLst = iLst;
-
         // memr メモリ番号
-        m_strCmd = string.Format("{0}{1}", "memr", " " + iShiftLst);
+        m_strCmd = string.Format("{0}{1}", "memr", " " + iLst);
     }
 
 
@@ -1316,9 +1301,7 @@ public class MbCmd : CmdResp
     public bool SetMemMode(bool bCmdTrace, int iMemMode)
     {
         // コマンドの作成
-        int iMode = iMemMode;
-
-        string sendCommnd = string.Format("{0}{1}", "mem", " "+ iMode);
+        string sendCommnd = string.Format("{0}{1}", "mem", " "+ iMemMode);
 
         return raise_OnWriteCmd(bCmdTrace, sendCommnd);
     }
@@ -1347,9 +1330,7 @@ public class MbCmd : CmdResp
     public bool GetMemData(bool bCmdTrace, int iMemNo)
     {
         // コマンドの作成
-        int iMem = iMemNo;
-
-        string sendCommnd = string.Format("{0}{1}", "memr", " " + iMem);
+        string sendCommnd = string.Format("{0}{1}", "memr", " " + iMemNo);
 
         return raise_OnWriteCmd(bCmdTrace, sendCommnd);
     }

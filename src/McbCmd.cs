@@ -147,8 +147,8 @@ public class McbCmd : CmdResp
 
     protected string GetMsetcCmd(bool bAbsolute)
     {
-        string strStartTimeHead = bAbsolute ? "on" : "off";
-        return "msetc " + strStartTimeHead;
+        string strState = bAbsolute ? "on" : "off";
+        return "msetc " + strState;
     }
 
     public override bool RespLine(string[] strCmdToken, string strLine)
@@ -198,7 +198,7 @@ public class McbCmd : CmdResp
             }
             else if ( (strLine.Length >= 2) && (strLine.Substring( 0, 2 ).ToLower() == "ok") )
             {
-                m_CommandRsp.iResult = 0;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                 System.Diagnostics.Debug.WriteLine("memlr command ret OK");
             }
             else
@@ -224,13 +224,13 @@ public class McbCmd : CmdResp
             }
             else if ( strLine.ToLower() == "ok" )
             {
-                m_CommandRsp.iResult = 0;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                 System.Diagnostics.Debug.WriteLine("McbCmd::RespLine : command ret OK");
                 return false;   // もう終了してよろし。
             }
             else if ( strLine.ToLower() == "ng" )
             {
-                m_CommandRsp.iResult = 1;       // 1:NG
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_NG;       // 1:NG
                 System.Diagnostics.Debug.WriteLine("McbCmd::RespLine : command ret NG");
                 return false;   // もう終了してよろし。
             }
@@ -303,12 +303,12 @@ public class McbCmd : CmdResp
                 }
                 if (IsOk(ref m_RxBin) == true)
                 {
-                    m_CommandRsp.iResult = 0;
+                    m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                     System.Diagnostics.Debug.WriteLine("McbCmd::RespBin() OK found");
                 }
                 else if (IsNg(ref m_RxBin) == true)
                 {
-                    m_CommandRsp.iResult = 1;
+                    m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_NG;
                     System.Diagnostics.Debug.WriteLine("McbCmd::RespBin() NG found");
                 }
                 else if (IsEnd(ref m_RxBin) == true)
@@ -350,10 +350,9 @@ public class McbCmd : CmdResp
         u.b0 = RxBin[13];
         Int16 z = u.si;
 
-        dataReceiveMcbCmd dTmp = m_rspBinDat;
         // This divides by m_iZCalMax, which CalbInit sets to -999999999, so right after CalbInit
         // the result is near zero and negative. With z = 350 and a Z maximum of 700 it gives 45.
-        dTmp.m_dFukukaku = ((double)z / (double)m_iZCalMax) * 90.0;
+        m_rspBinDat.m_dFukukaku = (z / m_iZCalMax) * 90.0;
         // The time, X, Y and Z lists grow together, one entry per record, so index i refers to the
         // same sample in all four lists.
         this.m_rspBinDat.time.Add((int)uiTime);
@@ -382,19 +381,19 @@ public class McbCmd : CmdResp
                 uiTime_Sub_H    = (UInt32)(uiTime / (1000 * 60 * 60));
             
                 string strStr;
-                string strHead  = ",";
+                string strSep  = ",";
 
-                strStr = "mctb" + strHead + strHead + uiTime_Sub_H.ToString("00") + uiTime_Sub_M.ToString("00") + uiTime_Sub_S.ToString("00") +
-                         uiTime_Sub_MS_S.ToString("000") + strHead + x + strHead + y + strHead + z;
+                strStr = "mctb" + strSep + strSep + uiTime_Sub_H.ToString("00") + uiTime_Sub_M.ToString("00") + uiTime_Sub_S.ToString("00") +
+                         uiTime_Sub_MS_S.ToString("000") + strSep + x + strSep + y + strSep + z;
 
                 m_fileAccess.write( ref strStr );
             }
             else      //データ出力フォーマットが数値形式の場合
             {
-                string strHead = ",";
+                string strSep = ",";
                 // The doubled comma leaves an empty second CSV column, matching the time-format
                 // branch.
-                string strStr = "mctb" + strHead + strHead + uiTime + strHead + x + strHead + y + strHead + z;
+                string strStr = "mctb" + strSep + strSep + uiTime + strSep + x + strSep + y + strSep + z;
                 m_fileAccess.write( ref strStr );
             }
         }
@@ -549,17 +548,17 @@ public class McbCmd : CmdResp
     /// <summary>
     /// Snifferのオン・オフを切り替えるコマンドを送信
     /// </summary>
-    public void SetMsetcCmd(bool a)
+    public void SetMsetcCmd(bool bOn)
     {
-        string strStartTimeHead = a ? "on" : "off";
+        string strState = bOn ? "on" : "off";
         m_CommandRsp.dtSendDt = DateTime.Now;
         m_CommandRsp.iResult = -1;
-        m_strCmd = "msetc " + strStartTimeHead;
+        m_strCmd = "msetc " + strState;
     }
-    public void SendMsetcCmd(bool a)
+    public void SendMsetcCmd(bool bOn)
     {
-        string strStartTimeHead = a ? "on" : "off";
-        raise_OnWriteCmd(true, "msetc " + strStartTimeHead);
+        string strState = bOn ? "on" : "off";
+        raise_OnWriteCmd(true, "msetc " + strState);
     }
 
     /// <summary>
@@ -651,7 +650,7 @@ public class McbCmd : CmdResp
                 DateTime Limit = cr.dtSendDt.AddMilliseconds(5000);
                 if (DateTime.Compare(now, Limit) > 0)
                 {       // 送信時間から、５０００ｍｓ経過した
-                    return 2;           // = timeout
+                    return (int)CmdResp.RETRES.RETRES_TIMEOUT;           // = timeout
                 }
             }
         }

@@ -48,54 +48,35 @@ namespace Axel
 		/// gives "gyb +000001500 10 100 1".
 		/// </summary>
 		protected String GetGybCmd(bool bAbsolute, 	UInt32 nStartTime, Int32 nSampling, Int32 nCount, Int32 nTimes ) {
-			String tmp, ret;
-			UInt32 d_nStartTime;
-			Int32  d_nSampling;
-			Int32  d_nCount;
-			Int32  d_nTimes;
-
-            d_nTimes = nTimes;
-            d_nCount = nCount;
-			d_nSampling = nSampling;
-			d_nStartTime= nStartTime;
+			String prefix, ret;
 
 			if (bAbsolute == true) {
-				tmp = "";
+				prefix = "";
 			} else {
-				tmp = "+";
+				prefix = "+";
 			}
 
 			// A leading "+" marks the start time as relative. Without the "+", the start time is
 			// absolute.
-			ret = "gyb " + tmp + d_nStartTime.ToString("000000000") + " " + d_nSampling.ToString() + " " + d_nCount.ToString() + " " + d_nTimes.ToString();
+			ret = "gyb " + prefix + nStartTime.ToString("000000000") + " " + nSampling.ToString() + " " + nCount.ToString() + " " + nTimes.ToString();
 
 			return ret;
 		}
 
 		protected String GetTrgCmd(String BDadd, bool bAbsolute, 	String nStartTime, String nTrgGX, String nTrgGY, String nTrgGZ ) {
-			String tmp, ret;
-			String d_nStartTime;
-			String d_nTrgGX;
-			String d_nTrgGY;
-			String d_nTrgGZ;
-			String d_BDadd;
+			String prefix, ret;
 			String spc;
 			
-			d_BDadd  = BDadd;
-			d_nTrgGX = nTrgGX;
-			d_nTrgGY = nTrgGY;
-			d_nTrgGZ = nTrgGZ;
 			spc = " ";
 
             if (bAbsolute == true) {
-                tmp = "";
+                prefix = "";
             } else {
-                tmp = "+";
+                prefix = "+";
             }
-            d_nStartTime = nStartTime;
             // The three "n" fields sit between the start time and the three trigger values. The
             // order of the fields is fixed, so they must stay in that position.
-            ret = "txtrg " + d_BDadd + spc + tmp + d_nStartTime + spc + "n" + spc + "n" + spc + "n" + spc + d_nTrgGX + spc + d_nTrgGY + spc + d_nTrgGZ;
+            ret = "txtrg " + BDadd + spc + prefix + nStartTime + spc + "n" + spc + "n" + spc + "n" + spc + nTrgGX + spc + nTrgGY + spc + nTrgGZ;
 			return ret;
 		}
 
@@ -111,9 +92,7 @@ namespace Axel
 		}
 
 		protected String GetMemCmd(bool bAbsolute, int iMode) {
-			int d_iMode;
-			d_iMode = iMode;
-			return "mem" + " " + d_iMode.ToString();
+			return "mem" + " " + iMode.ToString();
 		}
 
 		protected String GetMemlrCmd(bool bAbsolute) {
@@ -121,9 +100,7 @@ namespace Axel
 		}
 
 		protected String GetMemrCmd(bool bAbsolute, int iLst) {
-			int d_iLst;
-			d_iLst = iLst;
-			return "memr" + " " + d_iLst.ToString();
+			return "memr" + " " + iLst.ToString();
 		}
 
 		protected String GetMemersCmd(bool bAbsolute) {
@@ -231,9 +208,9 @@ namespace Axel
 			// Decodes one 14-byte frame. Bytes 0 to 2 are "gyb" and byte 13 is 0xC1, which RespBin
 			// has already checked. The time is big-endian in bytes 3 to 6.
 			UInt32 tim;
-			String txtX, txtY, txtZ;
+			String txtName, txtSep, txtValues;
 			Int16 x, y, z;
-			UInt32 @do, dt, dx;
+			UInt32 min, sec, msec;
 			UInt32 t1, t2, t3, t4;
 			Union1 uni1;
 			uni1 = new Union1();
@@ -266,24 +243,24 @@ namespace Axel
 				if( m_flgWriteTimeFormat == true ) {
 					// Splits the millisecond count into hh mm ss mmm with no separators. For
 					// example, 3723456 ms becomes 01 02 03 456, giving the text "010203456".
-					dt = tim / 1000;
-					dx = tim - (dt * 1000);
-					dt = (dt % 60);
-					@do = (tim / 60000) % 60;
+					sec = tim / 1000;
+					msec = tim - (sec * 1000);
+					sec = (sec % 60);
+					min = (tim / 60000) % 60;
 					// Hours do not wrap at 24, so the hour field can grow past two digits.
-					UInt32 uho = (tim / 3600000);
+					UInt32 hour = (tim / 3600000);
 
-					txtX = "gyb";
-					txtY = ",";
-					txtZ = "," + uho.ToString("00") + @do.ToString("00") + dt.ToString("00") + dx.ToString("000") + "," + x + "," + y + "," + z;
+					txtName = "gyb";
+					txtSep = ",";
+					txtValues = "," + hour.ToString("00") + min.ToString("00") + sec.ToString("00") + msec.ToString("000") + "," + x + "," + y + "," + z;
 					
 				} else {
-					txtX = "gyb";
-					txtY = ",";
-					txtZ = "," + tim + "," + x + "," + y + "," + z;
+					txtName = "gyb";
+					txtSep = ",";
+					txtValues = "," + tim + "," + x + "," + y + "," + z;
 				}
 
-				String txtLine = txtX + txtY + txtZ;
+				String txtLine = txtName + txtSep + txtValues;
 				m_fileAccess.write(ref txtLine);
             }
 		}
@@ -349,7 +326,7 @@ namespace Axel
                     // 0xC1 itself is then dropped, so the following byte starts a new frame.
                     while (m_RxBin.Count > 0)
                     {
-                        if (m_RxBin[0] == (byte)0xC1)
+                        if (m_RxBin[0] == 0xC1)
                         {
                             break;
                         }
@@ -374,7 +351,7 @@ namespace Axel
                     // Checks for the "gyb" header and the 0xC1 terminator. If they do not match,
                     // resync is switched on. Nothing is removed at this step, so the snoop step on
                     // the next pass does the skipping.
-                    if ((m_RxBin[0] == (byte)0x67) && (m_RxBin[1] == (byte)0x79) && (m_RxBin[2] == (byte)0x62) && (m_RxBin[13] == (byte)0xC1))
+                    if ((m_RxBin[0] == 0x67) && (m_RxBin[1] == 0x79) && (m_RxBin[2] == 0x62) && (m_RxBin[13] == 0xC1))
                     {
                         OnOneRecord(m_RxBin);
                         m_RxBin.RemoveRange(0, 14);
@@ -411,10 +388,7 @@ namespace Axel
         /// </summary>
         public void SetGybCmd(bool bAbsolute, UInt32 nStartTime, Int32 nSampling, Int32 nCount, Int32 nTimes)
         {
-            DateTime dtSendDt;
-            dtSendDt = DateTime.Now;
-
-            m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
+            m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
             // -1 is the value that GetRetCmd waits on, so it must be set before the reply can
             // arrive.
             m_CommandRsp.iResult = -1;        // -1の間は未結果
@@ -431,10 +405,7 @@ namespace Axel
 
         public void SetStopAllCmd()
         {
-            DateTime dtSendDt;
-            dtSendDt = DateTime.Now;
-
-            m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
+            m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
             m_CommandRsp.iResult = -1;        // -1の間は未結果
 
             m_strCmd = "stop all";
@@ -456,10 +427,7 @@ namespace Axel
 
 		public void SetTrgCmd(String strBDadd, bool bAbsolute, String nStartTime,  String nTrgGX,  String nTrgGY,  String nTrgGZ )
 		{
-			DateTime dtSendDt;
-			dtSendDt = DateTime.Now;
-
-			m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
+			m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
 			m_CommandRsp.iResult = -1;        // -1の間は未結果
 
 			m_strCmd = GetTrgCmd( strBDadd, bAbsolute, nStartTime, nTrgGX, nTrgGY, nTrgGZ );
@@ -473,10 +441,7 @@ namespace Axel
 
 
 		public void SetSniffCmd(bool bAbsolute, bool flgOff) {
-            DateTime dtSendDt;
-            dtSendDt = DateTime.Now;
-
-            m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
+            m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
             m_CommandRsp.iResult = -1;        // -1の間は未結果
 
             if (flgOff == true)
@@ -491,10 +456,7 @@ namespace Axel
         }
 
 		public void SetSettCmd(bool bAbsolute, ValueType dt ) {
-			DateTime dtSendDt;
-			dtSendDt = DateTime.Now;
-
-			m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
+			m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
 			m_CommandRsp.iResult = -1;        // -1の間は未結果
 
 			m_strCmd = GetSettCmd( bAbsolute, dt );
@@ -507,30 +469,25 @@ namespace Axel
 		// コマンドの結果を待つ (5秒でタイムアウト)
 		public int GetRetCmd() {
 			_command_resp  cmd_rsp;
-			DateTime  now_dt, to_dt, to_dt2;
+			DateTime  now_dt, to_dt;
 			Int16     iResult;
-            to_dt2 = new DateTime();
 
             try {
     			while (true) {
     			    now_dt = DateTime.Now;
-    			    to_dt2 = now_dt;
     			    cmd_rsp = m_CommandRsp;
 
     			    iResult = cmd_rsp.iResult;
 
     			    if (iResult != -1) {
-    			        return (int)iResult;
+    			        return iResult;
     			    }
 
     			    // The deadline is worked out again on every pass from the current dtSendDt, so
     			    // a new Set call moves the deadline.
     			    to_dt = cmd_rsp.dtSendDt.AddMilliseconds(5000.0);
 
-    			    int check;
-    			    check = DateTime.Compare(now_dt, to_dt);
-
-    			    if (check > 0) {
+    			    if (DateTime.Compare(now_dt, to_dt) > 0) {
     			        return (int)(RETRES.RETRES_TIMEOUT);
     			    }
     			}
@@ -612,20 +569,14 @@ namespace Axel
 
 
 		public void SetMemCmd(bool bAbsolute, int iMode) {
-			DateTime dtSendDt;
-			dtSendDt = DateTime.Now;
-
-			m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
+			m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
 			m_CommandRsp.iResult = -1;        // -1の間は未結果
 
 			m_strCmd = GetMemCmd( bAbsolute, iMode );
 		}
 
 		public void SetMemlrCmd(bool bAbsolute) {
-			DateTime dtSendDt;
-			dtSendDt = DateTime.Now;
-
-			m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
+			m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
 			m_CommandRsp.iResult = -1;        // -1の間は未結果
 			m_rspMemlrDat.init();
 
@@ -633,20 +584,14 @@ namespace Axel
 		}
 
 		public void SetMemrCmd(bool bAbsolute, int iLst) {
-			DateTime dtSendDt;
-			dtSendDt = DateTime.Now;
-
-			m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
+			m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
 			m_CommandRsp.iResult = -1;        // -1の間は未結果
 
 			m_strCmd = GetMemrCmd( bAbsolute, iLst );
 		}
 
 		public void SetMemersCmd(bool bAbsolute) {
-			DateTime dtSendDt;
-			dtSendDt = DateTime.Now;
-
-			m_CommandRsp.dtSendDt = dtSendDt; // 送信時刻の設定
+			m_CommandRsp.dtSendDt = DateTime.Now; // 送信時刻の設定
 			m_CommandRsp.iResult = -1;        // -1の間は未結果
 
 			m_strCmd = GetMemersCmd( bAbsolute );
@@ -659,9 +604,7 @@ namespace Axel
 
 
 		public bool SetMemMode(bool bCmdTrace, int iMemMode) {
-			String  tmpStr;
-			tmpStr = GetMemCmd( bCmdTrace, iMemMode );
-			return raise_OnWriteCmd(bCmdTrace, tmpStr);
+			return raise_OnWriteCmd(bCmdTrace, GetMemCmd( bCmdTrace, iMemMode ));
 		}
 
 
@@ -672,9 +615,7 @@ namespace Axel
 
 
 		public bool GetMemData(bool bCmdTrace, int iMemNo) {
-			String  tmpStr;
-			tmpStr = GetMemrCmd( bCmdTrace, iMemNo );
-			return raise_OnWriteCmd(bCmdTrace, tmpStr);
+			return raise_OnWriteCmd(bCmdTrace, GetMemrCmd( bCmdTrace, iMemNo ));
 		}
 
 		public bool DelMemData(bool bCmdTrace) {

@@ -244,7 +244,7 @@ public class AgmbCmd : CmdResp
             }
             else if ((strLine.Length >= 2) && strLine.Substring(0, 2).ToLower() == "ok")
             {
-                m_CommandRsp.iResult = 0;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                 Debug.WriteLine("memlr command ret OK");
             }
             else
@@ -271,13 +271,13 @@ public class AgmbCmd : CmdResp
             }
             else if (strLine.ToLower() == "ok")
             {
-                m_CommandRsp.iResult = 0;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
                 Debug.WriteLine("AgmbCmd::RespLine : command ret OK");
                 return false;
             }
             else if (strLine.ToLower() == "ng")
             {
-                m_CommandRsp.iResult = 1;
+                m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_NG;
                 Debug.WriteLine("AgmbCmd::RespLine : command ret NG");
                 return false;
             }
@@ -339,20 +339,19 @@ public class AgmbCmd : CmdResp
 			}else if(IsSett(ref m_RxBin, ref sstart ) ){
 				m_bSnoop = false;
 				DateTime now = DateTime.Now;
-				DateTime nows = now;
 				TimeSpan diffTime = now - sstart;
 
 				Debug.WriteLine("AgebCmd::RespBin() sett found "
 					+ sstart.ToString("HH:mm:ss.fff")+ " PC="
-					+ nows.ToString("HH:mm:ss.fff") + " diff=" + diffTime.TotalMilliseconds +" ms");
+					+ now.ToString("HH:mm:ss.fff") + " diff=" + diffTime.TotalMilliseconds +" ms");
 			}
 			
 			// "OK"
 			if(IsOk(ref m_RxBin)){
-				m_CommandRsp.iResult = 0;
+				m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_OK;
 				Debug.WriteLine("AgmctbCmd::RespBin() OK found");
 			}else if (IsNg(ref m_RxBin)){
-				m_CommandRsp.iResult = 1;
+				m_CommandRsp.iResult = (short)CmdResp.RETRES.RETRES_NG;
 				Debug.WriteLine("AgmctbCmd::RespBin() NG found");
 			}else if(IsEnd(ref m_RxBin)){
 				m_CommandRsp.iResult = 3;
@@ -386,26 +385,26 @@ public class AgmbCmd : CmdResp
 		ui32Time = ((uint)RxBin[8]+ ui32Time) * 256;
 		ui32Time = (uint)RxBin[9]+ ui32Time;
 		// acclz
-		Union1 iflipflop = new Union1();
+		Union1 uni1 = new Union1();
 		// Each channel is two bytes with the earlier byte in b1, read back as a signed 16-bit
 		// value. The channel order in the frame is Z, Y, X.
-		iflipflop.b1 = RxBin[10]; iflipflop.b0 = RxBin[11];	iAcclZ = iflipflop.a;
+		uni1.b1 = RxBin[10]; uni1.b0 = RxBin[11];	iAcclZ = uni1.a;
 		// accly
-		iflipflop.b1 = RxBin[12]; iflipflop.b0 = RxBin[13];	iAcclY = iflipflop.a;
+		uni1.b1 = RxBin[12]; uni1.b0 = RxBin[13];	iAcclY = uni1.a;
 		// acclx
-		iflipflop.b1 = RxBin[14]; iflipflop.b0 = RxBin[15];	iAcclX = iflipflop.a;
+		uni1.b1 = RxBin[14]; uni1.b0 = RxBin[15];	iAcclX = uni1.a;
 		// magz
-		iflipflop.b1 = RxBin[16]; iflipflop.b0 = RxBin[17];	iMagZ = iflipflop.a;
+		uni1.b1 = RxBin[16]; uni1.b0 = RxBin[17];	iMagZ = uni1.a;
 		// magy
-		iflipflop.b1 = RxBin[18]; iflipflop.b0 = RxBin[19];	iMagY = iflipflop.a;
+		uni1.b1 = RxBin[18]; uni1.b0 = RxBin[19];	iMagY = uni1.a;
 		// magx
-		iflipflop.b1 = RxBin[20]; iflipflop.b0 = RxBin[21];	iMagX = iflipflop.a;
+		uni1.b1 = RxBin[20]; uni1.b0 = RxBin[21];	iMagX = uni1.a;
 		// ad1
-		iflipflop.b1 = RxBin[22]; iflipflop.b0 = RxBin[23];	iAD1 = iflipflop.a;
+		uni1.b1 = RxBin[22]; uni1.b0 = RxBin[23];	iAD1 = uni1.a;
 		// ad2
-		iflipflop.b1 = RxBin[24]; iflipflop.b0 = RxBin[25];	iAD2 = iflipflop.a;
+		uni1.b1 = RxBin[24]; uni1.b0 = RxBin[25];	iAD2 = uni1.a;
 		// ad3
-		iflipflop.b1 = RxBin[26]; iflipflop.b0 = RxBin[27];	iAD3 = iflipflop.a;
+		uni1.b1 = RxBin[26]; uni1.b0 = RxBin[27];	iAD3 = uni1.a;
 		
 		dataReceiveAgmbCmd data = this.m_rspBinDat;
 		
@@ -417,21 +416,21 @@ public class AgmbCmd : CmdResp
 		data.addData(ui32Time, iAcclZ, iAcclY, iAcclX, iMagZ, iMagY, iMagX, iAD1, iAD2, iAD3);
 		
 		if(m_flgWrite ){
-			UInt32 tmp_ui32separate;
+			UInt32 ui32TotalSec, ui32Hour;
 			
-			UInt32 tmp_x, tmp_y, tmp_z;
+			UInt32 ui32MSec, ui32Sec, ui32Min;
 
 			// Splits the time in milliseconds into hhmmssfff. For example, 3723456 gives 1 h, 2
 			// min, 3 s and 456 ms, written as "010203456". Hours are not wrapped at 24 and can use
 			// more than two digits.
 			if(m_flgWriteTimeFormat){
-				tmp_ui32separate = (UInt32)(ui32Time/1000);  
-				tmp_x = (UInt32)(ui32Time - tmp_ui32separate*1000);
-				tmp_y = (UInt32)(tmp_ui32separate % 60 );
-				tmp_z = (UInt32)((ui32Time /60000 ) %60);
-				tmp_ui32separate = (UInt32) (ui32Time/3600000);
+				ui32TotalSec = ui32Time/1000;  
+				ui32MSec = ui32Time - ui32TotalSec*1000;
+				ui32Sec = ui32TotalSec % 60;
+				ui32Min = (ui32Time /60000 ) %60;
+				ui32Hour = ui32Time/3600000;
 
-				series = "agmctb,,"+tmp_ui32separate.ToString("00") +tmp_z.ToString("00")  + tmp_y.ToString("00")+tmp_x.ToString("000")+ ","
+				series = "agmctb,,"+ui32Hour.ToString("00") +ui32Min.ToString("00")  + ui32Sec.ToString("00")+ui32MSec.ToString("000")+ ","
 				+ iAcclZ +","
 				+ iAcclY +","
 				+ iAcclX +","
@@ -594,7 +593,7 @@ public class AgmbCmd : CmdResp
 		m_iZOffset = 0;
 	}
 
-	public void SetMsetcCmd( bool a)
+	public void SetMsetcCmd( bool bOn)
 	{
 		m_CommandRsp.dtSendDt = DateTime.Now;
 		m_CommandRsp.iResult = -1;
@@ -602,17 +601,17 @@ public class AgmbCmd : CmdResp
 		// command string
 		// msetc [on|off]
 		String state;
-		if(a)		state = "on";
+		if(bOn)		state = "on";
 		else		state = "off";
 
 		m_strCmd = "msetc " + state;
 
 	}
 
-    public void SendMsetcCmd(bool a)
+    public void SendMsetcCmd(bool bOn)
     {
 		String state;
-		if(a)		state = "on";
+		if(bOn)		state = "on";
 		else		state = "off";
 		
 		raise_OnWriteCmd(true, "msetc " + state);
@@ -729,9 +728,8 @@ public class AgmbCmd : CmdResp
 			try{
 				// variable
 				DateTime now;
-				DateTime dtlimit = new DateTime();
+				DateTime dtlimit;
 				now = DateTime.Now;
-				dtlimit = now;
 
 				_command_resp response = m_CommandRsp;
 
@@ -745,7 +743,7 @@ public class AgmbCmd : CmdResp
 				dtlimit = response.dtSendDt.AddMilliseconds(5000);
 
 				if (DateTime.Compare(now, dtlimit) > 0)
-					return 2;
+					return (int)CmdResp.RETRES.RETRES_TIMEOUT;
 			}catch(Exception){
 				break;
 			}
