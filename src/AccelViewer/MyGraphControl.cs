@@ -83,9 +83,9 @@ namespace AccelViewer
 				this.m_nXMax = 1000;
 				this.mut = new Mutex();
 				this.m_iThickness = 1;
-				this.m_PenX = new Pen(Color.Blue, (float)this.m_iThickness);
-				this.m_PenY = new Pen(Color.Red, (float)this.m_iThickness);
-				this.m_PenZ = new Pen(Color.Green, (float)this.m_iThickness);
+				this.m_PenX = new Pen(Color.Blue, this.m_iThickness);
+				this.m_PenY = new Pen(Color.Red, this.m_iThickness);
+				this.m_PenZ = new Pen(Color.Green, this.m_iThickness);
 				// これは、Windows Forms デザイナで必要です。
 				this.InitializeComponent();
 				SetStyle(ControlStyles.ResizeRedraw, true);
@@ -227,15 +227,15 @@ namespace AccelViewer
 					Rectangle rect = new Rectangle(-95, 12, 40, 0x10);
 					e.Graphics.DrawImage(this.m_BattImage, rect);
 					Font font = new Font("small font", 10f);
-					e.Graphics.DrawString(this.m_fBatt.ToString("F2") + "V", font, Brushes.Black, (float)-90, (float)30);
+					e.Graphics.DrawString(this.m_fBatt.ToString("F2") + "V", font, Brushes.Black, -90, 30);
 					font.Dispose();
 				}
 				// Flips Y so positive values point up. The scale maps m_nXMax milliseconds onto
 				// Width - 120 px and -m_nYMax..m_nYMax onto the full height.
 				Matrix matrix = new Matrix(1f, 0f, 0f, -1f, 0f, 0f);
 				e.Graphics.Transform = matrix;
-				e.Graphics.TranslateTransform(120f, (float)(this.Height / 2), MatrixOrder.Append);
-				e.Graphics.ScaleTransform((float)(this.Width - 120f) / ((float)this.m_nXMax), ((float)this.Height) / ((float)(this.m_nYMax * 2)));
+				e.Graphics.TranslateTransform(120f, this.Height / 2, MatrixOrder.Append);
+				e.Graphics.ScaleTransform((this.Width - 120f) / this.m_nXMax, this.Height / (float)(this.m_nYMax * 2));
 				int nYMax = this.m_nYMax;
 				int bottom = -nYMax;
 				int top = nYMax;
