@@ -267,32 +267,31 @@ namespace AccelViewer
 				// Moves the origin 120 px right and to mid-height. The strip on the left holds the
 				// labels, battery and compass.
 				e.Graphics.TranslateTransform(120f, this.Height * 0.5f);
-				SizeF ef = e.Graphics.MeasureString("-999", small_font);
+				SizeF labelSize = e.Graphics.MeasureString("-999", small_font);
 				StringFormat format = new StringFormat();
 				format.Alignment = StringAlignment.Far;
-				int num13 = this.m_nYMax / -10;
-				if (num13 <= (this.m_nYMax / 10))
+				int row = this.m_nYMax / -10;
+				if (row <= (this.m_nYMax / 10))
 				{
-					int num14 = num13 * -50;
-					float height;
+					int labelValue = row * -50;
+					float labelY;
 					do
 					{
 						// Label spacing is Height / (m_nYMax * 0.04) pixels per step, and each
 						// step is labelled 50 units lower. For example, Height 600 and m_nYMax 300
 						// give 50 px per step.
-						height = (float)((this.Height / (this.m_nYMax * 0.04)) * num13);
-						PointF tf = new PointF(-20f, ef.Height * -0.5f + height);
-						RectangleF layoutRectangle = new RectangleF(tf, ef);
-						RectangleF ef5 = layoutRectangle;
-						e.Graphics.DrawString(string.Format("{0, 3}", num14), small_font, Brushes.Black, ef5, format);
-						num13++;
-						num14 -= 50;
+						labelY = (float)((this.Height / (this.m_nYMax * 0.04)) * row);
+						PointF labelPos = new PointF(-20f, labelSize.Height * -0.5f + labelY);
+						RectangleF layoutRectangle = new RectangleF(labelPos, labelSize);
+						e.Graphics.DrawString(string.Format("{0, 3}", labelValue), small_font, Brushes.Black, layoutRectangle, format);
+						row++;
+						labelValue -= 50;
 					}
-					while (num13 <= (this.m_nYMax / 10));
+					while (row <= (this.m_nYMax / 10));
 				}
 				Font font2 = new Font("small font", 10f, FontStyle.Bold);
-				RectangleF ef2 = new RectangleF((float)-120, (float)-8, (float)100, (float)0x10);
-				e.Graphics.DrawString(this.m_strLabel, font2, Brushes.Black, ef2);
+				RectangleF labelRect = new RectangleF(-120, -8, 100, 0x10);
+				e.Graphics.DrawString(this.m_strLabel, font2, Brushes.Black, labelRect);
 				if (this.m_BattImage != null)
 				{
 					Rectangle rect = new Rectangle(-95, 12, 40, 0x10);
@@ -318,31 +317,31 @@ namespace AccelViewer
 				pts[0].X = 120;
 				pts[0].Y = 0;
 				int nYMax = this.m_nYMax;
-				int num22 = -nYMax;
-				int num10 = nYMax;
+				int bottom = -nYMax;
+				int top = nYMax;
 				e.Graphics.TransformPoints(CoordinateSpace.Page, CoordinateSpace.World, pts);
-				int num16 = num22;
-				if (num22 < num10)
+				int y = bottom;
+				if (bottom < top)
 				{
 					do
 					{
-						e.Graphics.DrawLine(Pens.LightGray, 0, num16, this.m_nXMax, num16);
-						num16 += 50;
+						e.Graphics.DrawLine(Pens.LightGray, 0, y, this.m_nXMax, y);
+						y += 50;
 					}
-					while (num16 < num10);
+					while (y < top);
 				}
 				e.Graphics.DrawLine(Pens.Black, 0, 0, this.m_nXMax, 0);
 				// The first vertical grid line falls on the next whole second after the base time.
 				// For example, a base time of .250 puts it at 750 ms.
-				int num17 = 0x3e8 - this.m_baseTime.Millisecond;
-				if (num17 < this.m_nXMax)
+				int secondX = 0x3e8 - this.m_baseTime.Millisecond;
+				if (secondX < this.m_nXMax)
 				{
 					do
 					{
-						e.Graphics.DrawLine(Pens.LightGray, num17, num10, num17, num22);
-						num17 += 0x3e8;
+						e.Graphics.DrawLine(Pens.LightGray, secondX, top, secondX, bottom);
+						secondX += 0x3e8;
 					}
-					while (num17 < this.m_nXMax);
+					while (secondX < this.m_nXMax);
 				}
 				this.mut.WaitOne();
 				Point[] arrPointX = this.arrPointX;
@@ -363,7 +362,7 @@ namespace AccelViewer
 					}
 				}
 				this.mut.ReleaseMutex();
-				e.Graphics.DrawLine(Pens.Black, 0, num10, 0, num22);
+				e.Graphics.DrawLine(Pens.Black, 0, top, 0, bottom);
 				// The time labels are drawn in pixel space, so the world transform is dropped and
 				// only the 120 px / mid-height offset is reapplied.
 				e.Graphics.ResetTransform();
@@ -371,70 +370,67 @@ namespace AccelViewer
 				e.Graphics.TranslateTransform(120f, this.Height * 0.5f);
 				if (this.m_baseTime != DateTime.MinValue)
 				{
-					int num18;
-					DateTime time3;
-					DateTime time5;
+					int interval;
+					DateTime rounded;
 					TimeSpan mSpan;
 					int second;
 					int minute;
-					string inf;
-					int step = this.m_nXMax;
+					string text;
 					// The time label interval depends on the visible span: 10 s for 30000 ms or
 					// more, 5 s for 10000 ms or more, otherwise 1 s.
-					if (step >= 0x7530)
+					if (this.m_nXMax >= 0x7530)
 					{
-						num18 = 10;
+						interval = 10;
 					}
-					else if (step >= 0x2710)
+					else if (this.m_nXMax >= 0x2710)
 					{
-						num18 = 5;
+						interval = 5;
 					}
 					else
 					{
-						num18 = 1;
+						interval = 1;
 					}
-					time3 = this.m_baseTime;
-					// Moves to the next multiple of num18 seconds and drops the milliseconds. For
+					rounded = this.m_baseTime;
+					// Moves to the next multiple of interval seconds and drops the milliseconds. For
 					// example, 12:00:03.400 with a 5 s interval gives 12:00:05.000. A base time
 					// already on a multiple moves a full interval ahead.
-					time3 = time3.AddSeconds((double)(num18 - (this.m_baseTime.Second % num18)));
-					DateTime time4 = time3.AddMilliseconds((double)-this.m_baseTime.Millisecond);
-					time5 = time4;
-					mSpan = time4 - this.m_baseTime;
-					Font font5 = new Font("small font", 7f);
+					rounded = rounded.AddSeconds(interval - (this.m_baseTime.Second % interval));
+					DateTime firstLabel = rounded.AddMilliseconds(-this.m_baseTime.Millisecond);
+					mSpan = firstLabel - this.m_baseTime;
+					Font timeFont = new Font("small font", 7f);
 					// Only Seconds and Milliseconds of the span are used. This is enough because
 					// the span never exceeds the 10 s interval.
-					int num19 = mSpan.Seconds * 0x3e8;
-					int num20 = mSpan.Milliseconds + num19;
-					int num21 = 0;
-					if (num20 < this.m_nXMax)
+					int secondsMs = mSpan.Seconds * 0x3e8;
+					int labelMs = mSpan.Milliseconds + secondsMs;
+					int secondsAfter = 0;
+					if (labelMs < this.m_nXMax)
 					{
-						int num23 = num18 * 0x3e8;
+						int intervalMs = interval * 0x3e8;
 						do
 						{
 							// Converts milliseconds to pixels with the same factor as the world
 							// scale, because this drawing is unscaled.
-							float x = ((this.Width - 120f) / ((float)this.m_nXMax)) * num20;
-							DateTime time = time5.AddSeconds((double)num21);
+							float x = ((this.Width - 120f) / this.m_nXMax) * labelMs;
+							DateTime time = firstLabel.AddSeconds(secondsAfter);
 							second = time.Second;
 							minute = time.Minute;
-							inf = minute.ToString("00") + ":" + second.ToString("00");
-							SizeF ef6 = e.Graphics.MeasureString(inf, font5);
+							text = minute.ToString("00") + ":" + second.ToString("00");
+							SizeF textSize = e.Graphics.MeasureString(text, timeFont);
 							// Skips labels whose left edge would cross into the strip left of the
 							// plot.
-							if ((x - (ef6.Width * 0.5f)) > 0f)
+							if ((x - (textSize.Width * 0.5f)) > 0f)
 							{
 								// The background fill keeps the grid lines from showing through
 								// the text.
-								e.Graphics.FillRectangle(Brushes.WhiteSmoke, (float)(x - (ef6.Width * 0.5f)), (float)((this.Height * 0.5f) - (ef6.Height * 1.3f)), (float)ef6.Width, (float)ef6.Height);
-								e.Graphics.DrawString(inf, font5, Brushes.Black, x - (ef6.Width * 0.5f), (this.Height * 0.5f) - (ef6.Height * 1.3f));
+								e.Graphics.FillRectangle(Brushes.WhiteSmoke, x - (textSize.Width * 0.5f), (this.Height * 0.5f) - (textSize.Height * 1.3f), textSize.Width, textSize.Height);
+								e.Graphics.DrawString(text, timeFont, Brushes.Black, x - (textSize.Width * 0.5f), (this.Height * 0.5f) - (textSize.Height * 1.3f));
 							}
-							num20 = num23 + num20;
-							num21 = num18 + num21;
+							labelMs = intervalMs + labelMs;
+							secondsAfter = interval + secondsAfter;
 						}
-						while (num20 < this.m_nXMax);
+						while (labelMs < this.m_nXMax);
 					}
-					font5.Dispose();
+					timeFont.Dispose();
 				}
 				small_font.Dispose();
 				format.Dispose();
