@@ -209,49 +209,45 @@ namespace AccelViewer
 
 		public void DrawCompass(Graphics g)
 		{
-			double num5;
-			int num7;
-			RectangleF ef;
-			RectangleF ef2;
-			float num8;
-			float num9;
+			double angle;
+			int heading;
+			float arrowY;
+			float arrowX;
 			Pen pen = new Pen(Color.Blue, 3f);
 			Pen pen2 = new Pen(Color.Red, 3f);
 			Pen pen3 = new Pen(Color.Yellow, 3f);
 			// The compass is drawn at negative X, in the 120 px strip left of the plot origin set
 			// by OnPaint.
-			float height = 0x29 - (this.Height / 2);
+			float offsetY = 0x29 - (this.Height / 2);
 			Font font = new Font("small font", 9f);
-			SizeF ef3 = g.MeasureString("方位:999°", font);
+			SizeF textSize = g.MeasureString("方位:999°", font);
 			StringFormat format = new StringFormat();
 			g.DrawEllipse(pen, -120, this.Height / -2, 0x62, 0x62);
-			g.DrawString("N", font, Brushes.Black, (float)-76, (float)(this.Height / -2));
-			g.DrawString("S", font, Brushes.Black, (float)-76, (float)(0x53 - (this.Height / 2)));
-			g.DrawString("W", font, Brushes.Black, (float)-120, height);
-			g.DrawString("E", font, Brushes.Black, (float)-35, height);
+			g.DrawString("N", font, Brushes.Black, -76, this.Height / -2);
+			g.DrawString("S", font, Brushes.Black, -76, 0x53 - (this.Height / 2));
+			g.DrawString("W", font, Brushes.Black, -120, offsetY);
+			g.DrawString("E", font, Brushes.Black, -35, offsetY);
 			Point[] arrPointY = this.arrPointY;
 			Point[] arrPointX = this.arrPointX;
 			// The heading is taken from the newest X and Y readings only. Paint calls this only
 			// when at least two points exist.
-			num5 = Math.Atan2((double)arrPointX[arrPointX.Length - 1].Y, (double)arrPointY[arrPointY.Length - 1].Y);
+			angle = Math.Atan2(arrPointX[arrPointX.Length - 1].Y, arrPointY[arrPointY.Length - 1].Y);
 			// Converts m_dHenkaku from degrees to radians before subtracting it from the heading.
-			num5 -= 0.017453292519943295 * this.m_dHenkaku;
-			num9 = (float)(Math.Cos(num5) * 40.0);
-			num8 = (float)(Math.Sin(num5) * 40.0);
-			float num2 = height + 8f;
-			g.DrawLine(pen2, (float)-70, num2, (float)(-70f - num9), num2 - num8);
+			angle -= (Math.PI / 180) * this.m_dHenkaku;
+			arrowX = (float)(Math.Cos(angle) * 40.0);
+			arrowY = (float)(Math.Sin(angle) * 40.0);
+			float centerY = offsetY + 8f;
+			g.DrawLine(pen2, -70, centerY, -70f - arrowX, centerY - arrowY);
 			// The heading in degrees minus 90, wrapped once into 0..359. For example, an angle of
 			// 0 rad gives -90, which becomes 270.
-			num7 = -90 - ((int)(num5 * -57.29577951308232));
-			if (num7 < 0)
+			heading = -90 - ((int)(angle * (-180 / Math.PI)));
+			if (heading < 0)
 			{
-				num7 += 360;
+				heading += 360;
 			}
-			PointF location = new PointF((float)-120, (float)(0x62 - (this.Height / 2)));
-			RectangleF rect = new RectangleF(location, ef3);
-			ef2 = rect;
-			ef = ef2;
-			g.DrawString(string.Format("{0, 3}", "方位:" + num7 + "°"), font, Brushes.Black, ef, format);
+			PointF location = new PointF(-120, 0x62 - (this.Height / 2));
+			RectangleF rect = new RectangleF(location, textSize);
+			g.DrawString(string.Format("{0, 3}", "方位:" + heading + "°"), font, Brushes.Black, rect, format);
 			pen.Dispose();
 			pen2.Dispose();
 			pen3.Dispose();
