@@ -95,12 +95,9 @@ namespace AccelViewer
 				this.m_nXMax = 1000;
 				this.mut = new Mutex();
 				this.m_iThickness = 1;
-				Color firebrick = Color.Blue;
-				Color red = Color.Red;
-				Color token = Color.Green;
-				this.m_PenX = new Pen(firebrick, (float)this.m_iThickness);
-				this.m_PenY = new Pen(red, (float)this.m_iThickness);
-				this.m_PenZ = new Pen(token, (float)this.m_iThickness);
+				this.m_PenX = new Pen(Color.Blue, this.m_iThickness);
+				this.m_PenY = new Pen(Color.Red, this.m_iThickness);
+				this.m_PenZ = new Pen(Color.Green, this.m_iThickness);
 				// これは、Windows Forms デザイナで必要です。
 				this.InitializeComponent();
 				SetStyle(ControlStyles.ResizeRedraw, true);
@@ -293,7 +290,7 @@ namespace AccelViewer
 					Rectangle rect = new Rectangle(-95, 12, 40, 0x10);
 					e.Graphics.DrawImage(this.m_BattImage, rect);
 					Font font = new Font("small font", 10f);
-					e.Graphics.DrawString(this.m_fBatt.ToString("F2") + "V", font, Brushes.Black, (float)-90, (float)30);
+					e.Graphics.DrawString(this.m_fBatt.ToString("F2") + "V", font, Brushes.Black, -90, 30);
 					font.Dispose();
 				}
 				// The compass reads the shared arrays, so it runs under the mutex.
@@ -307,8 +304,8 @@ namespace AccelViewer
 				// Width - 120 px and -m_nYMax..m_nYMax onto the full height.
 				Matrix matrix = new Matrix(1f, 0f, 0f, -1f, 0f, 0f);
 				e.Graphics.Transform = matrix;
-				e.Graphics.TranslateTransform(120f, (float)(this.Height / 2), MatrixOrder.Append);
-				e.Graphics.ScaleTransform((float)(this.Width - 120f) / ((float)this.m_nXMax), ((float)this.Height) / ((float)(this.m_nYMax * 2)));
+				e.Graphics.TranslateTransform(120f, this.Height / 2, MatrixOrder.Append);
+				e.Graphics.ScaleTransform((this.Width - 120f) / this.m_nXMax, this.Height / (float)(this.m_nYMax * 2));
 				Point[] pts = new Point[1];
 				pts[0].X = 120;
 				pts[0].Y = 0;
