@@ -262,8 +262,8 @@ namespace AccelViewer
 
 
 			// 文字のサイズを得る
-			SizeF v_strMessureDPS;
-			v_strMessureDPS = e.Graphics.MeasureString("-9999", font1);
+			SizeF labelSize;
+			labelSize = e.Graphics.MeasureString("-9999", font1);
 			StringFormat sf = new StringFormat();
 			sf.Alignment = StringAlignment.Far; // 右寄せ
 
@@ -281,19 +281,18 @@ namespace AccelViewer
 				{
 					nScaleMax = n1*-100;
 					yPos = (float)(Height / (m_nYMax*0.02) * n1);
-					PointF ptx = new PointF (-30, v_strMessureDPS.Height/-2+yPos);
-					RectangleF Rctx = new RectangleF (ptx, v_strMessureDPS);
-					RectangleF rctx = Rctx;
-					e.Graphics.DrawString( string.Format("{0, 4}", nScaleMax) , font1, Brushes.Black, rctx, sf );
+					PointF ptx = new PointF (-30, labelSize.Height/-2+yPos);
+					RectangleF Rctx = new RectangleF (ptx, labelSize);
+					e.Graphics.DrawString( string.Format("{0, 4}", nScaleMax) , font1, Brushes.Black, Rctx, sf );
 					n1+=1;
 					
 				} while(n1<=(m_nYMax / 100));
 			}
 			
 			// Draw Label
-			Font v_fontMonth = new Font("small font", 10f, FontStyle.Bold);
-			 RectangleF rectMonth = new RectangleF(-120+0, -8, 100, 16);
-			e.Graphics.DrawString(this.m_strLabel, v_fontMonth, Brushes.Black, rectMonth );
+			Font v_fontLabel = new Font("small font", 10f, FontStyle.Bold);
+			 RectangleF rectLabel = new RectangleF(-120+0, -8, 100, 16);
+			e.Graphics.DrawString(this.m_strLabel, v_fontLabel, Brushes.Black, rectLabel );
 
 			// Draw Battery Voltage
 			if (m_BattImage != null)
@@ -413,7 +412,7 @@ namespace AccelViewer
 				// a base of 12.300 s with num 5 gives 15.000 s, so tSpan is 2700 ms. A base
 				// already on a multiple moves a full step ahead.
 				odt = odt.AddSeconds(num - m_baseTime.Second % num); 
-				odt = odt.AddMilliseconds((double)(0 - m_baseTime.Millisecond)); 
+				odt = odt.AddMilliseconds(-m_baseTime.Millisecond); 
 				
 				//基準値を得る？
 				DateTime dt = odt;
@@ -429,7 +428,7 @@ namespace AccelViewer
 
 				if(wTime < m_nXMax)
 				{
-					int iCount = num * 1000;
+					int intervalMs = num * 1000;
 					do
 					{
 						//現在位置（枠の高さは一定です）
@@ -438,21 +437,19 @@ namespace AccelViewer
 						int sec=dt1.Second;
 						int min=dt1.Minute;
 
-						string draw1 = min.ToString("00") +":"+ sec.ToString("00");
+						string strTime = min.ToString("00") +":"+ sec.ToString("00");
 
-						SizeF fs = e.Graphics.MeasureString(draw1, font);
+						SizeF fs = e.Graphics.MeasureString(strTime, font);
 						// 背景
 						if ( (vPosTime - fs.Width*0.5f) > 0 )
 						{
-							float fVal = Height*0.5f;
-							e.Graphics.FillRectangle(Brushes.WhiteSmoke, (vPosTime - fs.Width*0.5f), (float)(fVal-fs.Height*1.30f), 
+							e.Graphics.FillRectangle(Brushes.WhiteSmoke, (vPosTime - fs.Width*0.5f), Height*0.5f-fs.Height*1.30f, 
 								fs.Width, fs.Height);
-							float fVal1 = Height*0.5f;
-							e.Graphics.DrawString( draw1, font, Brushes.Black, (vPosTime - fs.Width*0.5f), (float)(fVal1-fs.Height*1.30f) );
+							e.Graphics.DrawString( strTime, font, Brushes.Black, (vPosTime - fs.Width*0.5f), Height*0.5f-fs.Height*1.30f );
 						}
 
 
-						wTime += iCount;
+						wTime += intervalMs;
 						wSec += num;
 					}while(wTime < m_nXMax);
 				}
@@ -461,7 +458,7 @@ namespace AccelViewer
 			}
 			font1.Dispose();
 			sf.Dispose();
-			v_fontMonth.Dispose();
+			v_fontLabel.Dispose();
 			matrix.Dispose();
 
 		}
