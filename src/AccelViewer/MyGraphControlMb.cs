@@ -233,12 +233,11 @@ namespace AccelViewer
 			float	fY0 = 0;
 			float	fVecX;
 			float	fVecY;
-			float	fDeg;
-			float	fSin;
+			float	fArrowX;
+			float	fArrowY;
 			SizeF	TextSize;
-			RectangleF v_Rect;
 
-			double dSin;
+			double dAngle;
 			int iDeg = 0;
 
 			Pen pen1 = new Pen(Color.Blue, 3);	// 枠
@@ -266,23 +265,23 @@ namespace AccelViewer
 			fVecY = arrPointX[arrPointX.Length-1].Y;
 
 			//方角と磁気を出す
-			dSin = Math.Atan2(fVecY,fVecX);
+			dAngle = Math.Atan2(fVecY,fVecX);
 
 			//補正
-			dSin = dSin - m_dHenkaku * (Math.PI / 180);
+			dAngle = dAngle - m_dHenkaku * (Math.PI / 180);
 
 			//円の大きさ
-			fDeg = (float)(Math.Cos(dSin)*(40));
-			fSin = (float)(Math.Sin(dSin)*(40));
+			fArrowX = (float)(Math.Cos(dAngle)*(40));
+			fArrowY = (float)(Math.Sin(dAngle)*(40));
 
 			fY0 = fY + 8;	// 描画位置
 
 			//針の位置
-			g.DrawLine(pen2, -70, fY0, (-70-fDeg), fY0-fSin );
+			g.DrawLine(pen2, -70, fY0, (-70-fArrowX), fY0-fArrowY );
 
 
 			//方位を出す
-			iDeg = (-90) - (int)(dSin * -(180 / Math.PI));
+			iDeg = (-90) - (int)(dAngle * -(180 / Math.PI));
 			if (iDeg < 0 )
 			{
 				iDeg = iDeg + 360;
@@ -290,8 +289,7 @@ namespace AccelViewer
 
 			PointF pt = new PointF((-120) , (98-(this.Height/2)));
 			RectangleF Rct = new RectangleF (pt, TextSize);
-			v_Rect = Rct;
-			g.DrawString (string.Format("{0, 3}",("方位:" +iDeg.ToString()+ "°")), font, Brushes.Black, v_Rect, sf );
+			g.DrawString (string.Format("{0, 3}",("方位:" +iDeg.ToString()+ "°")), font, Brushes.Black, Rct, sf );
 			pen1.Dispose();
 			pen2.Dispose();
 			font.Dispose();
