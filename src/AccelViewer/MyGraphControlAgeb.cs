@@ -327,7 +327,7 @@ namespace AccelViewer
 		{
 			int nMaxy;
 			Point[] arrPoint;
-			float	mapX;
+			float	sy;
 			Font drawFont = new Font("small font", 6);
 			SizeF SizeString;
 			StringFormat strFormat;
@@ -346,10 +346,10 @@ namespace AccelViewer
 			// the gyro labels.
 			for(nMaxy = m_nADMax / -256; nMaxy <= m_nADMax / 256; nMaxy ++)
 			{
-				mapX = (float)(this.Height / (m_nADMax * 0.0078125) * nMaxy);
+				sy = (float)(this.Height / (m_nADMax * 0.0078125) * nMaxy);
 				g.DrawString(string.Format("{0, 5}", nMaxy * -256), drawFont, Brushes.Black, 
 					new RectangleF(this.Width - 150,
-							SizeString.Height * -0.5F + mapX,
+							SizeString.Height * -0.5F + sy,
 							SizeString.Width,
 							SizeString.Height),
 					strFormat);

@@ -348,7 +348,7 @@ namespace AccelViewer
 			Point[] arrPoint;
 			Point[] PntTemp;
 			int		ofsX;
-			float	mapX;
+			float	sy;
 			Font drawFont = new Font("small font", 6);
 			SizeF SizeString;
 			StringFormat strFormat;
@@ -365,10 +365,10 @@ namespace AccelViewer
 			// 縦軸文字
 			for(nMaxy = m_nMYMax / -10; nMaxy <= m_nMYMax / 10; nMaxy ++)
 			{
-				mapX = (float)(this.Height / (m_nMYMax * 0.04) * nMaxy);
+				sy = (float)(this.Height / (m_nMYMax * 0.04) * nMaxy);
 				g.DrawString(string.Format("{0, 3}", nMaxy * -50), drawFont, Brushes.Black, 
 					new RectangleF(this.Width - 150,
-							SizeString.Height * -0.5F + mapX,
+							SizeString.Height * -0.5F + sy,
 							SizeString.Width,
 							SizeString.Height),
 					strFormat);
@@ -456,7 +456,7 @@ namespace AccelViewer
 		public void DrawCompass(Graphics g)
 		{
 			Pen		penBlue = new System.Drawing.Pen( System.Drawing.Color.Blue, 3 );
-			Pen		penMyTemp2 = new System.Drawing.Pen( System.Drawing.Color.Red, 3 );
+			Pen		penArrow = new System.Drawing.Pen( System.Drawing.Color.Red, 3 );
 			Point[]		arrPoint;
 			SizeF		SizeString;
 			StringFormat strFormat;
@@ -487,11 +487,11 @@ namespace AccelViewer
 			// The heading is read from the last point of the MY and MX arrays. The caller checks
 			// only that MX has more than one point, so MY must be at least as long.
 			arrPoint = arrPointMY;
-			System.Drawing.Point[] arrTmpZ = arrPointMX;
+			System.Drawing.Point[] arrTmpX = arrPointMX;
 
 			// atan2(MX,MY) 	（2011.2）
 			// ラジアン角度算出 arctanの値:Ｙがベクトル
-			radAngle = System.Math.Atan2(arrTmpZ[arrTmpZ.Length-1].Y, arrPoint[arrPoint.Length-1].Y);
+			radAngle = System.Math.Atan2(arrTmpX[arrTmpX.Length-1].Y, arrPoint[arrPoint.Length-1].Y);
 			radAngle = radAngle - (Math.PI / 180) * m_dHenkaku;			// 偏角の減算
 			// The arrow is 40 px long and starts at (-70, CenterY), which is about the middle of
 			// the 98 px circle drawn at x=-120.
@@ -500,7 +500,7 @@ namespace AccelViewer
 			CenterY = offsetY + 8.0f;
 
 			// 矢印の描画
-			g.DrawLine(penMyTemp2, 
+			g.DrawLine(penArrow, 
 				 -70, 
 				 CenterY,
 				 -70 - LineX,
@@ -516,7 +516,7 @@ namespace AccelViewer
 			g.DrawString(string.Format("{0, 3}", "方位:" + intangle + "°"),
 							drawFont, Brushes.Black, RectTemp, strFormat);
 			penBlue.Dispose();
-			penMyTemp2.Dispose();
+			penArrow.Dispose();
 			drawFont.Dispose();
 			strFormat.Dispose();
 
