@@ -134,7 +134,7 @@ protected override void OnPaint(PaintEventArgs e)
 		format.Alignment = StringAlignment.Far ;
 		// Integer division rounds down to a whole thousand: 10500 gives 10000, and labels go from
 		// 10000 down to -10000 in steps of 1000.
-		int min = m_nYMax / 1000 * 1000;
+		int label = m_nYMax / 1000 * 1000;
 		int step = -m_nYMax / 1000;
 		int stepmax = m_nYMax / 1000 ;
 	      for (; step <= stepmax;step = step + 1){
@@ -143,9 +143,8 @@ protected override void OnPaint(PaintEventArgs e)
 		float lpos = (float)(Height/(m_nYMax * 0.002) * step) ;
 		PointF ptleft_side = new PointF(-30,-strSize.Height * .5f + lpos);
 		RectangleF iteml = new RectangleF(ptleft_side, strSize);
-		RectangleF itemr = iteml ;
-		e.Graphics.DrawString(String.Format("{0, 5}",min),font,Brushes.Black,iteml,format);
-		min = min - 1000;
+		e.Graphics.DrawString(String.Format("{0, 5}",label),font,Brushes.Black,iteml,format);
+		label = label - 1000;
 	      }
 
 		Font font2 = new Font("small font", 10f,FontStyle.Bold);
@@ -166,7 +165,7 @@ protected override void OnPaint(PaintEventArgs e)
 		
 		// Append applies the shift after the flip, so the data origin sits 120 px right of the
 		// label column and at mid-height.
-		e.Graphics.TranslateTransform((float)120, Height / 2, MatrixOrder.Append);		
+		e.Graphics.TranslateTransform(120, Height / 2, MatrixOrder.Append);		
 		// The data space is 1000 units wide and 2*m_nYMax units high, so 1000 ticks fill the width
 		// to the right of the label column.
 		e.Graphics.ScaleTransform((Width-120)*.001f, (float)Height/(m_nYMax*2));
