@@ -210,11 +210,11 @@ namespace AccelViewer
 					if( data.time[i] < iMilli )
 					{
 						arrPointX[i].X = 0;
-						arrPointX[i].Y = (int)data.GX[i];
+						arrPointX[i].Y = data.GX[i];
 						arrPointY[i].X = 0;
-						arrPointY[i].Y = (int)data.GY[i];
+						arrPointY[i].Y = data.GY[i];
 						arrPointZ[i].X = 0;
-						arrPointZ[i].Y = (int)data.GZ[i];
+						arrPointZ[i].Y = data.GZ[i];
 						break;
 					}
 					
@@ -226,11 +226,11 @@ namespace AccelViewer
 					if( data.time[i] >= iMilli )
 					{
 						arrPointX[i].X = iNowMilli;
-						arrPointX[i].Y = (int)data.GX[i];
+						arrPointX[i].Y = data.GX[i];
 						arrPointY[i].X = iNowMilli;
-						arrPointY[i].Y = (int)data.GY[i];
+						arrPointY[i].Y = data.GY[i];
 						arrPointZ[i].X = iNowMilli;
-						arrPointZ[i].Y = (int)data.GZ[i];
+						arrPointZ[i].Y = data.GZ[i];
 					}
 				}
 			}

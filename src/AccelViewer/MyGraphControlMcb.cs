@@ -177,22 +177,22 @@ namespace AccelViewer
 					if (data.time[i] < baseMs)
 					{
 						arrPointX[i].X = 0;
-						arrPointX[i].Y = (int)data.X[i];
+						arrPointX[i].Y = data.X[i];
 						arrPointY[i].X = 0;
-						arrPointY[i].Y = (int)data.Y[i];
+						arrPointY[i].Y = data.Y[i];
 						arrPointZ[i].X = 0;
-						arrPointZ[i].Y = (int)data.Z[i];
+						arrPointZ[i].Y = data.Z[i];
 
 						break;
 					}
 
 					int offset = data.time[i] - baseMs;
 					this.arrPointX[i].X = offset;
-					this.arrPointX[i].Y = (int)data.X[i];
+					this.arrPointX[i].Y = data.X[i];
 					this.arrPointY[i].X = offset;
-					this.arrPointY[i].Y = (int)data.Y[i];
+					this.arrPointY[i].Y = data.Y[i];
 					this.arrPointZ[i].X = offset;
-					this.arrPointZ[i].Y = (int)data.Z[i];
+					this.arrPointZ[i].Y = data.Z[i];
 					i = i - 1;
 				}
 			}
