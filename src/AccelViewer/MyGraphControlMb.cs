@@ -392,12 +392,10 @@ namespace AccelViewer
 			aPoint[0].X = 120;
 			aPoint[0].Y = 0;
 
-			int iTmp = 0;
-			iTmp = m_nYMax;
 			// Grid and axis extend to ±m_nYMax*5000, which is beyond the visible ±m_nYMax*1000;
 			// the excess is clipped.
-			int nRectLow = iTmp*-5000;
-			int nRectHigh = iTmp* 5000;
+			int nRectLow = m_nYMax*-5000;
+			int nRectHigh = m_nYMax* 5000;
 
 			e.Graphics.TransformPoints(System.Drawing.Drawing2D.CoordinateSpace.Page, System.Drawing.Drawing2D.CoordinateSpace.World, aPoint);
 
