@@ -233,12 +233,11 @@ namespace AccelViewer
 			float	fY0 = 0;
 			float	fVecX;
 			float	fVecY;
-			float	fDeg;
-			float	fSin;
+			float	fArrowX;
+			float	fArrowY;
 			SizeF	TextSize;
-			RectangleF v_Rect;
 
-			double dSin;
+			double dAngle;
 			int iDeg = 0;
 
 			Pen pen1 = new Pen(Color.Blue, 3);	// 枠
@@ -266,23 +265,23 @@ namespace AccelViewer
 			fVecY = arrPointX[arrPointX.Length-1].Y;
 
 			//方角と磁気を出す
-			dSin = Math.Atan2(fVecY,fVecX);
+			dAngle = Math.Atan2(fVecY,fVecX);
 
 			//補正
-			dSin = dSin - m_dHenkaku * (Math.PI / 180);
+			dAngle = dAngle - m_dHenkaku * (Math.PI / 180);
 
 			//円の大きさ
-			fDeg = (float)(Math.Cos(dSin)*(40));
-			fSin = (float)(Math.Sin(dSin)*(40));
+			fArrowX = (float)(Math.Cos(dAngle)*(40));
+			fArrowY = (float)(Math.Sin(dAngle)*(40));
 
 			fY0 = fY + 8;	// 描画位置
 
 			//針の位置
-			g.DrawLine(pen2, -70, fY0, (-70-fDeg), fY0-fSin );
+			g.DrawLine(pen2, -70, fY0, (-70-fArrowX), fY0-fArrowY );
 
 
 			//方位を出す
-			iDeg = (-90) - (int)(dSin * -(180 / Math.PI));
+			iDeg = (-90) - (int)(dAngle * -(180 / Math.PI));
 			if (iDeg < 0 )
 			{
 				iDeg = iDeg + 360;
@@ -290,8 +289,7 @@ namespace AccelViewer
 
 			PointF pt = new PointF((-120) , (98-(this.Height/2)));
 			RectangleF Rct = new RectangleF (pt, TextSize);
-			v_Rect = Rct;
-			g.DrawString (string.Format("{0, 3}",("方位:" +iDeg.ToString()+ "°")), font, Brushes.Black, v_Rect, sf );
+			g.DrawString (string.Format("{0, 3}",("方位:" +iDeg.ToString()+ "°")), font, Brushes.Black, Rct, sf );
 			pen1.Dispose();
 			pen2.Dispose();
 			font.Dispose();
@@ -320,8 +318,8 @@ namespace AccelViewer
 
 
 			// 文字のサイズを得る
-			SizeF v_strMessureDPS;
-			v_strMessureDPS = e.Graphics.MeasureString("-999", font1);
+			SizeF labelSize;
+			labelSize = e.Graphics.MeasureString("-999", font1);
 			StringFormat sf = new StringFormat();
 			sf.Alignment = StringAlignment.Far; // 右寄せ
 
@@ -339,19 +337,18 @@ namespace AccelViewer
 				{
 					nScaleMax = n1*-50;
 					yPos = (float)(Height / (m_nYMax*0.04) * n1);
-					PointF ptx = new PointF (-20, v_strMessureDPS.Height/-2+yPos);
-					RectangleF Rctx = new RectangleF (ptx, v_strMessureDPS);
-					RectangleF rctx = Rctx;
-					e.Graphics.DrawString( string.Format("{0, 3}", nScaleMax) , font1, Brushes.Black, rctx, sf );
+					PointF ptx = new PointF (-20, labelSize.Height/-2+yPos);
+					RectangleF Rctx = new RectangleF (ptx, labelSize);
+					e.Graphics.DrawString( string.Format("{0, 3}", nScaleMax) , font1, Brushes.Black, Rctx, sf );
 					n1+=1;
 				
 				} while(n1<=(m_nYMax / 10));
 			}
 			
 			// Draw Label
-			Font v_fontMonth = new Font("small font", 10f, FontStyle.Bold);
-			 RectangleF rectMonth = new RectangleF(-120+0, -8, 100, 16);
-			e.Graphics.DrawString(this.m_strLabel, v_fontMonth, Brushes.Black, rectMonth );
+			Font v_fontLabel = new Font("small font", 10f, FontStyle.Bold);
+			 RectangleF rectLabel = new RectangleF(-120+0, -8, 100, 16);
+			e.Graphics.DrawString(this.m_strLabel, v_fontLabel, Brushes.Black, rectLabel );
 
 			// Draw Battery Voltage
 			if (m_BattImage != null)
@@ -395,12 +392,10 @@ namespace AccelViewer
 			aPoint[0].X = 120;
 			aPoint[0].Y = 0;
 
-			int iTmp = 0;
-			iTmp = m_nYMax;
 			// Grid and axis extend to ±m_nYMax*5000, which is beyond the visible ±m_nYMax*1000;
 			// the excess is clipped.
-			int nRectLow = iTmp*-5000;
-			int nRectHigh = iTmp* 5000;
+			int nRectLow = m_nYMax*-5000;
+			int nRectHigh = m_nYMax* 5000;
 
 			e.Graphics.TransformPoints(System.Drawing.Drawing2D.CoordinateSpace.Page, System.Drawing.Drawing2D.CoordinateSpace.World, aPoint);
 
@@ -483,7 +478,7 @@ namespace AccelViewer
 				DateTime odt = m_baseTime;
 				//コレクト秒を得る
 				odt = odt.AddSeconds(num - m_baseTime.Second % num); 
-				odt = odt.AddMilliseconds((double)(0 - m_baseTime.Millisecond)); 
+				odt = odt.AddMilliseconds(-m_baseTime.Millisecond); 
 				
 				//基準値を得る？
 				DateTime dt = odt;
@@ -499,7 +494,7 @@ namespace AccelViewer
 
 				if(wTime < m_nXMax)
 				{
-					int iCount = num * 1000;
+					int intervalMs = num * 1000;
 					do
 					{
 						//現在位置（枠の高さは一定です）
@@ -508,20 +503,18 @@ namespace AccelViewer
 						int sec=dt1.Second;
 						int min=dt1.Minute;
 
-						string draw1 = min.ToString("00") +":"+ sec.ToString("00");
+						string strTime = min.ToString("00") +":"+ sec.ToString("00");
 
-						SizeF fs = e.Graphics.MeasureString(draw1, font);
+						SizeF fs = e.Graphics.MeasureString(strTime, font);
 						// 背景
 						if ( (vPosTime - fs.Width*0.5f) > 0 )
 						{
-							float fVal = Height*0.5f;
-							e.Graphics.FillRectangle(Brushes.WhiteSmoke, (vPosTime - fs.Width*0.5f), (float)(fVal-fs.Height*1.30f), 
+							e.Graphics.FillRectangle(Brushes.WhiteSmoke, (vPosTime - fs.Width*0.5f), Height*0.5f-fs.Height*1.30f, 
 								fs.Width, fs.Height);
-							float fVal1 = Height*0.5f;
-							e.Graphics.DrawString( draw1, font, Brushes.Black, (vPosTime - fs.Width*0.5f), (float)(fVal1-fs.Height*1.30f) );
+							e.Graphics.DrawString( strTime, font, Brushes.Black, (vPosTime - fs.Width*0.5f), Height*0.5f-fs.Height*1.30f );
 						}
 
-						wTime += iCount;
+						wTime += intervalMs;
 						wSec += num;
 					}while(wTime < m_nXMax);
 				}
@@ -530,7 +523,7 @@ namespace AccelViewer
 			}
 			font1.Dispose();
 			sf.Dispose();
-			v_fontMonth.Dispose();
+			v_fontLabel.Dispose();
 			matrix.Dispose();
 
 		}
