@@ -7,7 +7,7 @@ namespace AccelViewer
     partial class Form1
     {
         /// <summary>
-        /// Creates the controls declared in form1.cs. Values are set before the handlers are
+        /// Creates the controls declared in Form1.cs. Values are set before the handlers are
         /// attached, because several handlers use objects the constructor creates afterwards.
         /// The graphs are placed at Top 54, so the menu and the tool row stay above that.
         /// </summary>
