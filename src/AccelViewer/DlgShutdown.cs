@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace AccelViewer
 {
     /// <summary>
-    /// 終了処理中の表示（mi でセンサー停止の間 Show(this) で表示）
+    /// 終了処理中の表示（fncShutdown でセンサー停止の間 Show(this) で表示）
     /// </summary>
     public class DlgShutdown : Form
     {

@@ -83,7 +83,7 @@ namespace AccelViewer
 			}
 		}
 		
-		private void button1_Click(object sender, EventArgs e)
+		private void button_getTime_Click(object sender, EventArgs e)
 		{
 			for (int i = 0; i < 7; i++)
 			{

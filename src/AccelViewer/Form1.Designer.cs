@@ -22,7 +22,7 @@ namespace AccelViewer
             this.settingToolStripMenuItem = new ToolStripMenuItem("設定");
             this.portBatteryToolStripMenuItem = new ToolStripMenuItem("ポート・バッテリ設定");
             this.samplingToolStripMenuItem = new ToolStripMenuItem("サンプリング設定");
-            this.ToolStripMenuItem = new ToolStripMenuItem("メモリ記録データの表示");
+            this.memDispToolStripMenuItem = new ToolStripMenuItem("メモリ記録データの表示");
             this.使用コマンドToolStripMenuItem = new ToolStripMenuItem("使用コマンド");
             this.agbToolStripMenuItem = new ToolStripMenuItem("agb");
             this.senbToolStripMenuItem = new ToolStripMenuItem("senb");
@@ -35,12 +35,12 @@ namespace AccelViewer
             this.SebeToolStripMenuItem = new ToolStripMenuItem("Sebe");
             this.GyibToolStripMenuItem = new ToolStripMenuItem("Gyib");
             this.helpToolStripMenuItem = new ToolStripMenuItem("ヘルプ");
-            this.abortToolStripMenuItem = new ToolStripMenuItem("バージョン情報");
+            this.aboutToolStripMenuItem = new ToolStripMenuItem("バージョン情報");
             this.manualPDFToolStripMenuItem = new ToolStripMenuItem("マニュアル(PDF)");
             this.button_run = new Button();
             this.button_memoryRun = new Button();
             this.button_stop = new Button();
-            this.button1 = new Button();
+            this.button_getTime = new Button();
             this.toolTip_run = new ToolTip(this.components);
             this.label6 = new Label();
             this.numericUpDown_WidthTime = new NumericUpDown();
@@ -96,14 +96,14 @@ namespace AccelViewer
             this.fileToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
                 this.closeToolStripMenuItem, this.toolStripSeparator1, this.設定ファイルを削除後終了ToolStripMenuItem });
             this.settingToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
-                this.portBatteryToolStripMenuItem, this.samplingToolStripMenuItem, this.ToolStripMenuItem });
+                this.portBatteryToolStripMenuItem, this.samplingToolStripMenuItem, this.memDispToolStripMenuItem });
             this.使用コマンドToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
                 this.agbToolStripMenuItem, this.senbToolStripMenuItem, this.gybToolStripMenuItem,
                 this.agmbToolStripMenuItem, this.mbToolStripMenuItem, this.AgmibToolStripMenuItem,
                 this.MibToolStripMenuItem, this.AgibToolStripMenuItem, this.SebeToolStripMenuItem,
                 this.GyibToolStripMenuItem });
             this.helpToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
-                this.abortToolStripMenuItem, this.manualPDFToolStripMenuItem });
+                this.aboutToolStripMenuItem, this.manualPDFToolStripMenuItem });
             this.menuStrip1.Items.AddRange(new ToolStripItem[] {
                 this.fileToolStripMenuItem, this.settingToolStripMenuItem,
                 this.使用コマンドToolStripMenuItem, this.helpToolStripMenuItem });
@@ -111,7 +111,7 @@ namespace AccelViewer
             this.設定ファイルを削除後終了ToolStripMenuItem.Click += new EventHandler(this.設定ファイルを削除後終了ToolStripMenuItem_Click);
             this.portBatteryToolStripMenuItem.Click += new EventHandler(this.portBatteryToolStripMenuItem_Click);
             this.samplingToolStripMenuItem.Click += new EventHandler(this.samplingToolStripMenuItem_Click);
-            this.ToolStripMenuItem.Click += new EventHandler(this.ToolStripMenuItem_Click);
+            this.memDispToolStripMenuItem.Click += new EventHandler(this.memDispToolStripMenuItem_Click);
             this.agbToolStripMenuItem.Click += new EventHandler(this.agbToolStripMenuItem_Click);
             this.senbToolStripMenuItem.Click += new EventHandler(this.senbToolStripMenuItem_Click);
             this.gybToolStripMenuItem.Click += new EventHandler(this.gybToolStripMenuItem_Click);
@@ -123,7 +123,7 @@ namespace AccelViewer
             this.AgibToolStripMenuItem.Click += new EventHandler(this.AgibToolStripMenuItem_Click);
             this.SebeToolStripMenuItem.Click += new EventHandler(this.SebeToolStripMenuItem_Click);
             this.GyibToolStripMenuItem.Click += new EventHandler(this.GyibToolStripMenuItem_Click);
-            this.abortToolStripMenuItem.Click += new EventHandler(this.abortToolStripMenuItem_Click);
+            this.aboutToolStripMenuItem.Click += new EventHandler(this.aboutToolStripMenuItem_Click);
             this.manualPDFToolStripMenuItem.Click += new EventHandler(this.manualPDFToolStripMenuItem_Click);
             //
             // ツール行（メニューの下、グラフ上端54の上）
@@ -138,9 +138,9 @@ namespace AccelViewer
             this.button_stop.SetBounds(124, 27, 44, 24);
             this.button_stop.Text = "停止";
             this.button_stop.Click += new EventHandler(this.button_stop_Click);
-            this.button1.SetBounds(170, 27, 56, 24);
-            this.button1.Text = "GetTime";
-            this.button1.Click += new EventHandler(this.button1_Click);
+            this.button_getTime.SetBounds(170, 27, 56, 24);
+            this.button_getTime.Text = "GetTime";
+            this.button_getTime.Click += new EventHandler(this.button_getTime_Click);
             this.label6.SetBounds(232, 32, 44, 16);
             this.label6.Text = "幅(秒)";
             this.numericUpDown_WidthTime.SetBounds(276, 29, 44, 20);
@@ -240,7 +240,7 @@ namespace AccelViewer
             //
             this.ClientSize = new Size(1240, 680);
             this.Controls.AddRange(new Control[] {
-                this.button_run, this.button_memoryRun, this.button_stop, this.button1,
+                this.button_run, this.button_memoryRun, this.button_stop, this.button_getTime,
                 this.label6, this.numericUpDown_WidthTime, this.label9, this.listBox_MaxRange,
                 this.panel_Accel, this.numericUpDown_HeightMG, this.panel_Gyro, this.numericUpDown_HeightDps,
                 this.panel_Mag, this.numericUpDown_Height_uT,
@@ -250,7 +250,7 @@ namespace AccelViewer
             this.Text = "AccelViewer";
             this.Resize += new EventHandler(this.Form1_Resize);
             // 閉じたときの処理（iniファイル更新、センサー停止）
-            this.FormClosed += (s, e) => this.mi();
+            this.FormClosed += (s, e) => this.fncShutdown();
             this.ResumeLayout(false);
             this.PerformLayout();
         }

@@ -10,7 +10,7 @@ namespace AccelViewer
 
         //-----
         // メモリ記録データの表示
-        private void ToolStripMenuItem_Click(object sender, EventArgs e)
+        private void memDispToolStripMenuItem_Click(object sender, EventArgs e)
         {
             int iRet = 0;
             bool bCsvError = false;

@@ -14,7 +14,7 @@ namespace AccelViewer
             Close();
         }
 
-        private void abortToolStripMenuItem_Click(object sender, EventArgs e)
+        private void aboutToolStripMenuItem_Click(object sender, EventArgs e)
         {
             DlgAbout f = new DlgAbout();
             f.ShowDialog();

@@ -87,7 +87,7 @@ namespace AccelViewer
         public System.Drawing.Image m_bmBatteryLo;
         public System.Drawing.Image m_bmBatteryNo;
 
-        private Button button1;
+        private Button button_getTime;
         private ToolStrip toolStrip1;
         private ToolStripLabel toolStripLabel1;
         private ToolStripLabel toolStripLabel2;
@@ -139,9 +139,9 @@ namespace AccelViewer
         private ToolStripMenuItem gybToolStripMenuItem;
         private ToolStripMenuItem portBatteryToolStripMenuItem;
         private ToolStripMenuItem samplingToolStripMenuItem;
-        private ToolStripMenuItem ToolStripMenuItem;
+        private ToolStripMenuItem memDispToolStripMenuItem;
         private ToolStripMenuItem helpToolStripMenuItem;
-        private ToolStripMenuItem abortToolStripMenuItem;
+        private ToolStripMenuItem aboutToolStripMenuItem;
         private ToolStripMenuItem manualPDFToolStripMenuItem;
         private MenuStrip menuStrip1;
         private ColorDialog colorDialog;
@@ -420,7 +420,7 @@ namespace AccelViewer
         }
 
 
-        private void mi()
+        private void fncShutdown()
         {
             //閉じたときにiniファイル更新
             this.Cursor = Cursors.WaitCursor;
