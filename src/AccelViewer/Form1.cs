@@ -324,11 +324,10 @@ namespace AccelViewer
                     this.Controls.Add(m_arrGraphMb[i]);
 
                     //地磁気センサのキャリブレーションフラグ設定
-                    bool isCheckedMag = checkBox_MagCalOn.Checked;
                     // The calibration flag is copied from the checkbox once per sensor at
                     // start-up. A later change to the checkbox does not reach these command
                     // objects through this code.
-                    m_arrMbCmd[i].m_flgCalibration = isCheckedMag;
+                    m_arrMbCmd[i].m_flgCalibration = checkBox_MagCalOn.Checked;
 
                     m_arrGraphMcb[i] = new MyGraphControlMcb();
                     m_arrGraphMcb[i].BorderStyle = BorderStyle.Fixed3D;
@@ -341,10 +340,9 @@ namespace AccelViewer
                     this.Controls.Add(m_arrGraphAgmb[i]);
 
                     //地磁気センサのキャリブレーションフラグ設定
-                    bool isCheckedAgmag = checkBox_MagCalOn.Checked;
                     // The same checkbox value is also copied into the combined command objects, so
                     // both command types start with the same calibration setting.
-                    m_arrAgmbCmd[i].m_flgCalibration = isCheckedAgmag;
+                    m_arrAgmbCmd[i].m_flgCalibration = checkBox_MagCalOn.Checked;
                 }
 
                 m_flgFileSave = false;
@@ -382,26 +380,17 @@ namespace AccelViewer
 
                 //ラインの色 初期設定
                 //加速度
-                Color colorAX = Color.FromArgb(m_settingData.m_iColorAX);
-                pictureBox_LineColorMaxX.BackColor = colorAX;
-                Color colorAY = Color.FromArgb(m_settingData.m_iColorAY);
-                pictureBox_LineColorMaxY.BackColor = colorAY;
-                Color colorAZ = Color.FromArgb(m_settingData.m_iColorAZ);
-                pictureBox_LineColorMaxZ.BackColor = colorAZ;
+                pictureBox_LineColorMaxX.BackColor = Color.FromArgb(m_settingData.m_iColorAX);
+                pictureBox_LineColorMaxY.BackColor = Color.FromArgb(m_settingData.m_iColorAY);
+                pictureBox_LineColorMaxZ.BackColor = Color.FromArgb(m_settingData.m_iColorAZ);
                 //角速度
-                Color colorGX = Color.FromArgb(m_settingData.m_iColorGX);
-                pictureBox_LineColorMaxGyroX.BackColor = colorGX;
-                Color colorGY = Color.FromArgb(m_settingData.m_iColorGY);
-                pictureBox_LineColorMaxGyroY.BackColor = colorGY;
-                Color colorGZ = Color.FromArgb(m_settingData.m_iColorGZ);
-                pictureBox_LineColorMaxGyroZ.BackColor = colorGZ;
+                pictureBox_LineColorMaxGyroX.BackColor = Color.FromArgb(m_settingData.m_iColorGX);
+                pictureBox_LineColorMaxGyroY.BackColor = Color.FromArgb(m_settingData.m_iColorGY);
+                pictureBox_LineColorMaxGyroZ.BackColor = Color.FromArgb(m_settingData.m_iColorGZ);
                 //磁気
-                Color colorMX = Color.FromArgb(m_settingData.m_iColorMX);
-                pictureBox_LineColorMaxMagX.BackColor = colorMX;
-                Color colorMY = Color.FromArgb(m_settingData.m_iColorMY);
-                pictureBox_LineColorMaxMagY.BackColor = colorMY;
-                Color colorMZ = Color.FromArgb(m_settingData.m_iColorMZ);
-                pictureBox_LineColorMaxMagZ.BackColor = colorMZ;
+                pictureBox_LineColorMaxMagX.BackColor = Color.FromArgb(m_settingData.m_iColorMX);
+                pictureBox_LineColorMaxMagY.BackColor = Color.FromArgb(m_settingData.m_iColorMY);
+                pictureBox_LineColorMaxMagZ.BackColor = Color.FromArgb(m_settingData.m_iColorMZ);
                 // Called after all nine swatch colours are set, so it sees the values loaded from
                 // the settings file rather than the designer defaults.
                 fncSetColor();
@@ -449,13 +438,11 @@ namespace AccelViewer
                 // with no sensors connected does no device work.
                 if (m_arrPort[ii].IsOpen == true)
                 {
-                    int[] iResult = { 0 };
                     // The result is 1 for an NG reply, 2 for a timeout, and anything else falls to
                     // the default branch. Only a debug line is written in each case and the loop
                     // goes on, so one failing sensor never keeps the others from being stopped or
                     // the form from closing.
-                    iResult[0] = fncStopAllSetting(ii);
-                    switch (iResult[0])
+                    switch (fncStopAllSetting(ii))
                     {
                         case 1:
                             {
@@ -476,22 +463,20 @@ namespace AccelViewer
                             }
                     }
 
-                    // The index is copied into a local before it is formatted, and the log line is
-                    // written even when the stop command failed.
-                    int iii = ii; System.Diagnostics.Debug.WriteLine(string.Concat("デストラクタ : stop all command : port[", iii.ToString()) + "]");
+                    // The log line is written even when the stop command failed.
+                    System.Diagnostics.Debug.WriteLine(string.Concat("デストラクタ : stop all command : port[", ii.ToString()) + "]");
 
                 }
             }
 
             /*全ての接続を切断して終了*/
-            System.ComponentModel.IContainer iContainer = this.components;
             // components is only created when the designer adds non-control components such as the
             // timers, so it can be null.
-            if (iContainer != null)
+            if (this.components != null)
             {
                 // Disposing the container releases the timers and tooltip, so no draw or
                 // battery-check tick fires after the sensors have been stopped.
-                iContainer.Dispose();
+                this.components.Dispose();
             }
         }
 
