@@ -35,10 +35,9 @@ namespace AccelViewer
             }
             else
             {
-                System.Diagnostics.Process pr;
                 // This opens the PDF with whatever application Windows has associated with the
                 // file type.
-                pr = System.Diagnostics.Process.Start(strMyPath);
+                System.Diagnostics.Process.Start(strMyPath);
             }
         }
 
@@ -309,12 +308,12 @@ namespace AccelViewer
         private void samplingToolStripMenuItem_Click(object sender, EventArgs e)
         {
             this.Cursor = Cursors.WaitCursor;
-            DlgSampling q = new DlgSampling();
+            DlgSampling appSampling = new DlgSampling();
             // The running state is copied in before the dialog opens, so the dialog can read it.
             m_settingData.m_flgRunning = m_flgRunning;
-            q.setData(ref m_settingData);
-            DialogResult dlgSamplingState = q.ShowDialog(); // サンプリング設定
-            q.Dispose();
+            appSampling.setData(ref m_settingData);
+            DialogResult dlgSamplingState = appSampling.ShowDialog(); // サンプリング設定
+            appSampling.Dispose();
 
             if (DialogResult.Cancel == dlgSamplingState)
             {
