@@ -15,9 +15,9 @@ namespace AccelViewer
 		/// success.
 		/// </summary>
 		private void button_run_Click(object sender, EventArgs e) {
-			uint tempMem = 0;
+			uint uiStartTime = 0;
 			bool retResp = false;
-			DateTime now7 = DateTime.Now;
+			DateTime dtStart;
 			dataSampling dataSmpl;
 			Image imgBatt;
 			DateTime dtTarget;
@@ -118,24 +118,19 @@ namespace AccelViewer
 
 
 				// トリガ時刻設定
-				DateTime now6 = DateTime.Now;
 				// The trigger time is now plus the set hours, minutes and seconds, so it is a
 				// relative offset. If the offset crosses midnight, only the time of day is kept.
-				dtTarget = now6.AddHours( (double)m_settingData.m_iTrgTimeHH );
-				dtTarget = dtTarget.AddMinutes( (double)m_settingData.m_iTrgTimeMM );
-				dtTarget = dtTarget.AddSeconds( (double)m_settingData.m_iTrgTimeSS );
+				dtTarget = DateTime.Now.AddHours( m_settingData.m_iTrgTimeHH );
+				dtTarget = dtTarget.AddMinutes( m_settingData.m_iTrgTimeMM );
+				dtTarget = dtTarget.AddSeconds( m_settingData.m_iTrgTimeSS );
 
 				// The time is packed as HHMMSSmmm in decimal. For example, 13:05:42.250 becomes
 				// ((13*100+5)*100+42)*1000+250 = 130542250, which fits in uint because the largest
 				// value is 235959999.
-				uint temp4 = (uint)(dtTarget.Hour * 100);
-				uint temp5 = (( (uint)dtTarget.Minute + temp4) * 100);
-				uint temp6 = ( ((uint)dtTarget.Second + temp5) * 1000 );
-				trgTime = (uint)(dtTarget.Millisecond + temp6);
+				trgTime = (uint)(((dtTarget.Hour * 100 + dtTarget.Minute) * 100 + dtTarget.Second) * 1000 + dtTarget.Millisecond);
 
 				// モード選択でトリガタイミングコマンド発行
-				bool retResp1 = fncSendTxtrg( trgTime );
-				if( retResp1 == true ){
+				if( fncSendTxtrg( trgTime ) == true ){
 					// ボタンコントロール
 					MessageBox.Show( "トリガコマンドの発行に失敗しました。\n最初からやり直してください。","トリガ登録失敗",
 						MessageBoxButtons.OK, MessageBoxIcon.Information
@@ -354,11 +349,8 @@ namespace AccelViewer
 				}
 
 				// コマンド起動時刻を現在から開始マージン秒後に設定する。
-				now7 = DateTime.Now;
-				now7 = now7.AddSeconds( (double)m_settingData.m_Sampling.iStartTimeMargin );
-				uint temp2 = ((uint)(now7.Hour * 100) );
-				uint temp3 = (((uint)now7.Minute + temp2) * 100);
-				tempMem = (((uint)now7.Second + temp3) * 1000);
+				dtStart = DateTime.Now.AddSeconds( m_settingData.m_Sampling.iStartTimeMargin );
+				uiStartTime = (uint)(((dtStart.Hour * 100 + dtStart.Minute) * 100 + dtStart.Second) * 1000);
 
 				// Pass 2 sends the start command to each port in use. The receive buffer is
 				// cleared first so that old bytes are not parsed as the response.
@@ -370,7 +362,7 @@ namespace AccelViewer
 					case 1 :	// ＡＧＥＢ取得
 						// センサーデータ取得コマンド発行
 						m_arrAgebCmd[i].init();
-						retResp = fncSendAgeb( i, tempMem, true );
+						retResp = fncSendAgeb( i, uiStartTime, true );
 						if( retResp == true ){
 							goto FAILED;
 						}
@@ -378,7 +370,7 @@ namespace AccelViewer
 					case 2 :	// ＡＧＢ取得
 						// センサーデータ取得コマンド発行
 						m_arrAgbCmd[i].init();
-						retResp = fncSendAgb( i, tempMem, true );
+						retResp = fncSendAgb( i, uiStartTime, true );
 						if( retResp == true ){
 							goto FAILED;
 						}
@@ -387,7 +379,7 @@ namespace AccelViewer
 						// センサーデータ取得コマンド発行
 						m_arrSenbCmd[i].init();
 						m_arrPort[i].SetCmdResp( m_arrSenbCmd[i] );
-						retResp = fncSendSenb( i, tempMem, true );
+						retResp = fncSendSenb( i, uiStartTime, true );
 						if( retResp == true ){
 							goto FAILED;
 						}
@@ -396,7 +388,7 @@ namespace AccelViewer
 						// センサーデータ取得コマンド発行
 						m_arrGybCmd[i].init();
 						m_arrPort[i].SetCmdResp( m_arrGybCmd[i] );
-						retResp = fncSendGyb( i, tempMem, true );
+						retResp = fncSendGyb( i, uiStartTime, true );
 						if( retResp == true ){
 							goto FAILED;
 						}
@@ -405,7 +397,7 @@ namespace AccelViewer
 						// センサーデータ取得コマンド発行
 						m_arrAgmbCmd[i].init();
 						m_arrPort[i].SetCmdResp( m_arrAgmbCmd[i] );
-						retResp = fncSendAgmb( i, tempMem, true );
+						retResp = fncSendAgmb( i, uiStartTime, true );
 						if( retResp == true ){
 							goto FAILED;
 						}
@@ -414,7 +406,7 @@ namespace AccelViewer
 						// センサーデータ取得コマンド発行
 						m_arrMcbCmd[i].init();
 						m_arrPort[i].SetCmdResp( m_arrMcbCmd[i] );
-						retResp = fncSendMcb( i, tempMem, true );
+						retResp = fncSendMcb( i, uiStartTime, true );
 						if( retResp == true ){
 							goto FAILED;
 						}
@@ -519,8 +511,6 @@ namespace AccelViewer
 								m_arrAgebCmd[i].closeCsvFile();
 							}
 							Thread.Sleep(10);
-							sData = m_settingData;
-							pbData = sData.m_arrPortBattDat[i];
 							retResp = m_arrAgebCmd[i].openCsvFile(
 								sData.m_strFolderName,
 								pbData.strCsvFileName,
@@ -532,8 +522,6 @@ namespace AccelViewer
 								m_arrAgbCmd[i].closeCsvFile();
 							}
 							Thread.Sleep(10);
-							sData = m_settingData;
-							pbData = sData.m_arrPortBattDat[i];
 							retResp = m_arrAgbCmd[i].openCsvFile(
 								sData.m_strFolderName,
 								pbData.strCsvFileName,
@@ -545,8 +533,6 @@ namespace AccelViewer
 								m_arrSenbCmd[i].closeCsvFile();
 							}
 							Thread.Sleep(10);
-							sData = m_settingData;
-							pbData = sData.m_arrPortBattDat[i];
 							retResp = m_arrSenbCmd[i].openCsvFile(
 								sData.m_strFolderName,
 								pbData.strCsvFileName,
@@ -558,8 +544,6 @@ namespace AccelViewer
 								m_arrGybCmd[i].closeCsvFile();
 							}
 							Thread.Sleep(10);
-							sData = m_settingData;
-							pbData = sData.m_arrPortBattDat[i];
 							retResp = m_arrGybCmd[i].openCsvFile(
 								sData.m_strFolderName,
 								pbData.strCsvFileName,
@@ -571,8 +555,6 @@ namespace AccelViewer
 								m_arrAgmbCmd[i].closeCsvFile();
 							}
 							Thread.Sleep(10);
-							sData = m_settingData;
-							pbData = sData.m_arrPortBattDat[i];
 							retResp = m_arrAgmbCmd[i].openCsvFile(
 								sData.m_strFolderName,
 								pbData.strCsvFileName,
@@ -584,8 +566,6 @@ namespace AccelViewer
 								m_arrMcbCmd[i].closeCsvFile();
 							}
 							Thread.Sleep(10);
-							sData = m_settingData;
-							pbData = sData.m_arrPortBattDat[i];
 							retResp = m_arrMcbCmd[i].openCsvFile(
 								sData.m_strFolderName,
 								pbData.strCsvFileName,
@@ -616,7 +596,6 @@ namespace AccelViewer
 							m_arrSenbCmd[0].closeCsvFile();
 						}
 						Thread.Sleep(10);
-						sData = m_settingData;
 						// Here openCsvFile returns true on failure, which matches how retResp is
 						// used above.
 						if( m_arrSenbCmd[0].openCsvFile(
@@ -673,9 +652,9 @@ namespace AccelViewer
 						// The response code is always read from the SENB object of port 0,
 						// whatever the current mode is: 1 means an NG reply, 2 means a timeout,
 						// and anything else is some other fault.
-						int iRetTime = m_arrSenbCmd[0].GetRetCmd();
+						int iRetCmd = m_arrSenbCmd[0].GetRetCmd();
 
-						switch( iRetTime ){
+						switch( iRetCmd ){
 						case 1:		// NG応答
 							strMsg1 = m_settingData.m_arrPortBattDat[0].strPortLabel + "のstop allコマンドの応答が“ＮＧ”です。";
 							Debug.WriteLine( "button_stop_Click : " + strMsg1 );
