@@ -14,7 +14,7 @@ namespace AccelViewer
         /// </summary>
         private bool fncMemModeCheckAndSetting(int iCnt)
         {
-            bool iRet = false;
+            bool bRet = false;
             Int32 iCmdRet = 0;
 
             if (true == m_settingData.m_flgMemModeUse)
@@ -241,7 +241,7 @@ namespace AccelViewer
                             // for every iCnt in use.
                             string strErrorMsg = m_settingData.m_arrPortBattDat[iCnt].strPortLabel + "のメモリ書き込み機能のコマンド応答が“ＮＧ”です。";
                             MessageBox.Show(strErrorMsg, "コマンド応答判定", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                            iRet = true;
+                            bRet = true;
                             break;
                         }
                     case (int)RET_CMD.RET_TOUT:
@@ -252,20 +252,20 @@ namespace AccelViewer
                             string strErrorMsg = m_settingData.m_arrPortBattDat[iCnt].strPortLabel + "のメモリ書き込み機能の設定でタイムアウトが発生しました。\n" +
                                 "センサーがメモリコマンドに対応しているか、または電源が入っているか確認してください。";
                             MessageBox.Show(strErrorMsg, "コマンド応答判定", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                            iRet = true;
+                            bRet = true;
                             break;
                         }
                     default:
                         {
                             string strErrorMsg = m_settingData.m_arrPortBattDat[iCnt].strPortLabel + "のメモリ書き込み機能の設定で異常が発生しました。\n処理を中断します。";
                             MessageBox.Show(strErrorMsg, "コマンド応答判定", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                            iRet = true;
+                            bRet = true;
                             break;
                         }
                 }
             }
 
-            return iRet;
+            return bRet;
         }
 
         /// <summary>
@@ -275,7 +275,7 @@ namespace AccelViewer
         /// </summary>
         private bool fncTimeSetting(int iCnt)
         {
-            bool iRet = false;
+            bool bRet = false;
             Int32 iCmdRet = 0;
 
             // Command mode is switched on once, before the mode switch, so every case below sends
@@ -360,7 +360,7 @@ namespace AccelViewer
                     {
                         string strErrorMsg = m_settingData.m_arrPortBattDat[iCnt].strPortLabel + "の時刻設定コマンドの応答が“ＮＧ”です。";
                         MessageBox.Show(strErrorMsg, "コマンド応答判定", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        iRet = true;
+                        bRet = true;
                         break;
                     }
                 case (int)RET_CMD.RET_TOUT:
@@ -370,19 +370,19 @@ namespace AccelViewer
                         string strErrorMsg = m_settingData.m_arrPortBattDat[iCnt].strPortLabel + "の時刻設定コマンドの設定でタイムアウトが発生しました。\n" +
                             "センサーの電源が入っているか確認してください。";
                         MessageBox.Show(strErrorMsg, "コマンド応答判定", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        iRet = true;
+                        bRet = true;
                         break;
                     }
                 default:
                     {
                         string strErrorMsg = m_settingData.m_arrPortBattDat[iCnt].strPortLabel + "の時刻設定コマンドの設定で異常が発生しました。\n処理を中断します。";
                         MessageBox.Show(strErrorMsg, "コマンド応答判定", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        iRet = true;
+                        bRet = true;
                         break;
                     }
             }
 
-            return iRet;
+            return bRet;
         }
 
         /// <summary>
@@ -513,7 +513,7 @@ namespace AccelViewer
                         MessageBox.Show(strErrorMsg);
                         // 99 is kept apart from the RET_CMD codes so that an unexpected result can
                         // be told apart from an NG reply or a timeout.
-                        return ((Int16)(99));
+                        return 99;
                     }
             }
 
@@ -792,7 +792,7 @@ namespace AccelViewer
                         string strErrorMsg = m_settingData.m_arrPortBattDat[iCnt].strPortLabel + "のMfsensor(cal)コマンドで異常が発生しました。\n処理を中断します。";
                         Debug.WriteLine("fncMfsensorCmdSend : " + strErrorMsg);
                         MessageBox.Show(strErrorMsg);
-                        return ((Int16)(99));
+                        return 99;
                     }
             }
 
