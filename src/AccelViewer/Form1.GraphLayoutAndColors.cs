@@ -193,9 +193,9 @@ namespace AccelViewer
         /// </summary>
         private void ArrangeGraphAgeb()
         {
-            int num5;
+            int i;
             Size size2;
-            int num = 0;
+            int iUseCount = 0;
             Rectangle rect = base.ClientRectangle;
             base.RectangleToScreen(rect);
             if (this.m_arrGraphAgeb != null)
@@ -210,63 +210,63 @@ namespace AccelViewer
                     // The graph is hidden during the move so it is not drawn at an intermediate
                     // size.
                     this.m_arrGraphAgeb[0].Visible = false;
-                    int num4 = base.ClientSize.Height - 0x36;
+                    int iHeight = base.ClientSize.Height - 0x36;
                     Size size = base.ClientSize;
                     this.m_arrGraphAgeb[0].Width = size.Width;
-                    this.m_arrGraphAgeb[0].Height = num4;
+                    this.m_arrGraphAgeb[0].Height = iHeight;
                     this.m_arrGraphAgeb[0].Left = 0;
                     this.m_arrGraphAgeb[0].Top = 0x36;
                     this.m_arrGraphAgeb[0].Visible = true;
                 }
                 else
                 {
-                    num5 = 0;
+                    i = 0;
                     // First pass: count the active units and hide every graph. Graphs for unused
                     // units therefore stay hidden.
                     do
                     {
-                        if (this.m_settingData.m_arrPortBattDat[num5].bUsePort)
+                        if (this.m_settingData.m_arrPortBattDat[i].bUsePort)
                         {
-                            num++;
+                            iUseCount++;
                         }
-                        this.m_arrGraphAgeb[num5].Visible = false;
-                        num5++;
+                        this.m_arrGraphAgeb[i].Visible = false;
+                        i++;
                     }
-                    while (num5 < 7);
+                    while (i < 7);
                     // With no active unit, nothing is shown.
-                    if (num != 0)
+                    if (iUseCount != 0)
                     {
                         size2 = base.ClientSize;
                         // Each row gets an equal share of the height, and the remainder of the
                         // integer division is left unused at the bottom. Example: client height
                         // 655 with 3 active units gives (655-54)/3 = 200 pixels per row, with 1
                         // pixel spare.
-                        int num2 = (size2.Height - 0x36) / num;
+                        int iRowHeight = (size2.Height - 0x36) / iUseCount;
                         // Second pass runs from index 6 down to 0. The running top starts at the
                         // bottom edge of the last row and moves up one row per active unit, so the
                         // lowest active index ends up on top. Example with rows of 200 and units
                         // 1, 3 and 5 active: unit 5 gets top 454, unit 3 gets 254, and unit 1 gets
                         // 54.
-                        num5 = 6;
-                        int num7 = -num2;
-                        int num3 = (num2 * num) + 0x36;
+                        i = 6;
+                        int iTopStep = -iRowHeight;
+                        int iTop = (iRowHeight * iUseCount) + 0x36;
                         do
                         {
-                            if (this.m_settingData.m_arrPortBattDat[num5].bUsePort)
+                            if (this.m_settingData.m_arrPortBattDat[i].bUsePort)
                             {
                                 size2 = base.ClientSize;
-                                this.m_arrGraphAgeb[num5].Width = size2.Width;
-                                this.m_arrGraphAgeb[num5].Height = num2;
-                                this.m_arrGraphAgeb[num5].Left = 0;
-                                // The top is decremented before it is assigned, because num3
+                                this.m_arrGraphAgeb[i].Width = size2.Width;
+                                this.m_arrGraphAgeb[i].Height = iRowHeight;
+                                this.m_arrGraphAgeb[i].Left = 0;
+                                // The top is decremented before it is assigned, because iTop
                                 // starts one row below the last row.
-                                num3 += num7;
-                                this.m_arrGraphAgeb[num5].Top = num3;
-                                this.m_arrGraphAgeb[num5].Visible = true;
+                                iTop += iTopStep;
+                                this.m_arrGraphAgeb[i].Top = iTop;
+                                this.m_arrGraphAgeb[i].Visible = true;
                             }
-                            num5--;
+                            i--;
                         }
-                        while (num5 >= 0);
+                        while (i >= 0);
                     }
                 }
                 base.ResumeLayout(false);
@@ -278,9 +278,9 @@ namespace AccelViewer
         /// </summary>
         private void ArrangeGraphAgb()
         {
-            int num5;
+            int i;
             Size size2;
-            int num = 0;
+            int iUseCount = 0;
             Rectangle rect = base.ClientRectangle;
             base.RectangleToScreen(rect);
             if (this.m_arrGraphAgb != null)
@@ -289,49 +289,49 @@ namespace AccelViewer
                 if (this.m_settingData.m_flgTrgMode)
                 {
                     this.m_arrGraphAgb[0].Visible = false;
-                    int num4 = base.ClientSize.Height - 0x36;
+                    int iHeight = base.ClientSize.Height - 0x36;
                     Size size = base.ClientSize;
                     this.m_arrGraphAgb[0].Width = size.Width;
-                    this.m_arrGraphAgb[0].Height = num4;
+                    this.m_arrGraphAgb[0].Height = iHeight;
                     this.m_arrGraphAgb[0].Left = 0;
                     this.m_arrGraphAgb[0].Top = 0x36;
                     this.m_arrGraphAgb[0].Visible = true;
                 }
                 else
                 {
-                    num5 = 0;
+                    i = 0;
                     do
                     {
-                        if (this.m_settingData.m_arrPortBattDat[num5].bUsePort)
+                        if (this.m_settingData.m_arrPortBattDat[i].bUsePort)
                         {
-                            num++;
+                            iUseCount++;
                         }
-                        this.m_arrGraphAgb[num5].Visible = false;
-                        num5++;
+                        this.m_arrGraphAgb[i].Visible = false;
+                        i++;
                     }
-                    while (num5 < 7);
-                    if (num != 0)
+                    while (i < 7);
+                    if (iUseCount != 0)
                     {
                         size2 = base.ClientSize;
-                        int num2 = (size2.Height - 0x36) / num;
-                        num5 = 6;
-                        int num7 = -num2;
-                        int num3 = (num2 * num) + 0x36;
+                        int iRowHeight = (size2.Height - 0x36) / iUseCount;
+                        i = 6;
+                        int iTopStep = -iRowHeight;
+                        int iTop = (iRowHeight * iUseCount) + 0x36;
                         do
                         {
-                            if (this.m_settingData.m_arrPortBattDat[num5].bUsePort)
+                            if (this.m_settingData.m_arrPortBattDat[i].bUsePort)
                             {
                                 size2 = base.ClientSize;
-                                this.m_arrGraphAgb[num5].Width = size2.Width;
-                                this.m_arrGraphAgb[num5].Height = num2;
-                                this.m_arrGraphAgb[num5].Left = 0;
-                                num3 += num7;
-                                this.m_arrGraphAgb[num5].Top = num3;
-                                this.m_arrGraphAgb[num5].Visible = true;
+                                this.m_arrGraphAgb[i].Width = size2.Width;
+                                this.m_arrGraphAgb[i].Height = iRowHeight;
+                                this.m_arrGraphAgb[i].Left = 0;
+                                iTop += iTopStep;
+                                this.m_arrGraphAgb[i].Top = iTop;
+                                this.m_arrGraphAgb[i].Visible = true;
                             }
-                            num5--;
+                            i--;
                         }
-                        while (num5 >= 0);
+                        while (i >= 0);
                     }
                 }
                 base.ResumeLayout(false);
@@ -343,9 +343,9 @@ namespace AccelViewer
         /// </summary>
         private void ArrangeGraph()
         {
-            int num5;
+            int i;
             Size size2;
-            int num = 0;
+            int iUseCount = 0;
             Rectangle rect = base.ClientRectangle;
             base.RectangleToScreen(rect);
             if (this.m_arrGraph != null)
@@ -354,49 +354,49 @@ namespace AccelViewer
                 if (this.m_settingData.m_flgTrgMode)
                 {
                     this.m_arrGraph[0].Visible = false;
-                    int num4 = base.ClientSize.Height - 0x36;
+                    int iHeight = base.ClientSize.Height - 0x36;
                     Size size = base.ClientSize;
                     this.m_arrGraph[0].Width = size.Width;
-                    this.m_arrGraph[0].Height = num4;
+                    this.m_arrGraph[0].Height = iHeight;
                     this.m_arrGraph[0].Left = 0;
                     this.m_arrGraph[0].Top = 0x36;
                     this.m_arrGraph[0].Visible = true;
                 }
                 else
                 {
-                    num5 = 0;
+                    i = 0;
                     do
                     {
-                        if (this.m_settingData.m_arrPortBattDat[num5].bUsePort)
+                        if (this.m_settingData.m_arrPortBattDat[i].bUsePort)
                         {
-                            num++;
+                            iUseCount++;
                         }
-                        this.m_arrGraph[num5].Visible = false;
-                        num5++;
+                        this.m_arrGraph[i].Visible = false;
+                        i++;
                     }
-                    while (num5 < 7);
-                    if (num != 0)
+                    while (i < 7);
+                    if (iUseCount != 0)
                     {
                         size2 = base.ClientSize;
-                        int num2 = (size2.Height - 0x36) / num;
-                        num5 = 6;
-                        int num7 = -num2;
-                        int num3 = (num2 * num) + 0x36;
+                        int iRowHeight = (size2.Height - 0x36) / iUseCount;
+                        i = 6;
+                        int iTopStep = -iRowHeight;
+                        int iTop = (iRowHeight * iUseCount) + 0x36;
                         do
                         {
-                            if (this.m_settingData.m_arrPortBattDat[num5].bUsePort)
+                            if (this.m_settingData.m_arrPortBattDat[i].bUsePort)
                             {
                                 size2 = base.ClientSize;
-                                this.m_arrGraph[num5].Width = size2.Width;
-                                this.m_arrGraph[num5].Height = num2;
-                                this.m_arrGraph[num5].Left = 0;
-                                num3 += num7;
-                                this.m_arrGraph[num5].Top = num3;
-                                this.m_arrGraph[num5].Visible = true;
+                                this.m_arrGraph[i].Width = size2.Width;
+                                this.m_arrGraph[i].Height = iRowHeight;
+                                this.m_arrGraph[i].Left = 0;
+                                iTop += iTopStep;
+                                this.m_arrGraph[i].Top = iTop;
+                                this.m_arrGraph[i].Visible = true;
                             }
-                            num5--;
+                            i--;
                         }
-                        while (num5 >= 0);
+                        while (i >= 0);
                     }
                 }
                 base.ResumeLayout(false);
@@ -408,9 +408,9 @@ namespace AccelViewer
         /// </summary>
         private void ArrangeGraphGyb()
         {
-            int num5;
+            int i;
             Size size2;
-            int num = 0;
+            int iUseCount = 0;
             Rectangle rect = base.ClientRectangle;
             base.RectangleToScreen(rect);
             if (this.m_arrGraphGyb != null)
@@ -419,49 +419,49 @@ namespace AccelViewer
                 if (this.m_settingData.m_flgTrgMode)
                 {
                     this.m_arrGraphGyb[0].Visible = false;
-                    int num4 = base.ClientSize.Height - 0x36;
+                    int iHeight = base.ClientSize.Height - 0x36;
                     Size size = base.ClientSize;
                     this.m_arrGraphGyb[0].Width = size.Width;
-                    this.m_arrGraphGyb[0].Height = num4;
+                    this.m_arrGraphGyb[0].Height = iHeight;
                     this.m_arrGraphGyb[0].Left = 0;
                     this.m_arrGraphGyb[0].Top = 0x36;
                     this.m_arrGraphGyb[0].Visible = true;
                 }
                 else
                 {
-                    num5 = 0;
+                    i = 0;
                     do
                     {
-                        if (this.m_settingData.m_arrPortBattDat[num5].bUsePort)
+                        if (this.m_settingData.m_arrPortBattDat[i].bUsePort)
                         {
-                            num++;
+                            iUseCount++;
                         }
-                        this.m_arrGraphGyb[num5].Visible = false;
-                        num5++;
+                        this.m_arrGraphGyb[i].Visible = false;
+                        i++;
                     }
-                    while (num5 < 7);
-                    if (num != 0)
+                    while (i < 7);
+                    if (iUseCount != 0)
                     {
                         size2 = base.ClientSize;
-                        int num2 = (size2.Height - 0x36) / num;
-                        num5 = 6;
-                        int num7 = -num2;
-                        int num3 = (num2 * num) + 0x36;
+                        int iRowHeight = (size2.Height - 0x36) / iUseCount;
+                        i = 6;
+                        int iTopStep = -iRowHeight;
+                        int iTop = (iRowHeight * iUseCount) + 0x36;
                         do
                         {
-                            if (this.m_settingData.m_arrPortBattDat[num5].bUsePort)
+                            if (this.m_settingData.m_arrPortBattDat[i].bUsePort)
                             {
                                 size2 = base.ClientSize;
-                                this.m_arrGraphGyb[num5].Width = size2.Width;
-                                this.m_arrGraphGyb[num5].Height = num2;
-                                this.m_arrGraphGyb[num5].Left = 0;
-                                num3 += num7;
-                                this.m_arrGraphGyb[num5].Top = num3;
-                                this.m_arrGraphGyb[num5].Visible = true;
+                                this.m_arrGraphGyb[i].Width = size2.Width;
+                                this.m_arrGraphGyb[i].Height = iRowHeight;
+                                this.m_arrGraphGyb[i].Left = 0;
+                                iTop += iTopStep;
+                                this.m_arrGraphGyb[i].Top = iTop;
+                                this.m_arrGraphGyb[i].Visible = true;
                             }
-                            num5--;
+                            i--;
                         }
-                        while (num5 >= 0);
+                        while (i >= 0);
                     }
                 }
                 base.ResumeLayout(false);
@@ -474,9 +474,9 @@ namespace AccelViewer
         /// </summary>
         private void ArrangeGraphMcb()
         {
-            int num5;
+            int i;
             Size size2;
-            int num = 0;
+            int iUseCount = 0;
             Rectangle rect = base.ClientRectangle;
             base.RectangleToScreen(rect);
             if (this.m_arrGraphMcb != null)
@@ -490,39 +490,39 @@ namespace AccelViewer
                 }
                 else
                 {
-                    num5 = 0;
+                    i = 0;
                     do
                     {
-                        if (this.m_settingData.m_arrPortBattDat[num5].bUsePort)
+                        if (this.m_settingData.m_arrPortBattDat[i].bUsePort)
                         {
-                            num++;
+                            iUseCount++;
                         }
-                        this.m_arrGraphMcb[num5].Visible = false;
-                        num5++;
+                        this.m_arrGraphMcb[i].Visible = false;
+                        i++;
                     }
-                    while (num5 < 7);
-                    if (num != 0)
+                    while (i < 7);
+                    if (iUseCount != 0)
                     {
                         size2 = base.ClientSize;
-                        int num2 = (size2.Height - 0x36) / num;
-                        num5 = 6;
-                        int num7 = -num2;
-                        int num3 = (num2 * num) + 0x36;
+                        int iRowHeight = (size2.Height - 0x36) / iUseCount;
+                        i = 6;
+                        int iTopStep = -iRowHeight;
+                        int iTop = (iRowHeight * iUseCount) + 0x36;
                         do
                         {
-                            if (this.m_settingData.m_arrPortBattDat[num5].bUsePort)
+                            if (this.m_settingData.m_arrPortBattDat[i].bUsePort)
                             {
                                 size2 = base.ClientSize;
-                                this.m_arrGraphMcb[num5].Width = size2.Width;
-                                this.m_arrGraphMcb[num5].Height = num2;
-                                this.m_arrGraphMcb[num5].Left = 0;
-                                num3 += num7;
-                                this.m_arrGraphMcb[num5].Top = num3;
-                                this.m_arrGraphMcb[num5].Visible = true;
+                                this.m_arrGraphMcb[i].Width = size2.Width;
+                                this.m_arrGraphMcb[i].Height = iRowHeight;
+                                this.m_arrGraphMcb[i].Left = 0;
+                                iTop += iTopStep;
+                                this.m_arrGraphMcb[i].Top = iTop;
+                                this.m_arrGraphMcb[i].Visible = true;
                             }
-                            num5--;
+                            i--;
                         }
-                        while (num5 >= 0);
+                        while (i >= 0);
                     }
                 }
                 base.ResumeLayout(false);
@@ -535,9 +535,9 @@ namespace AccelViewer
         /// </summary>
         private void ArrangeGraphAgmb()
         {
-            int num5;
+            int i;
             Size size2;
-            int num = 0;
+            int iUseCount = 0;
             Rectangle rect = base.ClientRectangle;
             base.RectangleToScreen(rect);
             if (this.m_arrGraphAgmb != null)
@@ -550,39 +550,39 @@ namespace AccelViewer
                 }
                 else
                 {
-                    num5 = 0;
+                    i = 0;
                     do
                     {
-                        if (this.m_settingData.m_arrPortBattDat[num5].bUsePort)
+                        if (this.m_settingData.m_arrPortBattDat[i].bUsePort)
                         {
-                            num++;
+                            iUseCount++;
                         }
-                        this.m_arrGraphAgmb[num5].Visible = false;
-                        num5++;
+                        this.m_arrGraphAgmb[i].Visible = false;
+                        i++;
                     }
-                    while (num5 < 7);
-                    if (num != 0)
+                    while (i < 7);
+                    if (iUseCount != 0)
                     {
                         size2 = base.ClientSize;
-                        int num2 = (size2.Height - 0x36) / num;
-                        num5 = 6;
-                        int num7 = -num2;
-                        int num3 = (num2 * num) + 0x36;
+                        int iRowHeight = (size2.Height - 0x36) / iUseCount;
+                        i = 6;
+                        int iTopStep = -iRowHeight;
+                        int iTop = (iRowHeight * iUseCount) + 0x36;
                         do
                         {
-                            if (this.m_settingData.m_arrPortBattDat[num5].bUsePort)
+                            if (this.m_settingData.m_arrPortBattDat[i].bUsePort)
                             {
                                 size2 = base.ClientSize;
-                                this.m_arrGraphAgmb[num5].Width = size2.Width;
-                                this.m_arrGraphAgmb[num5].Height = num2;
-                                this.m_arrGraphAgmb[num5].Left = 0;
-                                num3 += num7;
-                                this.m_arrGraphAgmb[num5].Top = num3;
-                                this.m_arrGraphAgmb[num5].Visible = true;
+                                this.m_arrGraphAgmb[i].Width = size2.Width;
+                                this.m_arrGraphAgmb[i].Height = iRowHeight;
+                                this.m_arrGraphAgmb[i].Left = 0;
+                                iTop += iTopStep;
+                                this.m_arrGraphAgmb[i].Top = iTop;
+                                this.m_arrGraphAgmb[i].Visible = true;
                             }
-                            num5--;
+                            i--;
                         }
-                        while (num5 >= 0);
+                        while (i >= 0);
                     }
                 }
                 base.ResumeLayout(false);
