@@ -787,14 +787,14 @@ namespace AccelViewer
             {
                 Color = Color.FromArgb(this.m_settingData.m_iColorAX)
             };
-            Color black = Color.Black;
+            Color color = Color.Black;
             if (dialog.ShowDialog() == DialogResult.OK)
             {
-                black = dialog.Color;
-                this.pictureBox_LineColorMaxX.BackColor = black;
+                color = dialog.Color;
+                this.pictureBox_LineColorMaxX.BackColor = color;
                 // ToArgb keeps the alpha byte as well, so FromArgb restores the same colour later.
                 // The setting is updated before fncSetColor is called.
-                this.m_settingData.m_iColorAX = black.ToArgb();
+                this.m_settingData.m_iColorAX = color.ToArgb();
                 this.fncSetColor();
             }
         }
@@ -808,12 +808,12 @@ namespace AccelViewer
             {
                 Color = Color.FromArgb(this.m_settingData.m_iColorAY)
             };
-            Color black = Color.Black;
+            Color color = Color.Black;
             if (dialog.ShowDialog() == DialogResult.OK)
             {
-                black = dialog.Color;
-                this.pictureBox_LineColorMaxY.BackColor = black;
-                this.m_settingData.m_iColorAY = black.ToArgb();
+                color = dialog.Color;
+                this.pictureBox_LineColorMaxY.BackColor = color;
+                this.m_settingData.m_iColorAY = color.ToArgb();
                 this.fncSetColor();
             }
         }
@@ -827,12 +827,12 @@ namespace AccelViewer
             {
                 Color = Color.FromArgb(this.m_settingData.m_iColorAZ)
             };
-            Color black = Color.Black;
+            Color color = Color.Black;
             if (dialog.ShowDialog() == DialogResult.OK)
             {
-                black = dialog.Color;
-                this.pictureBox_LineColorMaxZ.BackColor = black;
-                this.m_settingData.m_iColorAZ = black.ToArgb();
+                color = dialog.Color;
+                this.pictureBox_LineColorMaxZ.BackColor = color;
+                this.m_settingData.m_iColorAZ = color.ToArgb();
                 this.fncSetColor();
             }
         }
@@ -846,12 +846,12 @@ namespace AccelViewer
             {
                 Color = Color.FromArgb(this.m_settingData.m_iColorGX)
             };
-            Color black = Color.Black;
+            Color color = Color.Black;
             if (dialog.ShowDialog() == DialogResult.OK)
             {
-                black = dialog.Color;
-                this.pictureBox_LineColorMaxGyroX.BackColor = black;
-                this.m_settingData.m_iColorGX = black.ToArgb();
+                color = dialog.Color;
+                this.pictureBox_LineColorMaxGyroX.BackColor = color;
+                this.m_settingData.m_iColorGX = color.ToArgb();
                 this.fncSetColor();
             }
         }
@@ -865,12 +865,12 @@ namespace AccelViewer
             {
                 Color = Color.FromArgb(this.m_settingData.m_iColorGY)
             };
-            Color black = Color.Black;
+            Color color = Color.Black;
             if (dialog.ShowDialog() == DialogResult.OK)
             {
-                black = dialog.Color;
-                this.pictureBox_LineColorMaxGyroY.BackColor = black;
-                this.m_settingData.m_iColorGY = black.ToArgb();
+                color = dialog.Color;
+                this.pictureBox_LineColorMaxGyroY.BackColor = color;
+                this.m_settingData.m_iColorGY = color.ToArgb();
                 this.fncSetColor();
             }
         }
@@ -884,12 +884,12 @@ namespace AccelViewer
             {
                 Color = Color.FromArgb(this.m_settingData.m_iColorGZ)
             };
-            Color black = Color.Black;
+            Color color = Color.Black;
             if (dialog.ShowDialog() == DialogResult.OK)
             {
-                black = dialog.Color;
-                this.pictureBox_LineColorMaxGyroZ.BackColor = black;
-                this.m_settingData.m_iColorGZ = black.ToArgb();
+                color = dialog.Color;
+                this.pictureBox_LineColorMaxGyroZ.BackColor = color;
+                this.m_settingData.m_iColorGZ = color.ToArgb();
                 this.fncSetColor();
             }
         }
@@ -903,12 +903,12 @@ namespace AccelViewer
             {
                 Color = Color.FromArgb(this.m_settingData.m_iColorMX)
             };
-            Color black = Color.Black;
+            Color color = Color.Black;
             if (dialog.ShowDialog() == DialogResult.OK)
             {
-                black = dialog.Color;
-                this.pictureBox_LineColorMaxMagX.BackColor = black;
-                this.m_settingData.m_iColorMX = black.ToArgb();
+                color = dialog.Color;
+                this.pictureBox_LineColorMaxMagX.BackColor = color;
+                this.m_settingData.m_iColorMX = color.ToArgb();
                 this.fncSetColor();
             }
         }
@@ -922,12 +922,12 @@ namespace AccelViewer
             {
                 Color = Color.FromArgb(this.m_settingData.m_iColorMY)
             };
-            Color black = Color.Black;
+            Color color = Color.Black;
             if (dialog.ShowDialog() == DialogResult.OK)
             {
-                black = dialog.Color;
-                this.pictureBox_LineColorMaxMagY.BackColor = black;
-                this.m_settingData.m_iColorMY = black.ToArgb();
+                color = dialog.Color;
+                this.pictureBox_LineColorMaxMagY.BackColor = color;
+                this.m_settingData.m_iColorMY = color.ToArgb();
                 this.fncSetColor();
             }
         }
@@ -941,12 +941,12 @@ namespace AccelViewer
             {
                 Color = Color.FromArgb(this.m_settingData.m_iColorMZ)
             };
-            Color black = Color.Black;
+            Color color = Color.Black;
             if (dialog.ShowDialog() == DialogResult.OK)
             {
-                black = dialog.Color;
-                this.pictureBox_LineColorMaxMagZ.BackColor = black;
-                this.m_settingData.m_iColorMZ = black.ToArgb();
+                color = dialog.Color;
+                this.pictureBox_LineColorMaxMagZ.BackColor = color;
+                this.m_settingData.m_iColorMZ = color.ToArgb();
                 this.fncSetColor();
             }
         }
