@@ -9,7 +9,7 @@ using Xunit;
 using static TestStream;
 
 /// <summary>
-/// The draw timers' Tick handlers (issue 8), run on a Form1 built as Main builds it, with a gyb
+/// The draw timers' Tick handlers, run on a Form1 built as Main builds it, with a gyb
 /// sensor on port 0 fed through the program's own stream and command object.
 /// </summary>
 public class DrawTimerTests
