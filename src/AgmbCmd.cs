@@ -339,7 +339,7 @@ public class AgmbCmd : CmdResp
 			}else if(IsSett(ref m_RxBin, ref sstart ) ){
 				m_bSnoop = false;
 				DateTime now = DateTime.Now;
-				TimeSpan diffTime = now - sstart;
+				TimeSpan diffTime = TimeSpan.FromMilliseconds((int)(now.TimeOfDay - sstart.TimeOfDay).TotalMilliseconds);
 
 				Debug.WriteLine("AgebCmd::RespBin() sett found "
 					+ sstart.ToString("HH:mm:ss.fff")+ " PC="

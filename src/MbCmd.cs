@@ -411,7 +411,7 @@ public class MbCmd : CmdResp
                 {
                     m_bSnoop = false;
                     DateTime dtTime = DateTime.Now;
-                    TimeSpan tsTimeSpan = dtTime - dtSendTime;
+                    TimeSpan tsTimeSpan = TimeSpan.FromMilliseconds((int)(dtTime.TimeOfDay - dtSendTime.TimeOfDay).TotalMilliseconds);
 
                     Debug.WriteLine("AgebCmd::RespBin() sett found " + dtSendTime.ToString("HH:mm:ss.fff") + " PC=" + dtTime.ToString("HH:mm:ss.fff") + " diff=" + tsTimeSpan.TotalMilliseconds + " ms");
                 }

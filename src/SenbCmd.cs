@@ -150,7 +150,7 @@ public class SenbCmd : CmdResp
             else if (IsSett(ref m_RxBin, ref dtBaseTime) == true)
             {
                 DateTime dtPC = DateTime.Now;
-                TimeSpan diff = dtPC - dtBaseTime;  // 絶対時より - 受信時間
+                TimeSpan diff = TimeSpan.FromMilliseconds((int)(dtPC.TimeOfDay - dtBaseTime.TimeOfDay).TotalMilliseconds);  // 絶対時より - 受信時間
                 System.Diagnostics.Debug.WriteLine("SenbCmd::RespBin() sett found " + dtBaseTime.ToString("HH:mm:ss.fff") + " PC=" + dtPC.ToString("HH:mm:ss.fff")
                     + " diff=" + diff.TotalMilliseconds + " ms");
             }
