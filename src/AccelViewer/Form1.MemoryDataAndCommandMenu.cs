@@ -332,8 +332,9 @@ namespace AccelViewer
                 }
             }
 
-            // With no recording chosen there is nothing to replay: stop as Cancel does.
-            if (m_settingData.m_iMemDataNo == 0)
+            // With no recording chosen, or an empty slot chosen, there is nothing to replay: stop
+            // as Cancel does.
+            if (m_settingData.m_iMemDataNo == 0 || string.IsNullOrEmpty(m_receiveMemlrCmd.arrMemlrData[m_settingData.m_iMemDataNo - 1]))
             {
                 button_stop_Click(sender, e);
                 return;
